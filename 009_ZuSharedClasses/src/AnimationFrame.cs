@@ -1,4 +1,4 @@
-namespace ZuSharedClasses
+namespace ZuiOSLib
 {
     #region using
     using System;

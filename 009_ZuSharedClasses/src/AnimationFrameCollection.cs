@@ -5,7 +5,7 @@ using ZuSharedClasses;
 using IxbeRix;
 using System.Drawing.Imaging;
 
-namespace ZuSharedClasses
+namespace ZuiOSLib
 {
 	/// <summary>
 	/// Frames at one timeline position, one per video track, indexed by track number.

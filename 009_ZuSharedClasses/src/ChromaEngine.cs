@@ -6,10 +6,10 @@ using System.Runtime.Serialization;
 using System.Collections.Generic;
 using System.IO;
 using System.Windows.Forms;
-using IxbeRix;
 
-namespace ZuSharedClasses
+namespace ZuiOSLib
 {
+    using IxbeRix;
     /// <summary>
     /// Only the keys, in order, and baseImageSize are serialized. Bitmaps, ParentFrame and the
     /// smooth settings are not, so a deserialized engine has ParentFrame null and default

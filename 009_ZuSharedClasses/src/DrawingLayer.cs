@@ -1,4 +1,4 @@
-namespace ZuSharedClasses
+namespace ZuiOSLib
 {
     using IxbeRix;
     using System;
@@ -193,11 +193,11 @@ namespace ZuSharedClasses
             GraphicsPath shapePath = this.GetShapePath(offset);
             switch (fillMode)
             {
-                case ShapeFillMode.Outline:
+                case ShapeFillMode.NoFill:
                     g.DrawPath(pen, shapePath);
                     break;
 
-                case ShapeFillMode.Fill:
+                case ShapeFillMode.NoLine:
                 {
                     using (SolidBrush brush = new SolidBrush(FillColor))
                     {
@@ -207,7 +207,7 @@ namespace ZuSharedClasses
                     }
                 }
                 // Fill first so the outline stroke lies on top of the fill.
-                case ShapeFillMode.FilledOutline:
+                case ShapeFillMode.LineAndFill:
                     using (SolidBrush brush2 = new SolidBrush(FillColor))
                     {
                         g.FillPath(brush2, shapePath);

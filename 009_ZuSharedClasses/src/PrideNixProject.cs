@@ -9,13 +9,13 @@ using System.Collections;
 using System.Runtime.Serialization;
 using System.ComponentModel;
 using System.Drawing.Drawing2D;
-using IxbeRix;
 
 using ErrorLogging;
 using AppBaseSettings;
 
-namespace ZuSharedClasses
+namespace ZuiOSLib
 {
+    using IxbeRix;
     [Serializable()]
     public class PrideNixProject : ISerializable, System.Collections.IEnumerator
     {

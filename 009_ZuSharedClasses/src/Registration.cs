@@ -6,7 +6,7 @@ using System.Drawing;
 using UMFrameActions;
 
 
-namespace ZuSharedClasses
+namespace ZuiOSLib
 {
 
     /// <summary>

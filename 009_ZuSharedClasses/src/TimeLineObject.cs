@@ -2,7 +2,7 @@ using System;
 using System.Drawing;
 using System.Windows.Forms;
 
-namespace ZuSharedClasses
+namespace ZuiOSLib
 {
     /// <summary>
     /// Base for timeline items. Derived types supply DisplayRect, ID and StartFrame. Fade widths in

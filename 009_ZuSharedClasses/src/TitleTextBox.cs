@@ -14,7 +14,7 @@ using ZuSharedClasses.ResourceFiles;
 
 
 
-namespace ZuSharedClasses
+namespace ZuiOSLib
 {
 	/// <summary>
 	/// A title whose text is laid out in a RichTextBox and rendered to a bitmap with shadow, glow,

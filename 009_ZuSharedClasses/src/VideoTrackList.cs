@@ -9,7 +9,7 @@ using System.Runtime.Serialization;
 
 using System.Windows.Forms;
 
-namespace ZuSharedClasses
+namespace ZuiOSLib
 {
     // ==========================================================
     // Info class to allow serialization of the video track lists

@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 
-namespace ZuSharedClasses
+namespace ZuiOSLib
 {
     //=======================================================================
     // Custom enumerator for List<VidTrackInfo>

@@ -5,7 +5,7 @@ using System.Linq;
 using System.Runtime.Serialization;
 
 
-namespace ZuSharedClasses
+namespace ZuiOSLib
 {
     /// <summary>
     /// A list of video clips kept in timeline order by Sort, with its own serialization and bounded

@@ -2,7 +2,7 @@ using System;
 using System.Drawing;
 using System.Collections.Generic;
 
-namespace ZuSharedClasses
+namespace ZuiOSLib
 {
 	public class ZuFrameSelection : TimeLineObject
 	{

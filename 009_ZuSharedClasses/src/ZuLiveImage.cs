@@ -1,4 +1,4 @@
-namespace ZuSharedClasses
+namespace ZuiOSLib
 {
     using IxbeRix;
     using System;

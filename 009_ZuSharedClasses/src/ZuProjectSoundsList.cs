@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using System.Runtime.Serialization;
 
-namespace ZuSharedClasses
+namespace ZuiOSLib
 {
     /// <summary>
     /// List of SndInfo entries. It is saved as a count plus one entry per item, keyed by its index

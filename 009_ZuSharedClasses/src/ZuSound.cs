@@ -9,7 +9,7 @@ using DirXSound;
 using Microsoft.DirectX;
 using Microsoft.DirectX.DirectSound;
 
-namespace ZuSharedClasses
+namespace ZuiOSLib
 {
 	[Serializable]
 	public class ZuSound:TimeLineObject, ISerializable, IComparable

@@ -6,7 +6,7 @@ using System.Threading;
 using System.Runtime.Serialization;
 using Microsoft.DirectX.DirectSound;
 
-namespace ZuSharedClasses
+namespace ZuiOSLib
 {
 	[Serializable()]
 	public class ZuSoundCollection : ArrayList, ISerializable

@@ -4,7 +4,7 @@ using System.Runtime.Serialization;
 using System.Windows.Forms;
 using System.Collections;
 
-namespace ZuSharedClasses
+namespace ZuiOSLib
 {
     [Serializable()]
     internal class ZuSoundTrackList : ISerializable, IEnumerable, IEnumerator

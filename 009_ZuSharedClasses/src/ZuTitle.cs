@@ -9,7 +9,7 @@ using System.Diagnostics;
 using System.Security;
 using IxbeRix;
 
-namespace ZuSharedClasses
+namespace ZuiOSLib
 {
 	/// <summary>
 	/// Represents a title, which consists of TitleTextBoxes and an optional background ...

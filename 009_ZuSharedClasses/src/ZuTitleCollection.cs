@@ -5,7 +5,7 @@ using System.Runtime.Serialization;
 using System.Collections;
 using System.Drawing;
 
-namespace ZuSharedClasses
+namespace ZuiOSLib
 {
      /// <summary>
      /// An untyped list of ZuTitle items. It uses the same serialization scheme as the clip

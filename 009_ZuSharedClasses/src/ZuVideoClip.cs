@@ -4,7 +4,7 @@ using System.Runtime.Serialization;
 using System.Drawing;
 using System.Drawing.Drawing2D;
 
-namespace ZuSharedClasses
+namespace ZuiOSLib
 {
     /// <summary>
     /// Serializable timeline clip. Clips sort by StartFrame through CompareTo, and Equals treats

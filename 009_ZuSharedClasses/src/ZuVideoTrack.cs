@@ -16,7 +16,7 @@ using ErrorLogging;
 using System.IO;
 using ZuSharedClasses.Localization;
 
-namespace ZuSharedClasses
+namespace ZuiOSLib
 {
     [Serializable]
     public class ZuVideoTrack : ISerializable, IEnumerator
@@ -77,7 +77,7 @@ namespace ZuSharedClasses
         {
             get
             {
-                if (AnimationFrame.TimeLineZoom == AnimationFrame.enTimelineZoom.ZoomedIn)
+                if (AnimationFrame.TimeLineZoom == AnimationFrame.TimeLineState.ZoomedIn)
                 {
                     return zoomedin_height;
                 }
@@ -88,7 +88,7 @@ namespace ZuSharedClasses
             }
             set
             {
-                if (AnimationFrame.TimeLineZoom == AnimationFrame.enTimelineZoom.ZoomedIn)
+                if (AnimationFrame.TimeLineZoom == AnimationFrame.TimeLineState.ZoomedIn)
                 {
                     zoomedin_height = value;
                 }
@@ -352,7 +352,7 @@ namespace ZuSharedClasses
 
         internal void DrawVideoTrack(int FirstVisibleIndx, int LastVisibleIndx, ZuVideoClip trimmingClip, ZuVideoClip selectedClip, Graphics g, int TrackIndx)
         {
-            if (AnimationFrame.TimeLineZoom == AnimationFrame.enTimelineZoom.ZoomedIn)
+            if (AnimationFrame.TimeLineZoom == AnimationFrame.TimeLineState.ZoomedIn)
                 DrawZoomedInVideoTrack(FirstVisibleIndx, LastVisibleIndx, g, TrackIndx);
             else 
                 DrawFrameClips(g, trimmingClip, selectedClip, FirstVisibleIndx, LastVisibleIndx, TrackIndx);

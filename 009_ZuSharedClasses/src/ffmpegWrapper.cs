@@ -8,7 +8,7 @@ using System.Text;
 using System.Windows.Forms;
 
 
-namespace ZuSharedClasses
+namespace ZuiOSLib
 {
     /// <summary>
     /// Runs the bundled ffmpeg.exe and reads its stderr for duration, frame size, aspect ratios,
