@@ -22,7 +22,7 @@ public class ZuPixelWriter
 
 	internal static void DrawBrush (Graphics g, PointF pos, ZuBrush brush)
 	{
-		if (brush.Mode == ZuBrush.BrushMode.Draw) {
+		if (brush.Mode == ZuBrush.BrushMode.Normal) {
 			// This path only draws in Draw mode, centring BrushImage on pos. The other modes leave
 			// g untouched.
 			g.DrawImage (brush.BrushImage, pos.X - brush.BrushImage.Width / 2, pos.Y - brush.BrushImage.Height / 2);
@@ -54,7 +54,7 @@ public class ZuPixelWriter
 							// 32 bpp format.
 							byte* pix = ((byte*)(void*)bitmapData.Scan0 + y * bitmapData.Stride) + x * 4;
 							double fillVal = brush.BrushShapeArray [count2];
-							if (brush.Mode == ZuBrush.BrushMode.Draw) {
+							if (brush.Mode == ZuBrush.BrushMode.Normal) {
 								// Only Draw mode scales coverage by the brush colour alpha.
 								// Rubber, Replacer and Magic use the raw shape value.
 								fillVal *= (brush.BrushColor.A / (double)255);
@@ -74,7 +74,7 @@ public class ZuPixelWriter
 								}
 								
 								pix [3] = (byte)v;
-							} else if (brush.Mode == ZuBrush.BrushMode.Draw) {
+							} else if (brush.Mode == ZuBrush.BrushMode.Normal) {
 								Color fillColour = brush.BrushColor; // image colout
 								ApplyBrush (fillColour.R, fillColour.G, fillColour.B, 255, fillVal, pix);
 							} else if (brush.Mode == ZuBrush.BrushMode.Magic) {
