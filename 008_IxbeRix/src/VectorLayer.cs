@@ -5,6 +5,8 @@ using System.Drawing.Drawing2D;
 using System.Drawing.Imaging;
 using System.Runtime.Serialization;
 
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo ("Tests")]
+
 namespace IxbeRix
 {
 	/// <summary>
