@@ -23,7 +23,7 @@ public class ZuPixelWriter
 	internal static void DrawBrush (Graphics g, PointF pos, ZuBrush brush)
 	{
 		if (brush.Mode == ZuBrush.BrushMode.Normal) {
-			// This path only draws in Draw mode, centring BrushImage on pos. The other modes leave
+			// This path only draws in Normal mode, centring BrushImage on pos. The other modes leave
 			// g untouched.
 			g.DrawImage (brush.BrushImage, pos.X - brush.BrushImage.Width / 2, pos.Y - brush.BrushImage.Height / 2);
 		}
@@ -55,7 +55,7 @@ public class ZuPixelWriter
 							byte* pix = ((byte*)(void*)bitmapData.Scan0 + y * bitmapData.Stride) + x * 4;
 							double fillVal = brush.BrushShapeArray [count2];
 							if (brush.Mode == ZuBrush.BrushMode.Normal) {
-								// Only Draw mode scales coverage by the brush colour alpha.
+								// Only Normal mode scales coverage by the brush colour alpha.
 								// Rubber, Replacer and Magic use the raw shape value.
 								fillVal *= (brush.BrushColor.A / (double)255);
 							}
@@ -671,7 +671,7 @@ public class ZuPixelWriter
 	}
 
 	/// <summary>
-	/// This mirrors the BitmapData overload exactly but stamps through Graphics, so only Draw mode
+	/// This mirrors the BitmapData overload exactly but stamps through Graphics, so only Normal mode
 	/// has an effect.
 	/// </summary>
 	internal static void DrawLine (Graphics g, PointF from, PointF to, ZuBrush brush)
