@@ -1,0 +1,108 @@
+using System;
+using System.IO;
+using System.Threading;
+using DirXSound.MdxDirectSound;
+using DirXSound.Riff;
+using Microsoft.DirectX.DirectSound;
+using Xunit;
+
+namespace Tests.Sound
+{
+	public class SoundTests
+	{
+		internal static string WriteWave(int frames, Func<int, short> sample)
+		{
+			string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".wav");
+			using (RiffWaveWriter writer = new RiffWaveWriter(path))
+			{
+				writer.SetCD16Info();
+				writer.WriteHeader();
+				Pcm16Frame[] buf = new Pcm16Frame[frames];
+				for (int i = 0; i < frames; i++) { buf[i].Lch = sample(i); buf[i].Rch = (short)-sample(i); }
+				writer.WritePCM16DataFrames(buf);
+				writer.WriteFinal();
+			}
+			return path;
+		}
+
+		[Fact]
+		public void WaveWrittenIsReadBackWithPaddingPastTheEnd()
+		{
+			string path = WriteWave(100, i => (short)(i * 10));
+			using (RiffWaveReader reader = new RiffWaveReader(path))
+			{
+				Assert.Equal(2, reader.Channels);
+				Assert.Equal(44100, reader.SamplesPerSecond);
+				Assert.Equal(16, reader.BitsPerSample);
+				Assert.Equal(44, reader.DataStart);
+				Assert.Equal(400, reader.DataLength);
+
+				Pcm16Frame[] frames = new Pcm16Frame[10];
+				Assert.Equal(5, reader.GetPCM16DataFrames(ref frames, 95, 10));
+				Assert.Equal(990, frames[4].Lch);
+				Assert.Equal(-990, frames[4].Rch);
+				Assert.Equal(0, frames[5].Lch);
+
+				byte[] bytes = new byte[20];
+				Assert.Equal(10, reader.GetDataBytes(ref bytes, 390, 20));
+				Assert.Equal(0, bytes[15]);
+				Assert.Equal(Microsoft.DirectX.DirectSound.WaveFormatTag.Pcm, reader.GetMDXWaveFormat().FormatTag);
+			}
+		}
+
+		[Fact]
+		public void FileThatIsNotRiffWaveIsRefused()
+		{
+			string notRiff = Path.GetTempFileName();
+			File.WriteAllBytes(notRiff, new byte[12]);
+			Assert.Throws<RiffParserException>(() => new RiffWaveReader(notRiff));
+
+			string notWave = Path.GetTempFileName();
+			File.WriteAllBytes(notWave, System.Text.Encoding.ASCII.GetBytes("RIFF\0\0\0\0AVI LIST"));
+			Assert.Throws<RiffParserException>(() => new RiffWaveReader(notWave));
+		}
+
+		[Fact]
+		public void StreamingBufferPlaysPausesStopsAndReadsTheFile()
+		{
+			// one second of sound: longer than the 256 KiB looping buffer, so the transfer thread streams
+			string path = WriteWave(80000, i => (short)(i % 2000));
+			using (SimpleStreamingSoundBuffer buffer = new SimpleStreamingSoundBuffer(path, new Device()))
+			{
+				Assert.Equal(80000, buffer.LengthInSamples);
+				buffer.Play();
+				Assert.True(buffer.Playing);
+				Thread.Sleep(150);
+				int paused = buffer.Pause();
+				Assert.True(paused > 0);
+				Assert.False(buffer.Playing);
+				int held = buffer.Pause();          // resumes; reports where it was held
+				Assert.InRange(held, paused, paused + 4 * 200);
+				buffer.Stop();
+				Assert.False(buffer.Playing);
+
+				long max;
+				Array wave = buffer.CreateWaveForm(out max);
+				Assert.Equal(320000 / 104, wave.Length);
+				Assert.True(max > 0);
+
+				byte[] bytes = new byte[8];
+				buffer.GetDataBytes(ref bytes, 4 * 1999, 8);
+				Assert.Equal(1999, BitConverter.ToInt16(bytes, 0));
+				Assert.Equal(0, BitConverter.ToInt16(bytes, 4));
+			}
+		}
+
+		[Fact]
+		public void ShortSoundPlaysToItsEndAndGoesIdle()
+		{
+			string path = WriteWave(4410, i => 100);       // a tenth of a second
+			using (SimpleStreamingSoundBuffer buffer = new SimpleStreamingSoundBuffer(path, new Device()))
+			{
+				buffer.Play();
+				for (int i = 0; i < 200 && buffer.Playing; i++) Thread.Sleep(10);
+				Assert.False(buffer.Playing);
+			}
+		}
+	}
+}
