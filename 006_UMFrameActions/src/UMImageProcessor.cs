@@ -42,7 +42,7 @@ namespace UMFrameActions
             // Reads the frame through a CTexture pointer, which relies on the frame beginning with
             // the texture fields.
             CTexture* texture = (CTexture*)m_pAnimationFrame;
-            uint data = (uint)texture->m_pixels;
+            nuint data = texture->m_pixels;
             // A zero pixel pointer means no data, so clearing twice frees nothing the second time.
             if (data != 0)
             {
@@ -55,6 +55,14 @@ namespace UMFrameActions
             texture->m_width = 0;
             texture->m_height = 0;
             texture->m_colourDepth = 0;
+        }
+
+        /// <summary>
+        /// Copies in the pixels of a locked 24 or 32 bit bitmap.
+        /// </summary>
+        public unsafe void SetBuffer(System.IntPtr scan0, int width, int height, int depth)
+        {
+            Processing.set_buffer((CTexture*)m_pAnimationFrame, (byte*)scan0.ToPointer(), width, height, depth);
         }
 
         public unsafe void AdjustAlphaLayer(byte alpha)

@@ -18,6 +18,12 @@ namespace UMFrameActions
             *m_pProfileCreator = new CWMVCreator();
         }
 
+        public unsafe WMVCreator(string fileName, int framesPerSecond) : this()
+        {
+            m_pProfileCreator->m_fileName = Marshal.StringToHGlobalUni(fileName);
+            m_pProfileCreator->m_framesPerSecond = framesPerSecond;
+        }
+
         /// <summary>
         /// Expected to run before frames or audio are appended.
         /// </summary>
