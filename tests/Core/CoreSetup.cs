@@ -15,8 +15,9 @@ namespace Tests.Core
 	{
 		/// <summary>
 		/// Before anything touches the registry: Mono keeps HKLM under MONO_REGISTRY_PATH when it
-		/// is set (otherwise in the folder MONO_CFG_DIR points at), so the tests use a fresh
-		/// temp folder and never the machine's own.
+		/// is set (otherwise beside the config MONO_CFG_DIR names), so these tests use a fresh temp
+		/// folder, never the machine's own. Mono reads the variable once, on first use; it is then
+		/// cleared so programs the tests start keep their own setting.
 		/// </summary>
 		[System.Runtime.CompilerServices.ModuleInitializer]
 		internal static void Init()
@@ -24,6 +25,8 @@ namespace Tests.Core
 			string reg = Path.Combine(Path.GetTempPath(), "zutests-registry-" + Guid.NewGuid());
 			Directory.CreateDirectory(reg);
 			Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", reg);
+			Microsoft.Win32.Registry.LocalMachine.OpenSubKey("SOFTWARE")?.Close();
+			Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", null);
 		}
 
 		/// <summary>A new project in its own temp folder, made the way the program makes one.</summary>
