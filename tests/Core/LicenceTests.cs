@@ -70,6 +70,10 @@ namespace Tests.Core
 			Assert.Equal(0, Registration.TrialDaysLeft());
 			Assert.False(Registration.CheckIfRegistered());
 			Assert.Equal(procRA.ProductType.Studio, Registration.Product);
+
+			// A clock set back before the install date does not restart the trial.
+			SetInstallDate(DateTime.Now.AddDays(2));
+			Assert.Equal(0, Registration.ReadTrialDaysLeft());
 		}
 	}
 }
