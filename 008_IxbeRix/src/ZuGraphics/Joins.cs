@@ -42,12 +42,13 @@ namespace ZuGraphics
         public ZuSpeechBubble(IxbeRix.ZuSpeechBubble bubble) { this.bubble = bubble; }
 
         /// <summary>
-        /// IxbeRix's sample drawing at this size. It draws its lines at its own width scale, so
-        /// lineWidthScale is not applied.
+        /// IxbeRix's sample drawing at this size, null for a bubble without a shape. It draws its
+        /// lines at its own width scale, so lineWidthScale is not applied.
         /// </summary>
         public CachedGraphics GetSampleImage(SizeF size, float lineWidthScale)
         {
-            return new CachedGraphics(bubble.GetSampleImage(new System.Drawing.Size((int)size.Width, (int)size.Height)));
+            ZuImage sample = bubble.GetSampleImage(new System.Drawing.Size((int)size.Width, (int)size.Height));
+            return sample == null ? null : new CachedGraphics(sample);
         }
 
         public override bool Equals(object obj) { var o = obj as ZuSpeechBubble; return o != null && bubble.Equals(o.bubble); }

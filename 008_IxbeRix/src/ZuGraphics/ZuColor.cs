@@ -5,8 +5,9 @@ namespace ZuGraphics
 {
     /// <summary>
     /// A colour kept as a System.Drawing colour. Two ZuColors are equal when their ARGB values are.
+    /// Not serializable: Mono's formatter reads every method's signature, BaseColor's included,
+    /// so stored data keeps the System.Drawing colour.
     /// </summary>
-    [Serializable]
     public class ZuColor
     {
         readonly Color color;

@@ -8,13 +8,14 @@ namespace ZuGraphics
     {
         /// <summary>
         /// How an image of another shape is fitted to a frame. The names in one group are one
-        /// mode: the settings name it by its bars, the views by their scaling. The first three
-        /// values are the settings list's order.
+        /// mode: the settings name it by its bars, the views by their scaling. The values are
+        /// the settings list's order. Enum.GetName finds the second name of the first group and
+        /// the first of the others, so those are the settings' names.
         /// </summary>
         public enum ResizeImageMode
         {
             /// <summary>Stretched to the frame's width and height.</summary>
-            Letterbox = 0, StretchToFit = 0, Stretched = 0,
+            StretchToFit = 0, Letterbox = 0, Stretched = 0,
             /// <summary>Scaled whole into the frame, bars at the sides.</summary>
             PillarBox = 1, StretchImageToFit = 1,
             /// <summary>Scaled to cover the frame, the overhang cut off.</summary>
