@@ -63,7 +63,7 @@ namespace LorriBex
             this.btnSplit.MultiModeArrowPos = new System.Drawing.Point(25, 40);
             this.btnSplit.Name = "btnSplit";
             this.btnSplit.OuterBevel = false;
-            this.btnSplit.OuterBevelDirection = IxbeRix.ZuImagePathEffects.BevelDirection.down;
+            this.btnSplit.OuterBevelDirection = IxbeRix.ZuImagePathEffects.BevelDirection.Down;
             this.btnSplit.RightTrim = 0;
             this.btnSplit.RollOverImage = null;
             this.btnSplit.Rotate = 0;
@@ -106,7 +106,7 @@ namespace LorriBex
             this.btnJoin.MultiModeArrowPos = new System.Drawing.Point(25, 40);
             this.btnJoin.Name = "btnJoin";
             this.btnJoin.OuterBevel = false;
-            this.btnJoin.OuterBevelDirection = IxbeRix.ZuImagePathEffects.BevelDirection.down;
+            this.btnJoin.OuterBevelDirection = IxbeRix.ZuImagePathEffects.BevelDirection.Down;
             this.btnJoin.RightTrim = 0;
             this.btnJoin.RollOverImage = null;
             this.btnJoin.Rotate = 0;

@@ -468,7 +468,7 @@ namespace LorriBex {
             peffects.ShowStroke = true;
             peffects.StrokeColour = Color.FromArgb(69, 69, 69);
             peffects.StrokeWidth = 1;
-            peffects.InnerBevelDirection = ZuImagePathEffects.BevelDirection.BackwardDiagonal;
+            peffects.InnerBevelDirection = ZuImagePathEffects.BevelDirection.Down;
             peffects.ShowInnerBevel = true;
             peffects.InnerBevelWidth = 1;
 

@@ -94,7 +94,7 @@ namespace LorriBex
             this.btnExport.Location = new System.Drawing.Point(141, 0);
             this.btnExport.MultiModeArrowPos = new System.Drawing.Point(40, 37);
             this.btnExport.Name = "btnExport";
-            this.btnExport.OuterBevelDirection = IxbeRix.ZuImagePathEffects.BevelDirection.TopLeft;
+            this.btnExport.OuterBevelDirection = IxbeRix.ZuImagePathEffects.BevelDirection.Up;
             this.btnExport.RightTrim = 2;
             this.btnExport.RollOverImage = null;
             this.btnExport.Rotate = 0;
@@ -135,7 +135,7 @@ namespace LorriBex
             this.btnCapture.Location = new System.Drawing.Point(3, 0);
             this.btnCapture.MultiModeArrowPos = new System.Drawing.Point(34, 37);
             this.btnCapture.Name = "btnCapture";
-            this.btnCapture.OuterBevelDirection = IxbeRix.ZuImagePathEffects.BevelDirection.TopRight;
+            this.btnCapture.OuterBevelDirection = IxbeRix.ZuImagePathEffects.BevelDirection.Up;
             this.btnCapture.RightTrim = 2;
             this.btnCapture.RollOverImage = null;
             this.btnCapture.Rotate = 0;
@@ -176,7 +176,7 @@ namespace LorriBex
             this.btnTimeLapse.Location = new System.Drawing.Point(72, 0);
             this.btnTimeLapse.MultiModeArrowPos = new System.Drawing.Point(40, 37);
             this.btnTimeLapse.Name = "btnTimeLapse";
-            this.btnTimeLapse.OuterBevelDirection = IxbeRix.ZuImagePathEffects.BevelDirection.TopLeft;
+            this.btnTimeLapse.OuterBevelDirection = IxbeRix.ZuImagePathEffects.BevelDirection.Up;
             this.btnTimeLapse.RightTrim = 2;
             this.btnTimeLapse.RollOverImage = null;
             this.btnTimeLapse.Rotate = 0;

@@ -340,7 +340,7 @@ namespace LorriBex
 			peffects.StrokeWidth = 1f;
 
 
-			peffects.InnerBevelDirection = ZuImagePathEffects.BevelDirection.InnerBevelIn;
+			peffects.InnerBevelDirection = ZuImagePathEffects.BevelDirection.Down;
 			peffects.ShowInnerBevel = true;
 			peffects.InnerBevelWidth = 1;
 			peffects.InnerGlowBlurrSize = 1;

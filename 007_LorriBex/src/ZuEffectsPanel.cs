@@ -32,7 +32,7 @@ namespace LorriBex
 		private int leftTrim=0;
 		private int rightTrim=0;
 
-		private IxbeRix.ZuImagePathEffects.BevelDirection outerBevelDirection = ZuImagePathEffects.BevelDirection.NorthWest;
+		private IxbeRix.ZuImagePathEffects.BevelDirection outerBevelDirection = ZuImagePathEffects.BevelDirection.Up;
 		private int outerBevelDepth = 2;
 		private float outerBevelBlurrAmount = 2.0f;
 		private int outerBevelBlurrSize = 5;

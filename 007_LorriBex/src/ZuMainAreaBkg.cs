@@ -335,7 +335,7 @@ namespace LorriBex
                 timelineHeaderEffects.StrokeColour = Color.FromArgb(49, 49, 49);
                 timelineHeaderEffects.StrokeWidth = 1f;
 
-                timelineHeaderEffects.InnerBevelDirection = ZuImagePathEffects.BevelDirection.Horozontal;
+                timelineHeaderEffects.InnerBevelDirection = ZuImagePathEffects.BevelDirection.Down;
                 timelineHeaderEffects.ShowInnerBevel = true;
                 timelineHeaderEffects.InnerBevelWidth = 1;
 
@@ -377,7 +377,7 @@ namespace LorriBex
                 timelineHeaderEffects.StrokeColour = Color.FromArgb(49, 49, 49);
                 timelineHeaderEffects.StrokeWidth = 1f;
 
-                timelineHeaderEffects.InnerBevelDirection = ZuImagePathEffects.BevelDirection.Horozontal;
+                timelineHeaderEffects.InnerBevelDirection = ZuImagePathEffects.BevelDirection.Down;
                 timelineHeaderEffects.ShowInnerBevel = true;
                 timelineHeaderEffects.InnerBevelWidth = 1;
 

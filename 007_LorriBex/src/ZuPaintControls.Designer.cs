@@ -110,7 +110,7 @@ namespace LorriBex
 			this.btnDrawingShape.MultiMode = true;
 			this.btnDrawingShape.MultiModeArrowPos = new System.Drawing.Point(40, 37);
 			this.btnDrawingShape.Name = "btnDrawingShape";
-			this.btnDrawingShape.OuterBevelDirection = IxbeRix.ZuImagePathEffects.BevelDirection.U;
+			this.btnDrawingShape.OuterBevelDirection = IxbeRix.ZuImagePathEffects.BevelDirection.Down;
 			this.btnDrawingShape.RefreshButton = false;
 			this.btnDrawingShape.RightTrim = 2;
 			this.btnDrawingShape.RollOverImage = null;
@@ -152,7 +152,7 @@ namespace LorriBex
 			this.btnImportSprite.Location = new System.Drawing.Point(201, 54);
 			this.btnImportSprite.MultiModeArrowPos = new System.Drawing.Point(34, 37);
 			this.btnImportSprite.Name = "btnImportSprite";
-			this.btnImportSprite.OuterBevelDirection = IxbeRix.ZuImagePathEffects.BevelDirection.U;
+			this.btnImportSprite.OuterBevelDirection = IxbeRix.ZuImagePathEffects.BevelDirection.Down;
 			this.btnImportSprite.RefreshButton = false;
 			this.btnImportSprite.RightTrim = 2;
 			this.btnImportSprite.RollOverImage = null;
@@ -194,7 +194,7 @@ namespace LorriBex
 			this.btnDrawingEyeDropper.Location = new System.Drawing.Point(136, 54);
 			this.btnDrawingEyeDropper.MultiModeArrowPos = new System.Drawing.Point(45, 40);
 			this.btnDrawingEyeDropper.Name = "btnDrawingEyeDropper";
-			this.btnDrawingEyeDropper.OuterBevelDirection = IxbeRix.ZuImagePathEffects.BevelDirection.U;
+			this.btnDrawingEyeDropper.OuterBevelDirection = IxbeRix.ZuImagePathEffects.BevelDirection.Down;
 			this.btnDrawingEyeDropper.RefreshButton = false;
 			this.btnDrawingEyeDropper.RightTrim = 2;
 			this.btnDrawingEyeDropper.RollOverImage = null;
@@ -237,7 +237,7 @@ namespace LorriBex
 			this.btnDrawingSelect.MultiMode = true;
 			this.btnDrawingSelect.MultiModeArrowPos = new System.Drawing.Point(40, 37);
 			this.btnDrawingSelect.Name = "btnDrawingSelect";
-			this.btnDrawingSelect.OuterBevelDirection = IxbeRix.ZuImagePathEffects.BevelDirection.U;
+			this.btnDrawingSelect.OuterBevelDirection = IxbeRix.ZuImagePathEffects.BevelDirection.Down;
 			this.btnDrawingSelect.RefreshButton = false;
 			this.btnDrawingSelect.RightTrim = 2;
 			this.btnDrawingSelect.RollOverImage = null;
@@ -279,7 +279,7 @@ namespace LorriBex
 			this.btnDrawingZoom.Location = new System.Drawing.Point(7, 54);
 			this.btnDrawingZoom.MultiModeArrowPos = new System.Drawing.Point(45, 40);
 			this.btnDrawingZoom.Name = "btnDrawingZoom";
-			this.btnDrawingZoom.OuterBevelDirection = IxbeRix.ZuImagePathEffects.BevelDirection.U;
+			this.btnDrawingZoom.OuterBevelDirection = IxbeRix.ZuImagePathEffects.BevelDirection.Down;
 			this.btnDrawingZoom.RefreshButton = false;
 			this.btnDrawingZoom.RightTrim = 2;
 			this.btnDrawingZoom.RollOverImage = null;
@@ -321,7 +321,7 @@ namespace LorriBex
 			this.btnDrawingRubber.Location = new System.Drawing.Point(136, 0);
 			this.btnDrawingRubber.MultiModeArrowPos = new System.Drawing.Point(45, 40);
 			this.btnDrawingRubber.Name = "btnDrawingRubber";
-			this.btnDrawingRubber.OuterBevelDirection = IxbeRix.ZuImagePathEffects.BevelDirection.U;
+			this.btnDrawingRubber.OuterBevelDirection = IxbeRix.ZuImagePathEffects.BevelDirection.Down;
 			this.btnDrawingRubber.RefreshButton = false;
 			this.btnDrawingRubber.RightTrim = 2;
 			this.btnDrawingRubber.RollOverImage = null;
@@ -363,7 +363,7 @@ namespace LorriBex
 			this.btnDrawingFill.Location = new System.Drawing.Point(71, 0);
 			this.btnDrawingFill.MultiModeArrowPos = new System.Drawing.Point(34, 37);
 			this.btnDrawingFill.Name = "btnDrawingFill";
-			this.btnDrawingFill.OuterBevelDirection = IxbeRix.ZuImagePathEffects.BevelDirection.U;
+			this.btnDrawingFill.OuterBevelDirection = IxbeRix.ZuImagePathEffects.BevelDirection.Down;
 			this.btnDrawingFill.RefreshButton = false;
 			this.btnDrawingFill.RightTrim = 2;
 			this.btnDrawingFill.RollOverImage = null;
@@ -406,7 +406,7 @@ namespace LorriBex
 			this.btnDrawingBrush.MultiMode = true;
 			this.btnDrawingBrush.MultiModeArrowPos = new System.Drawing.Point(40, 37);
 			this.btnDrawingBrush.Name = "btnDrawingBrush";
-			this.btnDrawingBrush.OuterBevelDirection = IxbeRix.ZuImagePathEffects.BevelDirection.A;
+			this.btnDrawingBrush.OuterBevelDirection = IxbeRix.ZuImagePathEffects.BevelDirection.Up;
 			this.btnDrawingBrush.RefreshButton = false;
 			this.btnDrawingBrush.RightTrim = 2;
 			this.btnDrawingBrush.RollOverImage = null;

@@ -397,7 +397,7 @@ namespace LorriBex
         }
 
 
-        private IxbeRix.ZuImagePathEffects.BevelDirection outerBevelDirection = IxbeRix.ZuImagePathEffects.BevelDirection.Outset;
+        private IxbeRix.ZuImagePathEffects.BevelDirection outerBevelDirection = IxbeRix.ZuImagePathEffects.BevelDirection.Up;
         [Category("Appearance"),
          DefaultValue(true),
          Description("Outer bevel direction")
@@ -1085,7 +1085,7 @@ namespace LorriBex
             // With an outset bevel, the pressed look is the inner-bevel overlay, and only when
             // InnerBevelOnMouseDown is set. With any other direction, the pressed look is the
             // whole shape redrawn with an outset bevel.
-            if (pathEffects.OuterBevelDirection == IxbeRix.ZuImagePathEffects.BevelDirection.Outset)
+            if (pathEffects.OuterBevelDirection == IxbeRix.ZuImagePathEffects.BevelDirection.Up)
             {
 
                 if (bShowInnerBevelOnMouseDown)
@@ -1095,7 +1095,7 @@ namespace LorriBex
             {
                 ApplyCustomSelectedStyles();
 
-                pathEffects.OuterBevelDirection = IxbeRix.ZuImagePathEffects.BevelDirection.Outset;
+                pathEffects.OuterBevelDirection = IxbeRix.ZuImagePathEffects.BevelDirection.Up;
                 mDepressedImageOverlay = (Bitmap)pathEffects.CombinedImage.Clone();
 
             }

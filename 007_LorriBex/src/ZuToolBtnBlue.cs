@@ -71,7 +71,7 @@ namespace LorriBex
             GetPresetColourInfo(out gradEnd, out innerGlowColor, ButtonColor.Blue);
             pathEffects.FillGradientColor2 = gradEnd;
             pathEffects.InnerGlowColor = innerGlowColor;
-            pathEffects.OuterBevelDirection = ZuImagePathEffects.BevelDirection.up;
+            pathEffects.OuterBevelDirection = ZuImagePathEffects.BevelDirection.Up;
             pathEffects.OuterBevelBlurSize = 3;
             pathEffects.OuterBevelBlurAmount = 3.0f;
             pathEffects.OuterBevelDepth = 1;

@@ -54,7 +54,7 @@ namespace LorriBex
             Color glowc1, glowc2;
             // The Red preset supplies both the second fill gradient colour and the final inner
             // glow colour.
-            ZuRoundButton.GetPresetColourInfo(out glowc1, out glowc2, ZuRoundButton.ButtonColor.Red);
+            GetPresetColourInfo(out glowc1, out glowc2, ZuRoundButton.ButtonColor.Red);
             pathEffects.FillGradientColor2 = glowc1;
             pathEffects.InnerGlowColor = glowc2;
 

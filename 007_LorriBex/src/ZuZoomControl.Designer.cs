@@ -138,7 +138,7 @@ namespace LorriBex
             this.btnZoomIn.Location = new System.Drawing.Point(3, 3);
             this.btnZoomIn.MultiModeArrowPos = new System.Drawing.Point(0, 0);
             this.btnZoomIn.Name = "btnZoomIn";
-            this.btnZoomIn.OuterBevelDirection = IxbeRix.ZuImagePathEffects.BevelDirection.ToOutside;
+            this.btnZoomIn.OuterBevelDirection = IxbeRix.ZuImagePathEffects.BevelDirection.Up;
             this.btnZoomIn.RightTrim = ((ushort)(0));
             this.btnZoomIn.RollOverImage = null;
             this.btnZoomIn.Rotate = ((ushort)(0));
@@ -178,7 +178,7 @@ namespace LorriBex
             this.btnZoomOut.Location = new System.Drawing.Point(3, 56);
             this.btnZoomOut.MultiModeArrowPos = new System.Drawing.Point(0, 0);
             this.btnZoomOut.Name = "btnZoomOut";
-            this.btnZoomOut.OuterBevelDirection = IxbeRix.ZuImagePathEffects.BevelDirection.ToOutside;
+            this.btnZoomOut.OuterBevelDirection = IxbeRix.ZuImagePathEffects.BevelDirection.Up;
             this.btnZoomOut.RightTrim = ((ushort)(0));
             this.btnZoomOut.RollOverImage = null;
             this.btnZoomOut.Rotate = ((ushort)(0));

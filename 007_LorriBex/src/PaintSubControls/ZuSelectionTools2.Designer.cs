@@ -83,7 +83,7 @@ namespace LorriBex.PaintSubControls
             this.btnCopy.Location = new System.Drawing.Point(60, 4);
             this.btnCopy.MultiModeArrowPos = new System.Drawing.Point(0, 0);
             this.btnCopy.Name = "btnCopy";
-            this.btnCopy.OuterBevelDirection = IxbeRix.ZuImagePathEffects.BevelDirection.SouthEast;
+            this.btnCopy.OuterBevelDirection = IxbeRix.ZuImagePathEffects.BevelDirection.Up;
             this.btnCopy.RefreshButton = false;
             this.btnCopy.RightTrim = 0;
             this.btnCopy.RollOverImage = null;
@@ -126,7 +126,7 @@ namespace LorriBex.PaintSubControls
             this.btnPaste.Location = new System.Drawing.Point(112, 4);
             this.btnPaste.MultiModeArrowPos = new System.Drawing.Point(0, 0);
             this.btnPaste.Name = "btnPaste";
-            this.btnPaste.OuterBevelDirection = IxbeRix.ZuImagePathEffects.BevelDirection.SouthEast;
+            this.btnPaste.OuterBevelDirection = IxbeRix.ZuImagePathEffects.BevelDirection.Up;
             this.btnPaste.RefreshButton = false;
             this.btnPaste.RightTrim = 0;
             this.btnPaste.RollOverImage = null;
@@ -169,7 +169,7 @@ namespace LorriBex.PaintSubControls
             this.btnCut.Location = new System.Drawing.Point(7, 4);
             this.btnCut.MultiModeArrowPos = new System.Drawing.Point(0, 0);
             this.btnCut.Name = "btnCut";
-            this.btnCut.OuterBevelDirection = IxbeRix.ZuImagePathEffects.BevelDirection.SouthEast;
+            this.btnCut.OuterBevelDirection = IxbeRix.ZuImagePathEffects.BevelDirection.Up;
             this.btnCut.RefreshButton = false;
             this.btnCut.RightTrim = 0;
             this.btnCut.RollOverImage = null;
@@ -212,7 +212,7 @@ namespace LorriBex.PaintSubControls
             this.btnHorizontalFlip.Location = new System.Drawing.Point(88, 58);
             this.btnHorizontalFlip.MultiModeArrowPos = new System.Drawing.Point(0, 0);
             this.btnHorizontalFlip.Name = "btnHorizontalFlip";
-            this.btnHorizontalFlip.OuterBevelDirection = IxbeRix.ZuImagePathEffects.BevelDirection.SouthEast;
+            this.btnHorizontalFlip.OuterBevelDirection = IxbeRix.ZuImagePathEffects.BevelDirection.Up;
             this.btnHorizontalFlip.RefreshButton = false;
             this.btnHorizontalFlip.RightTrim = 0;
             this.btnHorizontalFlip.RollOverImage = null;
@@ -255,7 +255,7 @@ namespace LorriBex.PaintSubControls
             this.btnVerticalFlip.Location = new System.Drawing.Point(149, 58);
             this.btnVerticalFlip.MultiModeArrowPos = new System.Drawing.Point(0, 0);
             this.btnVerticalFlip.Name = "btnVerticalFlip";
-            this.btnVerticalFlip.OuterBevelDirection = IxbeRix.ZuImagePathEffects.BevelDirection.SouthEast;
+            this.btnVerticalFlip.OuterBevelDirection = IxbeRix.ZuImagePathEffects.BevelDirection.Up;
             this.btnVerticalFlip.RefreshButton = false;
             this.btnVerticalFlip.RightTrim = 0;
             this.btnVerticalFlip.RollOverImage = null;
@@ -298,7 +298,7 @@ namespace LorriBex.PaintSubControls
             this.btnTransform.Location = new System.Drawing.Point(3, 0);
             this.btnTransform.MultiModeArrowPos = new System.Drawing.Point(0, 0);
             this.btnTransform.Name = "btnTransform";
-            this.btnTransform.OuterBevelDirection = IxbeRix.ZuImagePathEffects.BevelDirection.SouthEast;
+            this.btnTransform.OuterBevelDirection = IxbeRix.ZuImagePathEffects.BevelDirection.Up;
             this.btnTransform.RefreshButton = false;
             this.btnTransform.RightTrim = 0;
             this.btnTransform.RollOverImage = null;
