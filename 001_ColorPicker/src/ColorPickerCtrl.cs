@@ -37,7 +37,7 @@ namespace ColorPicker
                 m_sat = max == 0 ? 0 : (max - min) / max;
                 m_bri = max;
                 m_alpha = m_showOpacity ? value.A : 255;
-                SetColor(m_showOpacity ? value : Color.FromArgb(255, value));
+                SetColor(m_showOpacity || value.A == 255 ? value : Color.FromArgb(255, value));
             }
         }
 

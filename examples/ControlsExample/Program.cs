@@ -15,7 +15,8 @@ namespace ControlsExample
         [STAThread]
         static int Main(string[] args)
         {
-            int closeAfter = Array.IndexOf(args, "--close-after") is int i && i >= 0 && i + 1 < args.Length ? int.Parse(args[i + 1]) : 0;
+            int at = Array.IndexOf(args, "--close-after");
+            int closeAfter = at >= 0 && at + 1 < args.Length ? int.Parse(args[at + 1]) : 0;
             Application.EnableVisualStyles();
             Form form = BuildForm();
             ColorPickerDialog dialog = new ColorPickerDialog(true);
