@@ -5,7 +5,7 @@ using System.Drawing.Drawing2D;
 using System.Windows.Forms;
 using System.ComponentModel;
 
-namespace LorriBex
+namespace LorriBex.WinForms
 {
     /// <summary>
     /// Background panel for the main area: builds the menu bar, tab strip and timeline row header

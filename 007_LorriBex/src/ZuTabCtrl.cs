@@ -5,7 +5,7 @@ using System.ComponentModel;
 using System.ComponentModel.Design;
 using System.Drawing;
 
-namespace LorriBex
+namespace LorriBex.WinForms // LorriBex.ZuTabCtrl is the WPF tab control (src/Wpf)
 {
     [Designer(typeof(ZuTabControlDesigner))]
     public class ZuTabCtrl : UserControl
