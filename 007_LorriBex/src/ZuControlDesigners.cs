@@ -13,7 +13,7 @@ namespace LorriBex
         public override void Initialize(IComponent component)
         {
             base.Initialize(component);
-            ZuTabCtrl tc = component as ZuTabCtrl;
+            WinForms.ZuTabCtrl tc = component as WinForms.ZuTabCtrl;
             EnableDesignMode(tc.Panel1, "Panel1");
             EnableDesignMode(tc.Panel2, "Panel2");
             EnableDesignMode(tc.Panel3, "Panel3");
@@ -27,7 +27,7 @@ namespace LorriBex
             {
                 POINTAPI p = new POINTAPI();
                 GetCursorPos(ref p);
-                ((ZuTabCtrl)Control).SelectTabFromMousePoint(Control.PointToClient(new Point(p.x, p.y)));
+                ((WinForms.ZuTabCtrl)Control).SelectTabFromMousePoint(Control.PointToClient(new Point(p.x, p.y)));
             }
             base.WndProc(ref m);
         }
