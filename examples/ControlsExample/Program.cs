@@ -77,7 +77,7 @@ namespace ControlsExample
             flow.Controls.Add(new plPlayButtonsHolder());
 
             // Tab containers and tool palettes
-            flow.Controls.Add(new ZuTabCtrl());
+            flow.Controls.Add(new LorriBex.WinForms.ZuTabCtrl());
             flow.Controls.Add(new Zu3TabCtrl());
             ZuPaintControls paint = new ZuPaintControls();
             flow.Controls.Add(paint);

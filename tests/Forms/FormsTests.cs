@@ -96,7 +96,7 @@ namespace Tests.Forms
 		[Fact]
 		public void SelectingATabShowsItsPage()
 		{
-			ZuTabCtrl tabs = new ZuTabCtrl();
+			LorriBex.WinForms.ZuTabCtrl tabs = new LorriBex.WinForms.ZuTabCtrl();
 			Zu3TabCtrl tabs3 = new Zu3TabCtrl { Left = 400, Size = new Size(200, 200) };
 			ShowWith(tabs, tabs3);
 			int changed = 0;
@@ -104,7 +104,7 @@ namespace Tests.Forms
 
 			// Tab rectangles run down the right edge, 62 px apart from y 25; tab 1 is Sound.
 			Press(tabs, new Point(296 + 18, 25 + 62 + 26));
-			Assert.Equal(ZuTabCtrl.VisblePanel.Sound, tabs.CurrentPanel);
+			Assert.Equal(LorriBex.WinForms.ZuTabCtrl.VisblePanel.Sound, tabs.CurrentPanel);
 			Assert.True(tabs.Panel2.Visible);
 			Assert.False(tabs.Panel5.Visible);
 			Assert.Equal(1, changed);
