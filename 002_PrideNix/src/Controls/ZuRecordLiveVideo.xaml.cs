@@ -4,7 +4,7 @@ using System.Drawing;
 using System.IO;
 using System.Windows;
 using System.Windows.Controls;
-using ZuCamController;
+using static PrideNix.ZuCamController;
 using ZuiOSLib;
 using System.Threading;
 using ZuVCWrapper;

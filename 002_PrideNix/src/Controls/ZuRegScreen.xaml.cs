@@ -9,7 +9,6 @@ using System.Windows.Media.Animation;
 using System.Diagnostics;
 
 using ZuiOSLib;
-using Microsoft.WindowsAPICodePack.Taskbar;
 
 
 namespace PrideNix.Controls

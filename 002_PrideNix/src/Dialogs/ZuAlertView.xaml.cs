@@ -64,7 +64,7 @@ namespace PrideNix.Dialogs
 			Setup( title, contents, btnState, position, owner, animateContentSizeChanges, allowUserResize);
 		}
 
-		public ZuAlertView( string title, UserControl contents, AlertButtons btnState, DialogPosition position, bool animateContentSizeChanges = false, bool allowUserResize = false )
+		public ZuAlertView( string title, UserControl contents, AlertButtons btnState, DialogPosition position = DialogPosition.CenterScreen, bool animateContentSizeChanges = false, bool allowUserResize = false )
 		{
 			InitializeComponent();
 			// Uses the application's main window as owner, so this overload needs one to exist.

@@ -37,7 +37,7 @@ namespace PrideNix.Controls.CapturedImageTabs
             }
             // Loaded can run again after the control is reattached, and each run adds this handler
             // once more.
-            viewPixelSelector.PixelColorSelected += delegate(object ss, Controls.ZuImagePixelSelector.EventColorArgs ee)
+            viewPixelSelector.PixelColorSelected += delegate(object ss, ZuImagePixelSelector.EventColorArgs ee)
             {
                 colorPicker.SelectedColour = ee.Color;
             };

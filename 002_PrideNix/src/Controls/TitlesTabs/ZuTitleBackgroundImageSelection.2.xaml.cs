@@ -11,13 +11,6 @@ namespace PrideNix.Controls.TitlesTabs
 {
 	public partial class ZuTitleBackgroundImageSelection : UserControl
 	{
-		public ZuTitleBackgroundImageSelection()
-		{
-			// Required to initialize variables
-			InitializeComponent();
-		}
-
-
 		/// <summary>
 		/// When there is no background and fisheye is forced, "custom" is checked after "none", so
 		/// the custom handler runs last.
