@@ -7,6 +7,7 @@ using System.Windows.Controls;
 using System.IO;
 using System.Windows.Media;
 using ZuGraphics;
+using Size = System.Windows.Size;
 using System.Windows.Forms.Integration;
 using System.ComponentModel;
 using LorriBex;

@@ -7,6 +7,7 @@ using System.Windows.Input;
 using System.Windows.Media;
 using ZuiOSLib;
 using ZuGraphics;
+using Size = System.Windows.Size;
 using PrideNix.Controls.TitlesTabs;
 using System.Windows.Threading;
 using PrideNix.Properties;
