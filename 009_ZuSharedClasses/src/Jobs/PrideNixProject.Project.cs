@@ -263,7 +263,7 @@ namespace ZuiOSLib
 
 		/// <summary>
 		/// Loads a project file in the background: the project, then its frames' images. A copy
-		/// saved under another name takes the name of its file.
+		/// saved under another name takes the name of its file; the first video track is active.
 		/// </summary>
 		public class ZuProjectAsyncOpener
 		{
@@ -281,6 +281,7 @@ namespace ZuiOSLib
 					InterfaceSettings settings = InterfaceSettings.TheInterfaceSettings ?? new InterfaceSettings();
 					PrideNixProject project = OpenProject(filename, settings, Color.Black, worker);
 					project.networkLocation = networkLocation;
+					project.ActiveVideoTrackID = project.VideoTracks[0].VideoTrackID;
 					string name = Path.GetFileNameWithoutExtension(filename);
 					if (name != project.projectName)
 					{
