@@ -11,10 +11,10 @@ namespace PrideNix.Controls
     /// </summary>
     public class ZuSyncStatusCtrl : UserControl
     {
-        readonly ZuProjectSyncer syncer;
+        readonly ZuFileCopier syncer;
         readonly bool autoClose;
 
-        public ZuSyncStatusCtrl(ZuProjectSyncer syncer, bool autoClose)
+        public ZuSyncStatusCtrl(ZuFileCopier syncer, bool autoClose)
         {
             this.syncer = syncer;
             this.autoClose = autoClose;

@@ -30,6 +30,12 @@ namespace ZuiOSLib
 		public Action RequestGUICloseProject;
 		/// <summary>Asks the camera for a frame, held for the given number of frames.</summary>
 		public event Action<int> RequestFrameCaptured;
+		public event Action OpenTimelapseDialog;
+
+		public void UserOpenTimelapseDialog()
+		{
+			Call(OpenTimelapseDialog);
+		}
 
 		/// <summary>A new project, saved at once, that the program then works on.</summary>
 		public static PrideNixProject NewProject(string sProjectName, string sProjectPath, InterfaceSettings interfaceSettings, ZuGraphics.ZuColor defaultbkgColour)
