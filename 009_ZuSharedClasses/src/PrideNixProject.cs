@@ -696,7 +696,7 @@ namespace ZuiOSLib
                 return theInterfaceSettings.ApplyChromaToCapturedImage;
             }
         }
-        public System.Drawing.Color DefaultBackgroundColour
+        public global::ZuGraphics.ZuColor DefaultBackgroundColour
         {
             get
             {
