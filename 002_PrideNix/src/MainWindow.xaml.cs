@@ -194,6 +194,7 @@ namespace PrideNix
 			/* Import Assets */
 			mainMenuController.OnImportAudio = () =>
 			{
+				ZuiOSLib.PrideNixProject.theProject.OpenImportAudioDialog(false);
 			};
 			mainMenuController.OnImportImages = () =>
 			{
@@ -322,6 +323,10 @@ namespace PrideNix
 			};
 			AddInsertUSBHandler();
 			AddRemoveUSBHandler();
+
+			badbadMemoryTimer = new DispatcherTimer { Interval = TimeSpan.FromSeconds(5) };
+			badbadMemoryTimer.Tick += BadbadMemoryTimer_Tick;
+			badbadMemoryTimer.Start();
 		}
 
 
@@ -1822,13 +1827,11 @@ namespace PrideNix
 				};
 
 				updateWin.Show();
+				updateWin.Closed += (s3, e3) =>
+				{
+					updateWin = null;
+				};
 			}
-			// This runs even when no update window was created, so it relies on updateWin being
-			// non-null at this point.
-			updateWin.Closed += (s3, e3) =>
-			{
-				updateWin = null;
-			};
 		}
 			
 
