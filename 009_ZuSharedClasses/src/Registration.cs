@@ -14,7 +14,7 @@ namespace ZuiOSLib
     /// effects of CheckIfRegistered, TrialDaysLeft, RecordActivation and NetworkProductType, so
     /// read Registered and Product only after one of those has run.
     /// </summary>
-    public class Registration
+    public partial class Registration
     {
         private static bool mRegistered = false;
         private static ProductType productType = ProductType.Studio3;
