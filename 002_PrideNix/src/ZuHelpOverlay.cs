@@ -7,6 +7,7 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Shapes;
 using ZuGraphics;
+using Size = System.Windows.Size;
 using ZuiOSLib;
 using System.Windows.Media.Animation;
 
