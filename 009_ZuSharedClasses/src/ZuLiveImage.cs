@@ -11,7 +11,7 @@ namespace ZuiOSLib
     /// <summary>
     /// Process-wide live camera image. LiveLocker guards theImage and chromaKeys.
     /// </summary>
-    public class ZuLiveImage
+    public partial class ZuLiveImage
     {
         private static readonly ZuLiveImage instance = new ZuLiveImage();
         private Image theImage;
@@ -46,6 +46,7 @@ namespace ZuiOSLib
         /// </summary>
         public byte LiveImageAlpha
         {
+            get { return this._liveImageAlpha; }
             set
             {
                 this._liveImageAlpha = value;
