@@ -361,6 +361,19 @@ namespace Tests.Camera
 			s.StoreCameraSettings(new InterfaceSettings.CameraSettings { MonikerString = "cam-b", FrameSize = new System.Drawing.Size(320, 240), RefreshRate = 30 });
 			s.StoreCameraSettings(new InterfaceSettings.CameraSettings { MonikerString = "cam-a", ColorSpaceID = yuy2, FrameSize = new System.Drawing.Size(640, 480), RefreshRate = 25 });
 
+			// Kept in the settings file between runs.
+			string file = InterfaceSettings.SettingsFilePath;
+			InterfaceSettings.SettingsFilePath = Path.Combine(Path.GetTempPath(), "zucam-settings-" + Guid.NewGuid());
+			try
+			{
+				s.Save();
+				s = InterfaceSettings.Load();
+			}
+			finally
+			{
+				InterfaceSettings.SettingsFilePath = file;
+			}
+			Assert.NotSame(p.TheInterfaceSettings, s);
 			Assert.Equal("cam-a", s.LastUsedCameraMonikerString);
 			InterfaceSettings.CameraSettings a = s.LastUsedCameraSettings();
 			Assert.Equal(new System.Drawing.Size(640, 480), a.FrameSize);
@@ -370,6 +383,7 @@ namespace Tests.Camera
 			Assert.Null(s.GetSettingsForCamera("cam-c"));
 
 			// The settings page's rotate choice turns the next live image.
+			s = p.TheInterfaceSettings;
 			s.RotateFlipCaptureImage = ZuGraphics.RotateFlipType.Rotate90FlipNone;
 			try
 			{

@@ -8,8 +8,6 @@ namespace ZuiOSLib
     /// </summary>
     public partial class PrideNixProject
     {
-        /// <summary>Asks the GUI's camera controller to capture, the image held this many frames.</summary>
-        public Action<int> RequestFrameCaptured;
         /// <summary>Raised with the new frame after each capture.</summary>
         public Action<AnimationFrame> FrameCaptured;
         /// <summary>The GUI starts the camera's live view again.</summary>
@@ -20,7 +18,8 @@ namespace ZuiOSLib
         /// <summary>The user asks for a capture; the camera controller answers through CaptureNewImageFromLiveImage.</summary>
         public void UserCaptureNewImage(int frameHold)
         {
-            RequestFrameCaptured?.Invoke(frameHold);
+            if (RequestFrameCaptured != null)
+                RequestFrameCaptured(frameHold);
         }
 
         /// <summary>
