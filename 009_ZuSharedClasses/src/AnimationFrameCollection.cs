@@ -10,7 +10,7 @@ namespace ZuiOSLib
 	/// <summary>
 	/// Frames at one timeline position, one per video track, indexed by track number.
 	/// </summary>
-	public class AnimationFrameCollection : IEnumerator,IEnumerable
+	public partial class AnimationFrameCollection : IEnumerator,IEnumerable
 	{
 		private ArrayList theList=new ArrayList();
 		public IEnumerator GetEnumerator() 

@@ -17,7 +17,7 @@ namespace ZuiOSLib
         }
 
         public Size PreviewFrameSize { get; set; } = new Size(320, 240);
-        public Size CaptureFrameSize { get; set; } = new Size(640, 480);
+        public ZuGraphics.SizeF CaptureFrameSize { get; set; } = new ZuGraphics.SizeF(640, 480);
         public IxbeRix.ZuGraphics.ResizeImageMode NonConformingImagesMode { get; set; }
         public bool ApplyChromaToLiveImage { get; set; }
         public bool ApplyChromaToCapturedImage { get; set; }

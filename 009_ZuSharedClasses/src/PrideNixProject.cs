@@ -30,7 +30,7 @@ namespace ZuiOSLib
         public CurrentFrameChangingDelegate CurrentFrameChanging;
 
         public delegate void CurrentFrameChangedDelegate();
-        public CurrentFrameChangedDelegate CurrentFrameChanged;
+        public Action CurrentFrameChanged;
 
         public delegate void AnimationLengthChangedDelegate();
         public AnimationLengthChangedDelegate AnimationLengthChanged;
@@ -668,11 +668,11 @@ namespace ZuiOSLib
                 return theInterfaceSettings.PreviewFrameSize;
             }
         }
-        public System.Drawing.Size CaptureFrameSize
+        public global::ZuGraphics.Size CaptureFrameSize
         {
             get
             {
-                return theInterfaceSettings.CaptureFrameSize;
+                return (global::ZuGraphics.Size)theInterfaceSettings.CaptureFrameSize;
             }
         }
         public IxbeRix.ZuGraphics.ResizeImageMode ImageResizeMode
