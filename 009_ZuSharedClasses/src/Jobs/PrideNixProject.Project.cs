@@ -30,6 +30,12 @@ namespace ZuiOSLib
 		public Action RequestGUICloseProject;
 		/// <summary>Asks the camera for a frame, held for the given number of frames.</summary>
 		public event Action<int> RequestFrameCaptured;
+		public event Action OpenTimelapseDialog;
+
+		public void UserOpenTimelapseDialog()
+		{
+			Call(OpenTimelapseDialog);
+		}
 
 		/// <summary>A new project, saved at once, that the program then works on.</summary>
 		public static PrideNixProject NewProject(string sProjectName, string sProjectPath, InterfaceSettings interfaceSettings, ZuGraphics.ZuColor defaultbkgColour)
@@ -263,7 +269,7 @@ namespace ZuiOSLib
 
 		/// <summary>
 		/// Loads a project file in the background: the project, then its frames' images. A copy
-		/// saved under another name takes the name of its file.
+		/// saved under another name takes the name of its file; the first video track is active.
 		/// </summary>
 		public class ZuProjectAsyncOpener
 		{
@@ -281,6 +287,7 @@ namespace ZuiOSLib
 					InterfaceSettings settings = InterfaceSettings.TheInterfaceSettings ?? new InterfaceSettings();
 					PrideNixProject project = OpenProject(filename, settings, Color.Black, worker);
 					project.networkLocation = networkLocation;
+					project.ActiveVideoTrackID = project.VideoTracks[0].VideoTrackID;
 					string name = Path.GetFileNameWithoutExtension(filename);
 					if (name != project.projectName)
 					{
