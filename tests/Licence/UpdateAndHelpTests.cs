@@ -111,5 +111,16 @@ namespace Tests.Licence
 				Assert.NotEqual("", cells[2]);
 			}
 		}
+
+		// winErrorDisplay's "view error log" opens the file at GetLogFilePath.
+		[Fact]
+		public void ViewErrorLogOpensTheLogThatLogErrorWrote()
+		{
+			string marker = "view test " + Guid.NewGuid();
+			ZuiOSLib.ErrorLog.LogError(new InvalidOperationException(marker), "ViewErrorLog");
+			string path = ZuiOSLib.ErrorLog.GetLogFilePath();
+			Assert.True(File.Exists(path));
+			Assert.Contains(marker, File.ReadAllText(path));
+		}
 	}
 }

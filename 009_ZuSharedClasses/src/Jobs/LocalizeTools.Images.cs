@@ -61,7 +61,7 @@ namespace ZuiOSLib
 	}
 
 	/// <summary>Short name for LocalizeTools.GetString: LC.gs("_Key") or "_Key".gs().</summary>
-	public static class LC
+	public static partial class LC
 	{
 		public static string gs(this string key)
 		{
