@@ -10,6 +10,7 @@ using ZuGraphics;
 using ZuiOSLib;
 using DImage = System.Drawing.Image;
 using DRectangle = System.Drawing.RectangleF;
+using HorizontalAlignment = System.Windows.HorizontalAlignment;
 using System.Windows.Controls;
 
 namespace PrideNix.Controls
