@@ -5,6 +5,7 @@ using Microsoft.DirectX.DirectSound;
 using Xunit;
 using ZuGraphics;
 using ZuiOSLib;
+using Tests.Core;
 
 namespace Tests.Start
 {
@@ -98,6 +99,20 @@ namespace Tests.Start
 			Assert.Equal(step, tabs.ReactToUserScrollingUnselectedTabs(step * 0.6));
 			Assert.Equal(end, tabs.ReactToUserScrollingUnselectedTabs(1000));
 			Assert.Equal(0, tabs.DesiredYFromActual(-5));
+		}
+
+		/// <summary>As the camera (automatic aspect) and the settings page set the ratio; the window and film view re-lay out on the event.</summary>
+		[Fact]
+		public void SettingTheOpenProjectsAspectRatioTellsTheViews()
+		{
+			PrideNixProject p = CoreSetup.NewProject();
+			int told = 0;
+			p.ProjectAspectRatioChanged += () => told++;
+			p.TheInterfaceSettings.SetAspectRatio(16, 9);
+			p.TheInterfaceSettings.SetAspectRatio(0, 9);
+			new InterfaceSettings().SetAspectRatio(4, 3);
+			Assert.Equal(1, told);
+			Assert.Equal(9.0 / 16, p.TheInterfaceSettings.ProjectFrameRatio);
 		}
 	}
 }

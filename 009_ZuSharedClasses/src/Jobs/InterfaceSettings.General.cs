@@ -72,6 +72,7 @@ namespace ZuiOSLib
 				return;
 			AspectRatioWidth = width;
 			AspectRatioHeight = height;
+			PrideNixProject.AspectRatioSet(this);
 		}
 
 		public Size DrawingFrameSize { get; set; } = new Size(640, 480);
