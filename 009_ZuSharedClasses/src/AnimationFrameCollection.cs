@@ -196,7 +196,7 @@ namespace ZuiOSLib
 
                     if (!this[i].IsEmpty)
                     {
-                        this[i].DrawFrameBitmap(pbg, destRect, sourceRect, imageType, transparency);
+                        PrideNixProject.theProject.DrawClipFrame(this[i], pbg, destRect, sourceRect, imageType, transparency);
 
                         if (useOutputProductionImage == false)
                             this[i].ClearImageCaches();

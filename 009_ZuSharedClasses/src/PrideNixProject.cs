@@ -17,14 +17,14 @@ namespace ZuiOSLib
 {
     using IxbeRix;
     [Serializable()]
-    public class PrideNixProject : ISerializable, System.Collections.IEnumerator
+    public partial class PrideNixProject : ISerializable, System.Collections.IEnumerator
     {
         #region Events, Variables & Fields
         public delegate void UpdateRedoMenuItemDelegate(string text, bool enable);
-        public UpdateRedoMenuItemDelegate UpdateRedoMenuItem;
+        public Action<string, bool> UpdateRedoMenuItem;
 
         public delegate void UpdateUndoMenuItemDelegate(string text, bool enable);
-        public UpdateUndoMenuItemDelegate UpdateUndoMenuItem;
+        public Action<string, bool> UpdateUndoMenuItem;
 
         public delegate void CurrentFrameChangingDelegate(AnimationFrameCollection oldFrames, AnimationFrame activeFrame);
         public CurrentFrameChangingDelegate CurrentFrameChanging;
@@ -4306,7 +4306,7 @@ namespace ZuiOSLib
             bool ret =false;
             foreach (ZuVideoTrack vt in VideoTracks)
             {
-                ret  = ret || vt.UndoClipAction();
+                ret = vt.UndoClipAction() || ret;
             }
             return ret;
         }
@@ -4315,7 +4315,7 @@ namespace ZuiOSLib
             bool ret = false;
             foreach (ZuVideoTrack vt in VideoTracks)
             {
-                ret = ret || vt.RedoClipAction();
+                ret = vt.RedoClipAction() || ret;
             }
             return ret;
         }

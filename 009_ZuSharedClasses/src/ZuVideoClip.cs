@@ -11,7 +11,7 @@ namespace ZuiOSLib
     /// two clips as the same clip when their ClipID matches.
     /// </summary>
     [Serializable()]
-    public class ZuVideoClip : TimeLineObject, ISerializable, IComparable
+    public partial class ZuVideoClip : TimeLineObject, ISerializable, IComparable
     {
         /// <summary>
         /// Every new instance gets a fresh ID. The copy constructor and the deserializing
@@ -258,6 +258,7 @@ namespace ZuiOSLib
                 this.AutoGenInfo = (AutoGenerateInformation)info.GetValue("BkgInfo", typeof(AutoGenerateInformation));
             }
             catch { }
+            ReadEditData(info);
 
         
 
@@ -296,6 +297,7 @@ namespace ZuiOSLib
             info.AddValue("clipSpeedAdjust", speedAdjust);
             info.AddValue("Transparency", Transparency);
             info.AddValue("FadeOutMode", FadeOutMode);
+            WriteEditData(info);
         }
         #endregion
 
@@ -370,6 +372,7 @@ namespace ZuiOSLib
             {
                 this.AutoGenInfo = (AutoGenerateInformation)Utilities.Clone(oldClip.AutoGenInfo);
             }
+            CopyEditData(oldClip);
         }
 
         /// <summary>
