@@ -138,7 +138,7 @@ namespace ZuiOSLib
         {
             nprocess = new Process();
 
-            nprocess.StartInfo.FileName = Path.Combine(Application.StartupPath,"ffmpeg.exe");
+            nprocess.StartInfo.FileName = Path.Combine(pathToffmpeg,"ffmpeg.exe");
             nprocess.StartInfo.Arguments = arguments;
             nprocess.EnableRaisingEvents = false;
             nprocess.StartInfo.UseShellExecute = false;
@@ -378,14 +378,15 @@ namespace ZuiOSLib
 
             s = s.ToLower();
 
-            // The value after "time=" up to the next space, in seconds as in the sample above.
+            // The value after "time=" up to the next space: seconds as in the sample above, or
+            // hh:mm:ss.xx as newer ffmpeg writes it. Anything else (N/A) counts as 0.
             int index = s.IndexOf("time=") + 5;
 
             int endindex = s.IndexOf(' ', index);
 
             string sub = s.Substring(index, endindex - index);
 
-            double t = double.Parse(sub, CultureInfo.InvariantCulture);
+            double t; if (!double.TryParse(sub, NumberStyles.Float, CultureInfo.InvariantCulture, out t)) t = TimeSpan.TryParse(sub, CultureInfo.InvariantCulture, out TimeSpan ts) ? ts.TotalSeconds : 0;
 
             return t;
         }

@@ -386,7 +386,8 @@ namespace ZuiOSLib
                     + (trimStart != null ? " -ss " + trimStart.Value.ToString(CultureInfo.InvariantCulture) : "")
                     + (trimEnd != null ? " -to " + trimEnd.Value.ToString(CultureInfo.InvariantCulture) : "")
                     + " -r " + mFrameRate.ToString(CultureInfo.InvariantCulture) + " \"" + Path.Combine(dir, "%06d.png") + "\"";
-                new ffmpegWrapper().RunOnBWThread(args, null);
+                // ffmpeg.exe (or its launcher) ships in the program's folder.
+                new ffmpegWrapper { PathToFFMPEG = AppDomain.CurrentDomain.BaseDirectory }.RunOnBWThread(args, null);
                 string[] files = Directory.GetFiles(dir).OrderBy(f => f, StringComparer.Ordinal).ToArray();
                 if (files.Length == 0)
                     return;

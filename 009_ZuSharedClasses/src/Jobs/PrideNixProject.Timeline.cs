@@ -110,7 +110,8 @@ namespace ZuiOSLib
             double oldX = AnimationFrame.FrameLeftEdge(CurrentFrameIndex) - scroll.X;
             linearTimelineScale = Math.Max(0, value);
             float w = MaxTimelineFrameWidth / (float)Math.Pow(2, linearTimelineScale);
-            TimeLineScale = w > AnimationFrame.TLSSwitch ? (int)Math.Round(w) : (int)Math.Round(AnimationFrame.MaximumZoomFromMinFrameSize(w));
+            // Rounded down, so a film zoomed to fit does fit.
+            TimeLineScale = (int)Math.Floor(w > AnimationFrame.TLSSwitch ? w : AnimationFrame.MaximumZoomFromMinFrameSize(w));
             if (UpdateTimeLineSize != null)
                 UpdateTimeLineSize(CalcTimelineSize(timelineSize));
             if (UpdateTimelineXScroll != null && timelineSize.Width > 0)
