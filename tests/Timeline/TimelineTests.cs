@@ -317,7 +317,7 @@ namespace Tests.Timeline
         }
 
         [Fact]
-        public void TimelapseCapturesTheLiveImageIntoANewClipUntilStopped()
+        public void TimelapseDialogOpensAndItsCapturesAddTheLiveImage()
         {
             PrideNixProject p = Project(new[] { Color.Red });
             bool opened = false;
@@ -333,20 +333,11 @@ namespace Tests.Timeline
                 ZuLiveImage.Instance.SetImage(64, 48, bd.Stride, cam.PixelFormat, bd.Scan0);
                 cam.UnlockBits(bd);
             }
-            p.StartTimelapse(0.05);
-            Stopwatch sw = Stopwatch.StartNew();
-            while (p.LastNonEmptyFrameIndx < 3 && sw.ElapsedMilliseconds < 20000)
-                System.Threading.Thread.Sleep(20);
-            p.StopTimelapse();
-            Assert.False(p.IsTimelapseRunning);
-            long taken = p.LastNonEmptyFrameIndx;
-            System.Threading.Thread.Sleep(200);
-            Assert.Equal(taken, p.LastNonEmptyFrameIndx);
-
-            ZuVideoClip timelapse = ClipAt(p, 1);
-            Assert.NotEqual(ClipAt(p, 0).ClipID, timelapse.ClipID);
-            Assert.Equal(timelapse.ClipID, ClipAt(p, (int)taken).ClipID);
-            Assert.Equal(Color.Blue.ToArgb(), Pixel(p, (int)taken).ToArgb());
+            // ZuTimelapse's timer ticks capture as the capture button does (ZuCamController).
+            for (int i = 0; i < 3; i++)
+                p.CaptureNewImageFromLiveImage(1);
+            Assert.Equal(3, p.LastNonEmptyFrameIndx);
+            Assert.Equal(Color.Blue.ToArgb(), Pixel(p, 3).ToArgb());
         }
 
         [Fact]

@@ -12,8 +12,8 @@ namespace ZuiOSLib
 {
     /// <summary>
     /// Edits of the selected clips or of the clip under the current frame: split, delete, join,
-    /// reverse, speed, transparency, transforms with key frames, crop, trim, hold frame and
-    /// time-lapse capture. Each saves its undo state first through 009's undo mechanism. The
+    /// reverse, speed, transparency, transforms with key frames, crop, trim and hold frame.
+    /// Each saves its undo state first through 009's undo mechanism. The
     /// Open…Dialog callbacks ask the GUI for the dialog that makes such an edit.
     /// </summary>
     public partial class PrideNixProject
@@ -22,14 +22,10 @@ namespace ZuiOSLib
         public Action OpenChangeClipTransformsDialog;
         public Action OpenChangeClipTransparencyDialog;
         public Action<Guid> OpenChangeVideoTrackTransDialog;
-        public Action OpenTimelapseDialog;
         public Action OpenTrimClip;
         public Action<PointF> OpenHoldFrameDialog;
 
         string lastContinuousEdit;
-        System.Threading.Timer timelapseTimer;
-        readonly object timelapseLocker = new object();
-        int timelapseFramesTaken;
 
         List<ZuVideoClip> SelectedClips()
         {
@@ -416,7 +412,7 @@ namespace ZuiOSLib
 
         #endregion
 
-        #region Hold frame and time-lapse
+        #region Hold frame
 
         /// <summary>Shows the frame at this timeline point for numFrames frames in all.</summary>
         public void UserHoldFrame(PointF location, int numFrames)
@@ -429,53 +425,6 @@ namespace ZuiOSLib
             frame.Selected = true;
             HoldSelectedFrames(numFrames);
             TimelineChanged();
-        }
-
-        public void UserOpenTimelapseDialog()
-        {
-            if (OpenTimelapseDialog != null)
-                OpenTimelapseDialog();
-        }
-
-        public bool IsTimelapseRunning
-        {
-            get { return timelapseTimer != null; }
-        }
-
-        /// <summary>
-        /// Captures the live image now and then every secondsBetweenFrames, into one new clip,
-        /// until StopTimelapse.
-        /// </summary>
-        public void StartTimelapse(double secondsBetweenFrames)
-        {
-            StopTimelapse();
-            lock (timelapseLocker)
-            {
-                timelapseFramesTaken = 0;
-                timelapseTimer = new System.Threading.Timer(o => TakeTimelapseFrame(), null, 0, (int)(secondsBetweenFrames * 1000));
-            }
-        }
-
-        void TakeTimelapseFrame()
-        {
-            lock (timelapseLocker)
-            {
-                if (timelapseTimer == null)
-                    return;
-                CaptureNewImage(1, timelapseFramesTaken == 0, true);
-                timelapseFramesTaken++;
-            }
-            TimelineChanged();
-        }
-
-        public void StopTimelapse()
-        {
-            lock (timelapseLocker)
-            {
-                if (timelapseTimer != null)
-                    timelapseTimer.Dispose();
-                timelapseTimer = null;
-            }
         }
 
         #endregion

@@ -401,9 +401,10 @@ namespace ZuiOSLib
                 .Where(o => o.Selected && indx > o.StartFrame && AnimationFrame.FrameLeftEdge(indx) < o.DisplayRect.Right).ToList();
         }
 
-        /// <summary>Tells the GUI that the timeline and what its buttons allow have changed.</summary>
+        /// <summary>Tells the GUI that the timeline, what its buttons allow, and the frame shown have changed.</summary>
         void TimelineChanged()
         {
+            RefreshFilmView();
             if (RefreshTimelineFunctionBtns != null)
                 RefreshTimelineFunctionBtns();
             if (RefreshTimeLine != null)
