@@ -59,7 +59,7 @@ namespace PrideNix.Controls
 			// Clear so that setting the controls below does not call Update and write a half-set
 			// matrix.
 			loaded = false;
-			int curfrm = PrideNixProject.theProject.ActivePlaybackFrame;
+			var curfrm = PrideNixProject.theProject.ActivePlaybackFrame;
 			SizeF fvsize = PrideNixProject.theProject.GetFilmViewWindowSize.Invoke();
 			double xscl = fvsize.Width / 1280d;
 			double yscl = fvsize.Height / 720d;

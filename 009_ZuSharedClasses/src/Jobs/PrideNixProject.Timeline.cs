@@ -38,6 +38,8 @@ namespace ZuiOSLib
         public UpdateTimelineScrollDelegate UpdateTimelineScroll;
         public UpdateTimelineScrollXDelegate UpdateTimelineXScroll;
         public Action<ZuCursor> ChangeCursor;
+        /// <summary>The film view's size; the clip transform panel scales offsets by it.</summary>
+        public Func<SizeF> GetFilmViewWindowSize;
 
         /// <summary>One entry of the timeline's right-click menu.</summary>
         public class TimelineContentMenuItem
