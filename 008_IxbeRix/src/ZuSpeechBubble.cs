@@ -9,7 +9,7 @@ namespace IxbeRix
 	/// A speech bubble shape that can be saved and rendered to several contents
 	/// </summary>
 	[Serializable]
-	public class ZuSpeechBubble : ZuPathBuilder
+	public partial class ZuSpeechBubble : ZuPathBuilder
 	{
 		#region variables
 
@@ -309,7 +309,7 @@ namespace IxbeRix
 					pathEffects.StrokeColour = LineColor;
 					pathEffects.StrokeWidth = lineWidth;
 					pathEffects.ShowDropShadow = DropShadow;
-					pathEffects.DropShadowDistance = (int)(5 * lineWidthScaler);
+					pathEffects.DropShadowDistance = (int)(shadowSize * lineWidthScaler);
 					pathEffects.DropShadowBlurSize = 3;
 					pathEffects.DropShadowBlurAmount = 0.8;
 					pathEffects.FillColorType = ZuImagePathEffects.FillType.Solid;

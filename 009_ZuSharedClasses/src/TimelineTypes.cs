@@ -79,7 +79,7 @@ namespace ZuiOSLib
     /// The background a blank clip's frames are generated from.
     /// </summary>
     [Serializable]
-    public class AutoGenerateInformation
+    public partial class AutoGenerateInformation
     {
         public enum ImageLocation { Embedded, UserSelect }
 

@@ -11,6 +11,7 @@ using System.Runtime.InteropServices;
 using ErrorLogging;
 using IxbeRix;
 using ZuSharedClasses.ResourceFiles;
+using HorizontalAlignment = ZuGraphics.HorizontalAlignment;
 
 
 
@@ -22,7 +23,7 @@ namespace ZuiOSLib
 	/// the scaled values from the unscaled ones.
 	/// </summary>
 	[ Serializable() ]
-	public class TitleTextBox : ISerializable, IComparable
+	public partial class TitleTextBox : ISerializable, IComparable
 	{
 		public const int DefaultScrollSpeed = 1;
 
@@ -31,20 +32,20 @@ namespace ZuiOSLib
 		public Boolean Scroll							{ 
 			get { return mScroll; }
 			set { mScroll = value;
-				// Turning scrolling off resets the direction to Up, which takes the multiline
+				// Turning scrolling off sets the direction to none, which takes the multiline
 				// branch and leaves the text unchanged.
-				if (mScroll == false) ScrollDirection = Direction.Up;
+				if (mScroll == false) ScrollDirection = ScrollMode.kZuScrollNone;
 			}
 		}
 		private Boolean mScroll;
 
-		public Direction ScrollDirection				{ get { return mScrollDirection; }
-			set { mScrollDirection = value;
+		public ScrollMode ScrollDirection				{ get { return mScrollDirection; }
+			set { mScrollDirection = value; mScroll = value != ScrollMode.kZuScrollNone;
 				// While deserializing, the value is only recorded and no textbox work is done.
 				if (mLoading) return;
 				// Up and Down only re-enable Multiline; line breaks removed by an earlier Left or
 				// Right are not restored.
-				if (mScrollDirection == Direction.Up || mScrollDirection == Direction.Down)
+				if (mScrollDirection == Direction.Up || mScrollDirection == Direction.Down || !mScroll)
 				{
 					theTextBox.Multiline = true;
 					return;
@@ -64,7 +65,7 @@ namespace ZuiOSLib
 
 			}
 		}
-		private Direction mScrollDirection;
+		private ScrollMode mScrollDirection;
 
 		private float mScrollSpeed = 2F;											// this is the speed for scroll per 5 frames
 
@@ -112,14 +113,14 @@ namespace ZuiOSLib
 					// Paragraph alignment applies only to the selection. All text is therefore
 					// selected, aligned, and the selection collapsed again.
 					TextBox.SelectAll();					// to set the paragraph alignment
-					TextBox.SelectionAlignment = value;
+					TextBox.SelectionAlignment = FormsAlignment(value);
 					TextBox.SelectionLength = 0;
 				}
 				catch {}
 			}
 		}
 		
-		public Color ShadowColour				= Color.Black;
+		public ZuGraphics.ZuColor ShadowColour	= Color.Black;
 		public byte ShadowTransparency			= 40;
 		public int ShadowSize					= 4;
 		public int ShadowDistance				= 7;
@@ -127,7 +128,7 @@ namespace ZuiOSLib
 		//Outline
 
 		public bool Outline						= true;												// Outline or not
-		public Color OutlineColour				= System.Drawing.Color.Black;						// outline border color
+		public ZuGraphics.ZuColor OutlineColour	= System.Drawing.Color.Black;						// outline border color
 		public int OutlineSize					= 5;														// outline border width
 
 		public Boolean TypeOut = false;								// type out title - recommended for very large files
@@ -277,7 +278,7 @@ namespace ZuiOSLib
 					catch {}
 				}
 		}
-		public Color ForeColor													{
+		public ZuGraphics.ZuColor ForeColor										{
 			get { return _foreColor; }
 			set
 				{
@@ -448,9 +449,9 @@ namespace ZuiOSLib
 		/// Get a list of pre-determined speech bubbles.
 		/// </summary>
 		/// <returns></returns>
-		static public System.Collections.Generic.List<ZuSpeechBubble> LoadSpeechBubbles()
+		static public System.Collections.Generic.List<ZuGraphics.ZuSpeechBubble> LoadSpeechBubbles()
 		{
-			System.Collections.Generic.List<ZuSpeechBubble> oSpeechBubbles = new System.Collections.Generic.List<ZuSpeechBubble>();
+			System.Collections.Generic.List<ZuGraphics.ZuSpeechBubble> oSpeechBubbles = new System.Collections.Generic.List<ZuGraphics.ZuSpeechBubble>();
 
 			System.Resources.ResourceManager ResManager = SpeechBubbles.ResourceManager;
 			System.Resources.ResourceSet ts = ResManager.GetResourceSet(System.Globalization.CultureInfo.CurrentUICulture, true, true); 
@@ -481,9 +482,9 @@ namespace ZuiOSLib
 
 		#endregion
 
-		public static System.Collections.ArrayList LoadPresetStyles()
+		public static System.Collections.Generic.List<TitleTextBox> LoadPresetStyles()
 		{
-			System.Collections.ArrayList presetStyles = new System.Collections.ArrayList();
+			System.Collections.Generic.List<TitleTextBox> presetStyles = new System.Collections.Generic.List<TitleTextBox>();
 
 			System.Resources.ResourceManager ResManager = PresetTitleStyles.ResourceManager;
 			System.Resources.ResourceSet ts = ResManager.GetResourceSet(System.Globalization.CultureInfo.CurrentUICulture, true, true); 
@@ -550,7 +551,7 @@ namespace ZuiOSLib
 				// next and replaces it.
 				Scroll = (Boolean)info.GetValue("Scroll", typeof(Boolean));
 				this.ScrollSpeed = (float)info.GetValue("ScrollSpeed", typeof(float));
-				ScrollDirection = (Direction)info.GetValue("ScrollDirection", typeof(Direction));
+				ScrollDirection = (ScrollMode)info.GetValue("ScrollDirection", typeof(ScrollMode));
 				Outline = (Boolean)info.GetValue("Outline", typeof(Boolean));
 				OutlineSize = (int)info.GetValue("OutlineSize", typeof(int));
 				OutlineColour = (Color)info.GetValue("OutlineColour", typeof(Color));
@@ -790,7 +791,7 @@ namespace ZuiOSLib
 		{
 			if (this.mLoading) return;
 			theTextBox.SelectAll();			//	to set the paragraph alignment
-			theTextBox.SelectionAlignment = Alignment;
+			theTextBox.SelectionAlignment = FormsAlignment(Alignment);
 		}
 
 		private void theTextBox_KeyDown(object sender, KeyEventArgs e)
@@ -819,7 +820,7 @@ namespace ZuiOSLib
 			info.AddValue("CurrentScaledValue", this.CurrentScaledValue);
 
 			info.AddValue("Text", this.Text);
-			info.AddValue("ForeColor", this.ForeColor);
+			info.AddValue("ForeColor", (Color)this.ForeColor);
 			info.AddValue("Width", this.Width);
 			info.AddValue("Height",  this.Height);
 			info.AddValue("CustomFontFamilyName", this.CustomFontFamilyName);
@@ -832,7 +833,7 @@ namespace ZuiOSLib
             info.AddValue("DropShadow", this.DropShadow);
 			info.AddValue("ShadowSize", this.ShadowSize);
 			info.AddValue("ShadowDistance", this.ShadowDistance);
-			info.AddValue("ShadowColour", this.ShadowColour);
+			info.AddValue("ShadowColour", (Color)this.ShadowColour);
             info.AddValue("ShadowTransparency", this.ShadowTransparency);
 			info.AddValue("Alignment", this.Alignment);
 			info.AddValue("Scroll", this.Scroll);
@@ -840,7 +841,7 @@ namespace ZuiOSLib
 			info.AddValue("ScrollSpeed", this.ScrollSpeed);
 			info.AddValue("Outline", this.Outline);
 			info.AddValue("OutlineSize", this.OutlineSize);
-			info.AddValue("OutlineColour", this.OutlineColour);
+			info.AddValue("OutlineColour", (Color)this.OutlineColour);
 			info.AddValue("OuterGlow", this.OuterGlow);
 			info.AddValue("OuterGlowColour", this.OuterGlowColour);
 			info.AddValue("OuterGlowSize",this.OuterGlowSize);
@@ -944,7 +945,7 @@ namespace ZuiOSLib
 			// select-all would otherwise stay highlighted.
 			theTextBox.Select(0,0);
 		}
-		public Rectangle Rect				{
+		public ZuGraphics.RectangleF Rect	{
 			get 
 			{
 				// With horizontal scroll the box is one font line tall.
@@ -970,17 +971,17 @@ namespace ZuiOSLib
 					UnScaledTop = (int)(value.Top/this.CurrentScaledValue);
 					UnScaledLeft = (int)(value.Left/this.CurrentScaledValue);
 					RightMargin = Width;
-					Left = value.Left;
-					Top = value.Top;
-					Width = value.Width;
-					Height = value.Height;
+					Left = (int)value.Left;
+					Top = (int)value.Top;
+					Width = (int)value.Width;
+					Height = (int)value.Height;
 				}
 				catch {}
 			}
 		}
 
 
-		public Image TextBoxImg			{
+		public Image TextBoxBitmap		{
 			get 
 			{
 				// Rebuilds when there is no image, or when the tick moved and either type-out is
@@ -1088,7 +1089,7 @@ namespace ZuiOSLib
 			Graphics g = Graphics.FromImage(mTextBoxImg);
 
 			Rectangle drect = new Rectangle();
-			drect = this.Rect;
+			drect = (Rectangle)this.Rect;
 
 			// Shadow size and distance scale with the view; the bitmap is still sized from the
 			// unscaled values.
@@ -1408,7 +1409,6 @@ namespace ZuiOSLib
 			}
 			return 0;
 		}
-		public enum Direction { Up = 0, Down = 1, Left = 2, Right = 3 };
 		public enum ZuFontMode { Custom = 0, System = 1 }
 	}
 

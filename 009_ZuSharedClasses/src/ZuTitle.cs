@@ -15,7 +15,7 @@ namespace ZuiOSLib
 	/// Represents a title, which consists of TitleTextBoxes and an optional background ...
 	/// </summary>
 	[Serializable]
-	public class ZuTitle : TimeLineObject, ISerializable, IComparable
+	public partial class ZuTitle : TimeLineObject, ISerializable, IComparable
 	{
 
 		#region Fields / Properties
@@ -23,7 +23,7 @@ namespace ZuiOSLib
 		internal int startFrame;
 		private int duration = 48;
 		private Font titleFont = new Font("Arial", 8, FontStyle.Bold, GraphicsUnit.Point);
-		private ArrayList _textBoxes = new ArrayList();
+		private System.Collections.Generic.List<TitleTextBox> _textBoxes = new System.Collections.Generic.List<TitleTextBox>();
 		public bool Background = true;
 		public Image BackgroundImage;
 		public Color BackgroundColor =  Color.DarkGray;
@@ -48,7 +48,8 @@ namespace ZuiOSLib
 			SlideUpLeft,
 			SlideUpRight,
 			SlideDownLeft,
-			SlideDownRight
+			SlideDownRight,
+			TrackingZoomIn, TrackingZoomOut, kZuTitleEffectNone = None
 		}
 
 		public TitleEffects EntranceEffect = TitleEffects.Fade;
@@ -82,6 +83,7 @@ namespace ZuiOSLib
 				FadeOutFrameCount = (int)info.GetValue("OutFrameCount", typeof(int));
 				EntranceEffect = (TitleEffects)info.GetValue("EntranceEffect", typeof(TitleEffects));
 				ExitEffect = (TitleEffects)info.GetValue("ExitEffect", typeof(TitleEffects));
+				ReadEditorValues(info);
 			}
 			catch {} 
 			
@@ -98,7 +100,7 @@ namespace ZuiOSLib
 		public int Duration
 		{
 			get { return duration; }
-			internal set { duration = value; }
+			set { duration = value; }
 		}
 
 		public int EndFrame
@@ -108,7 +110,7 @@ namespace ZuiOSLib
 			get { return StartFrame + Duration - 1;	}
 		}
 
-		public ArrayList TextBoxes
+		public System.Collections.Generic.List<TitleTextBox> TextBoxes
 		{
 			get { return _textBoxes; }
 		}
@@ -152,6 +154,7 @@ namespace ZuiOSLib
 			info.AddValue("OutFrameCount", FadeOutFrameCount);
 			info.AddValue("EntranceEffect", EntranceEffect);
 			info.AddValue("ExitEffect", ExitEffect);
+			WriteEditorValues(info);
 			
 			int i = 0;
 			foreach(TitleTextBox m in _textBoxes)
@@ -277,7 +280,7 @@ namespace ZuiOSLib
 					if(!editing)
 						t.Visible = false;
 				} catch {}
-				Rectangle ttRect = t.Rect;
+				Rectangle ttRect = (Rectangle)t.Rect;
 				ttRect.Inflate(2,2);
 
 				if(t.SpeechBubble != null)
@@ -328,12 +331,12 @@ namespace ZuiOSLib
 							t.CurrentTick = tickNumber;
 						// Only boxes that don't scroll and are taller than their image are centred
 						// vertically. Horizontal centring always applies.
-						if(!t.Scroll && ttRect.Height - t.TextBoxImg.Height > 0)
+						if(!t.Scroll && ttRect.Height - t.TextBoxBitmap.Height > 0)
 						{
-							top = ttRect.Y + (ttRect.Height - t.TextBoxImg.Height) / 2;
+							top = ttRect.Y + (ttRect.Height - t.TextBoxBitmap.Height) / 2;
 						}
-						int left = ttRect.X + (ttRect.Width - t.TextBoxImg.Width) / 2;
-						g.DrawImage(t.TextBoxImg, left, top);
+						int left = ttRect.X + (ttRect.Width - t.TextBoxBitmap.Width) / 2;
+						g.DrawImage(t.TextBoxBitmap, left, top);
 
 					}
 					else if(t.TextLines.Count > 0)
@@ -355,7 +358,7 @@ namespace ZuiOSLib
 								// scrolling starts with the image's right edge at the box's left
 								// edge, and leftward scrolling starts at the box's right edge.
 								left = ttRect.X + (int)(tickNumber * 2 *
-									Math.Ceiling(t.ScrollSpeed * t.CurrentScaledValue)) - t.TextBoxImg.Width;
+									Math.Ceiling(t.ScrollSpeed * t.CurrentScaledValue)) - t.TextBoxBitmap.Width;
 							}
 							else
 							{
@@ -365,7 +368,7 @@ namespace ZuiOSLib
 
 						}
 
-						g.DrawImage(t.TextBoxImg, left, top);
+						g.DrawImage(t.TextBoxBitmap, left, top);
 					}
 
 					if(editing)
