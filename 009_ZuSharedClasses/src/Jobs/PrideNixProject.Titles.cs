@@ -57,16 +57,18 @@ namespace ZuiOSLib
 				Titles.Add(title);
 				Titles.Sort();
 			}
-			else if (insert)
+			else if (insert && title.BackgroundGenerateInfo != null)
 			{
-				Titles.InsertAtFrame(startFrame, title);
-				if (title.BackgroundGenerateInfo != null)
-				{
-					Image bkImg = ZuVideoClip.CreateBackgroundImage(title.BackgroundGenerateInfo, CaptureFrameSize);
-					ZuVideoClip clip = VideoTracks[0].InsertBlankFrames(PreviewFrameSize, startFrame, bkImg, title.Duration);
-					clip.AutoGenInfo = Utilities.Clone(title.BackgroundGenerateInfo);
-				}
+				// The blank frames move the later titles along themselves.
+				Image bkImg = ZuVideoClip.CreateBackgroundImage(title.BackgroundGenerateInfo, CaptureFrameSize);
+				ZuVideoClip clip = VideoTracks[0].InsertBlankFrames(PreviewFrameSize, startFrame, bkImg, title.Duration);
+				clip.AutoGenInfo = Utilities.Clone(title.BackgroundGenerateInfo);
+				title.startFrame = startFrame;
+				Titles.Add(title);
+				Titles.Sort();
 			}
+			else if (insert)
+				Titles.InsertAtFrame(startFrame, title);
 			else
 			{
 				title.startFrame = startFrame;

@@ -34,11 +34,9 @@ namespace ZuiOSLib
 			SharedHelper = new ZuTitleEditorHelper();
 		}
 
-		/// <summary>A title that was never committed is thrown away with the helper.</summary>
+		/// <summary>A title that was never committed goes with the helper.</summary>
 		public static void DisposeSharedHelper()
 		{
-			if (SharedHelper != null && !SharedHelper.committed && SharedHelper.TheTitle != null)
-				SharedHelper.TheTitle.Dispose();
 			SharedHelper = null;
 		}
 
@@ -66,7 +64,7 @@ namespace ZuiOSLib
 
 		ZuTitle.TitleInitMode mode;
 		int startFrame;
-		bool committed, dragged;
+		bool dragged;
 		PointF lastPoint;
 		SizeF previewSize = new SizeF(640, 480);
 		readonly Stack<ZuTitle> undos = new Stack<ZuTitle>(), redos = new Stack<ZuTitle>();
@@ -174,7 +172,6 @@ namespace ZuiOSLib
 			if (SelectedTextbox == null) return;
 			SaveStateForUndo();
 			TheTitle.Remove(SelectedTextbox);
-			SelectedTextbox.Dispose();
 			Select(TheTitle.Count > 0 ? TheTitle[0] : null);
 			TheTitle.UpdateLengthAsRequired();
 			Refresh();
@@ -208,7 +205,6 @@ namespace ZuiOSLib
 			TheTitle.Selected = false;
 			bool insert = mode == ZuTitle.TitleInitMode.InsertTitle || mode == ZuTitle.TitleInitMode.Credits;
 			PrideNixProject.theProject.CommitTitle(TheTitle, OriginalTitle, startFrame, insert);
-			committed = true;
 		}
 
 		#region undo
