@@ -14,6 +14,7 @@ using LorriBex;
 using System.ComponentModel;
 using System.Windows.Interop;
 using System.Threading;
+using Size = System.Windows.Size;
 
 
 namespace PrideNix.Dialogs

@@ -36,6 +36,13 @@ namespace ZuiOSLib
 				OpenTitleEditor(title, ZuTitle.TitleInitMode.EditTitle);
 		}
 
+		public bool AreTitlesSelected()
+		{
+			foreach (ZuTitle t in Titles)
+				if (t.Selected) return true;
+			return false;
+		}
+
 		/// <summary>The titles showing at the current frame, or null.</summary>
 		public ZuTitleCollection GetCurrentTitles()
 		{

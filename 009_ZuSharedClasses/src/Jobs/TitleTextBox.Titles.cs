@@ -65,4 +65,13 @@ namespace ZuiOSLib
 				: a == HorizontalAlignment.Right ? System.Windows.Forms.HorizontalAlignment.Right : System.Windows.Forms.HorizontalAlignment.Left;
 		}
 	}
+
+	/// <summary>The fill kinds by the names the title editor compares a box's FillMode with.</summary>
+	public static class TextPaintInfo
+	{
+		public static class FillMode
+		{
+			public const ColorFillMode SolidColour = ColorFillMode.Solid, LinearGradient = ColorFillMode.LinearGradient;
+		}
+	}
 }
