@@ -15,7 +15,6 @@ using LorriBex;
 using System.ComponentModel;
 using System.Windows.Interop;
 using System.Threading;
-using Size = System.Windows.Size;
 
 
 namespace PrideNix.Dialogs

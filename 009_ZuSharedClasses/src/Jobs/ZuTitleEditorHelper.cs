@@ -479,9 +479,10 @@ namespace ZuiOSLib
 			SetTitleBackground(info);
 		}
 
-		/// <summary>An embedded background by name, or the picture file the user chose.</summary>
+		/// <summary>An embedded background by name, or the picture file the user chose; null is the list's fisheye entry.</summary>
 		public void BackgroundInfoSelected(ZuTitle.BackgroundImageInfo image)
 		{
+			if (image == null) { SetRadialGradientBackground(); return; }
 			var info = new AutoGenerateInformation { BackgroundFillMode = ColorFillMode.Image };
 			if (image.SourceImageFilename != null)
 			{

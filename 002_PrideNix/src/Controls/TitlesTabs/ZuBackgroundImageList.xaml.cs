@@ -13,7 +13,7 @@ namespace PrideNix.Controls.TitlesTabs {
   /// Scrollable grid of sample background pictures. Clicking an entry selects it and raises
   /// BackgroundInfoSelected.
   /// </summary>
-  class ZuBackgroundImageList:ScrollViewer {
+  partial class ZuBackgroundImageList:ScrollViewer {
     
     WrapPanel contents;
 
@@ -123,7 +123,7 @@ namespace PrideNix.Controls.TitlesTabs {
 
     #region internal classes
 
-    class ZuBackgroundImageEntry:StackPanel {
+    internal partial class ZuBackgroundImageEntry:StackPanel {
 
       ZuTitle.BackgroundImageInfo theBackgroundImageInfo;
       bool selected;
