@@ -17,7 +17,7 @@ namespace ZuiOSLib
 {
     using IxbeRix;
     [Serializable()]
-    public class PrideNixProject : ISerializable, System.Collections.IEnumerator
+    public partial class PrideNixProject : ISerializable, System.Collections.IEnumerator
     {
         #region Events, Variables & Fields
         public delegate void UpdateRedoMenuItemDelegate(string text, bool enable);

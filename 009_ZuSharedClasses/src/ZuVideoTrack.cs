@@ -2936,7 +2936,7 @@ namespace ZuiOSLib
             // 2 gives 44.1 kHz stereo.
             string arguments = string.Format(" -i \"{0}\" -vn -acodec pcm_s16le -ar {1} -ac 2  \"{2}\"", info.videoFile, 44100, info.outSoundFilePath);
             Process extractAudio = new Process();
-            extractAudio.StartInfo.FileName = Path.Combine(Application.StartupPath, "ffmpeg.exe");
+            extractAudio.StartInfo.FileName = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ffmpeg.exe");
             extractAudio.StartInfo.Arguments = arguments;
             extractAudio.StartInfo.UseShellExecute = false;
             extractAudio.StartInfo.CreateNoWindow = true;

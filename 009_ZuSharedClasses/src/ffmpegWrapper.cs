@@ -17,7 +17,7 @@ namespace ZuiOSLib
     /// </summary>
     public class ffmpegWrapper
     {
-        string pathToffmpeg = Application.StartupPath;
+        string pathToffmpeg = AppDomain.CurrentDomain.BaseDirectory;
         double duration;
         Size frameSize=Size.Empty;
         /// <summary>
@@ -138,7 +138,7 @@ namespace ZuiOSLib
         {
             nprocess = new Process();
 
-            nprocess.StartInfo.FileName = Path.Combine(Application.StartupPath,"ffmpeg.exe");
+            nprocess.StartInfo.FileName = Path.Combine(pathToffmpeg, "ffmpeg.exe");
             nprocess.StartInfo.Arguments = arguments;
             nprocess.EnableRaisingEvents = false;
             nprocess.StartInfo.UseShellExecute = false;
@@ -378,14 +378,18 @@ namespace ZuiOSLib
 
             s = s.ToLower();
 
-            // The value after "time=" up to the next space, in seconds as in the sample above.
+            // The value after "time=" up to the next space: seconds as in the sample above, or
+            // hh:mm:ss.xx as newer ffmpeg writes it; "N/A" counts as 0.
             int index = s.IndexOf("time=") + 5;
 
             int endindex = s.IndexOf(' ', index);
 
             string sub = s.Substring(index, endindex - index);
 
-            double t = double.Parse(sub, CultureInfo.InvariantCulture);
+            double t;
+            TimeSpan ts;
+            if (sub.Contains(":") && TimeSpan.TryParse(sub, CultureInfo.InvariantCulture, out ts)) t = ts.TotalSeconds;
+            else double.TryParse(sub, NumberStyles.Float, CultureInfo.InvariantCulture, out t);
 
             return t;
         }
