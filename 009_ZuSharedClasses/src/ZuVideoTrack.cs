@@ -2933,8 +2933,9 @@ namespace ZuiOSLib
             info.outSoundFilePath = Path.Combine(PrideNixProject.theProject.SoundsPath, info.outSoundFilePath + ".wav");
             info.outSoundFilePath = Utilities.GetUnqiueFilename(info.outSoundFilePath);
             // FFmpeg options: -vn drops video, pcm_s16le writes 16-bit PCM, and -ar 44100 with -ac
-            // 2 gives 44.1 kHz stereo.
-            string arguments = string.Format(" -i \"{0}\" -vn -acodec pcm_s16le -ar {1} -ac 2  \"{2}\"", info.videoFile, 44100, info.outSoundFilePath);
+            // 2 gives 44.1 kHz stereo. No metadata, so the file holds only the fmt and data chunks
+            // the sound reader looks for.
+            string arguments = string.Format(" -i \"{0}\" -vn -map_metadata -1 -fflags +bitexact -acodec pcm_s16le -ar {1} -ac 2  \"{2}\"", info.videoFile, 44100, info.outSoundFilePath);
             Process extractAudio = new Process();
             extractAudio.StartInfo.FileName = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ffmpeg.exe");
             extractAudio.StartInfo.Arguments = arguments;

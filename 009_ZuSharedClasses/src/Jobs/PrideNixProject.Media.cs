@@ -234,7 +234,8 @@ namespace ZuiOSLib
 
         /// <summary>
         /// A copy of the project through its own serialization, sharing its folder, for work done
-        /// beside the open project (an export). rebuildFrameList builds the copy's own frame list.
+        /// beside the open project (an export). rebuildFrameList loads its sounds and
+        /// builds its frame indexes and list.
         /// </summary>
         public PrideNixProject CreateCopy(bool rebuildFrameList)
         {
@@ -246,6 +247,10 @@ namespace ZuiOSLib
             if (rebuildFrameList)
             {
                 copy.LoadAnimationSounds();
+                // A track's rebuild also rebuilds the open project's list (it reaches it through
+                // theProject), which leaves that one as it was; the copy's own list comes after.
+                foreach (ZuVideoTrack vt in copy.VideoTracks)
+                    vt.RebuildFrameIndexesAndClips();
                 copy.RebuildAllFramesList();
                 copy.UpdateAnimationLength();
             }
