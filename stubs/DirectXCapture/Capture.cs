@@ -106,6 +106,8 @@ namespace DirectX.Capture
 		}
 
 		public void StopLiveView() { liveViewActive = false; }
+		/// <summary>Stops the graph, so the device can be opened by another capture.</summary>
+		public void Stop() { StopLiveView(); }
 		public void Pause() { paused = true; }
 		/// <summary>Runs the graph again, so it also restarts a stopped live view.</summary>
 		public void UnPause() { StartLiveView(); }

@@ -85,13 +85,12 @@ namespace ZuiOSLib
         {
             Directory.CreateDirectory(VideoSourcesPath);
             string dest = Utilities.GetUnqiueFilename(Path.Combine(VideoSourcesPath, Path.GetFileName(videoFile)));
-            ZuBackgroundTaskReporter.ReportingTask task = ZuBackgroundTaskReporter.TheTaskReporter.AddNewTask(
-                LocalizeTools.GetString("ImportVideo"), Path.GetFileName(videoFile));
+            ZuBackgroundTaskReporter.ReportingTask task = ZuBackgroundTaskReporter.TheTaskReporter.AddNewTask(LocalizeTools.GetString("ImportVideo"));
             ffmpegWrapper ffmpeg = new ffmpegWrapper();
             task.OnTaskCancelled += (s, e) => ffmpeg.Cancel();
             BackgroundWorker bw = new BackgroundWorker { WorkerReportsProgress = true, WorkerSupportsCancellation = true };
             bw.ProgressChanged += (s, e) => task.TaskProgressChanged(Math.Min(100, Math.Max(0, e.ProgressPercentage)));
-            task.TaskStarted();
+            task.TaskStarted(Path.GetFileName(videoFile));
             Task.Run(() =>
             {
                 try
@@ -137,12 +136,11 @@ namespace ZuiOSLib
         /// </summary>
         public Task UserAddMedaAsClip(string[] filenames, string clipName, bool convertImmediately)
         {
-            ZuBackgroundTaskReporter.ReportingTask task = ZuBackgroundTaskReporter.TheTaskReporter.AddNewTask(
-                LocalizeTools.GetString("Import"), string.Join(", ", filenames.Select(Path.GetFileName)));
+            ZuBackgroundTaskReporter.ReportingTask task = ZuBackgroundTaskReporter.TheTaskReporter.AddNewTask(LocalizeTools.GetString("Import"));
             BackgroundWorker bw = new BackgroundWorker { WorkerReportsProgress = true, WorkerSupportsCancellation = true };
             bw.ProgressChanged += (s, e) => task.TaskProgressChanged(Math.Min(100, Math.Max(0, e.ProgressPercentage)));
             task.OnTaskCancelled += (s, e) => bw.CancelAsync();
-            task.TaskStarted();
+            task.TaskStarted(string.Join(", ", filenames.Select(Path.GetFileName)));
             return AddMedia(filenames, clipName, GetCurrentCaptureTrack().LastNonEmptyFrame, bw).ContinueWith(t =>
             {
                 task.TaskComplete();

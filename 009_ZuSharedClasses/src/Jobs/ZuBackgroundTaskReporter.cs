@@ -25,13 +25,15 @@ namespace ZuiOSLib
 		{
 			readonly ZuBackgroundTaskReporter reporter;
 
-			internal ReportingTask(ZuBackgroundTaskReporter reporter, string defaultShortMessage)
+			internal ReportingTask(ZuBackgroundTaskReporter reporter, string defaultShortMessage, string defaultLongMessage)
 			{
 				this.reporter = reporter;
 				DefaultShortMessage = defaultShortMessage;
+				DefaultLongMessage = defaultLongMessage;
 			}
 
 			public string DefaultShortMessage { get; private set; }
+			public string DefaultLongMessage { get; private set; }
 			public int Progress { get; private set; }
 			public bool IsCancelled { get; private set; }
 
@@ -74,7 +76,7 @@ namespace ZuiOSLib
 					args = new BackgroundTaskEventArgs
 					{
 						ShortMessage = shortMessage ?? DefaultShortMessage,
-						LongMessage = longMessage,
+						LongMessage = longMessage ?? DefaultLongMessage,
 						ProgressPercentage = Progress,
 						Status = status,
 						CurrentNumberOfRunningTasks = reporter.tasks.Count
@@ -94,9 +96,9 @@ namespace ZuiOSLib
 		public event EventHandler<BackgroundTaskEventArgs> MostRecentBackgroundTaskProgressChanged;
 		public event EventHandler<BackgroundTaskEventArgs> MostRecentBackgroundTaskComplete;
 
-		public ReportingTask AddNewTask(string defaultShortMessage)
+		public ReportingTask AddNewTask(string defaultShortMessage, string defaultLongMessage = null)
 		{
-			ReportingTask task = new ReportingTask(this, defaultShortMessage);
+			ReportingTask task = new ReportingTask(this, defaultShortMessage, defaultLongMessage);
 			lock (tasks)
 				tasks.Add(task);
 			return task;

@@ -33,11 +33,10 @@ namespace ZuiOSLib
             PrideNixProject project = PrideNixProject.theProject.CreateCopy(true);
             string output = Path.ChangeExtension(file, ".mp4");
             Size frameSize = new Size((int)Math.Round(size.Width), (int)Math.Round(size.Height));
-            ZuBackgroundTaskReporter.ReportingTask task = ZuBackgroundTaskReporter.TheTaskReporter.AddNewTask(
-                LocalizeTools.GetString("_Export_Film"), Path.GetFileName(output));
+            ZuBackgroundTaskReporter.ReportingTask task = ZuBackgroundTaskReporter.TheTaskReporter.AddNewTask(LocalizeTools.GetString("_Export_Film"));
             bool cancelled = false;
             task.OnTaskCancelled += (s, e) => cancelled = true;
-            task.TaskStarted();
+            task.TaskStarted(Path.GetFileName(output));
             return Task.Run(() =>
             {
                 string sound = null;
