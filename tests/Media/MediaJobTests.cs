@@ -224,5 +224,51 @@ namespace Tests.Media
 			p.UserAddMedaAsClip(new[] { video }, null, true).Wait();
 			Assert.True(ClipLength(p, 0) > 5);
 		}
+	
+		/// <summary>The camera controller's shared part as the GUI's controller uses it, callbacks run in place.</summary>
+		class PhoneCamController : ZuCamControllerBase
+		{
+			public override void InvokeOnMainThread(Action action) { action(); }
+			public override void StartLiveView() { }
+			public override ZuGraphics.Size FrameSize { get { return remoteCamCaptureSize; } }
+			public void Capture(int frameHold) { CaptureRemoteImage(frameHold); }
+		}
+
+		[Fact]
+		public void APhoneAsCameraStreamsLiveImagesAndItsPhotoIsCaptured()
+		{
+			PrideNixProject p = CoreSetup.NewProject();
+			using (RemotePhone.PhoneApp phone = new RemotePhone.PhoneApp("Camera Phone", Folder()))
+			using (SalaamBrowser browser = new SalaamBrowser())
+			{
+				ManualResetEvent found = new ManualResetEvent(false), sized = new ManualResetEvent(false), live = new ManualResetEvent(false), captured = new ManualResetEvent(false);
+				browser.ClientAppeared += (s, e) => found.Set();
+				browser.Start("_pridenixRemoteCamera._tcp");
+				Assert.True(found.WaitOne(5000));
+				PhoneCamController cam = new PhoneCamController();
+				cam.RemoteCamCaptureSizeChanged += (s, e) => sized.Set();
+				cam.CaptureFrameEnded += (s, e) => captured.Set();
+				EventHandler updated = (s, e) => live.Set();
+				ZuLiveImage.Instance.ImageUpdated += updated;
+				try
+				{
+					cam.SetupRemoteCamera(browser.SalaamClients.Single(c => c.Name == "Camera Phone"));
+					Assert.True(sized.WaitOne(5000));
+					Assert.Equal(640, cam.FrameSize.Width);
+					Assert.True(live.WaitOne(5000));
+
+					cam.Capture(2);
+					Assert.True(captured.WaitOne(5000));
+					Assert.Equal(2, p.FrameCount);
+					using (Bitmap b = p.GetFramesAtIndex(0)[0].GetCapturedImage())
+						Assert.Equal(640, b.Width);
+				}
+				finally
+				{
+					ZuLiveImage.Instance.ImageUpdated -= updated;
+					cam.CloseRemoteCamera();
+				}
+			}
+		}
 	}
 }

@@ -1,29 +1,73 @@
 using System;
+using System.Drawing;
+using System.Globalization;
+using System.Threading;
+using System.Threading.Tasks;
 using Dolphins.Salaam;
+using ZuRemoteCamera;
 
 namespace ZuiOSLib
 {
     /// <summary>
     /// What every camera controller shares: the capture events the camera tab follows, the
     /// thread the GUI wants its callbacks on, and the remote camera (a phone found on the
-    /// network). The remote camera's stream and photo transfer belong to the phone peer, which
-    /// comes with the remote-device work; here it is the connection's address and state.
+    /// network): its frames stream into the live image, and a capture asks it for a photo.
     /// </summary>
     public abstract class ZuCamControllerBase
     {
         /// <summary>A phone camera, known by the address and port its announcement came from.</summary>
         protected class RemoteCamera
         {
+            readonly RemoteConnection connection;
+            volatile bool streaming;
+
             public RemoteCamera(SalaamClient client)
             {
                 ServerIP = client.Address.ToString();
                 Port = client.Port;
+                connection = new RemoteConnection(client.Address, client.Port);
             }
             public string ServerIP { get; private set; }
             public int Port { get; private set; }
-            public bool Streaming { get; private set; }
-            public void StartLiveStream() { Streaming = true; }
-            public void PauseLiveStream() { Streaming = false; }
+            public bool Streaming { get { return streaming; } }
+
+            /// <summary>While streaming, each frame the phone sends becomes the live image.</summary>
+            public void StartLiveStream()
+            {
+                if (streaming)
+                    return;
+                streaming = true;
+                new Thread(() =>
+                {
+                    while (streaming)
+                        try
+                        {
+                            Bitmap frame = connection.RequestImage("FRAME");
+                            if (frame != null && streaming)
+                                ZuLiveImage.Instance.SetImage(new ZuGraphics.ZuImage(frame), false);
+                        }
+                        catch (Exception)
+                        {
+                            Thread.Sleep(500); // the phone is away for a moment
+                        }
+                }) { IsBackground = true, Name = "Remote camera" }.Start();
+            }
+
+            public void PauseLiveStream() { streaming = false; }
+
+            public ZuGraphics.Size RequestCaptureSize()
+            {
+                string[] size = connection.Request("SIZE", RemoteConnection.ReadLine).Split(' ');
+                return new ZuGraphics.Size(int.Parse(size[0], CultureInfo.InvariantCulture), int.Parse(size[1], CultureInfo.InvariantCulture));
+            }
+
+            public Bitmap RequestPhoto() { return connection.RequestImage("PHOTO"); }
+
+            public void Close()
+            {
+                streaming = false;
+                connection.CloseConnections();
+            }
         }
 
         protected RemoteCamera remoteCamera;
@@ -40,19 +84,24 @@ namespace ZuiOSLib
         /// <summary>The current camera's frame size; Empty with no camera.</summary>
         public abstract ZuGraphics.Size FrameSize { get; }
 
-        /// <summary>The phone becomes the camera, in place of any remote camera before it.</summary>
+        /// <summary>The phone becomes the camera, in place of any remote camera before it; its photo size follows.</summary>
         public void SetupRemoteCamera(SalaamClient client)
         {
             CloseRemoteCamera();
-            remoteCamera = new RemoteCamera(client);
+            RemoteCamera camera = remoteCamera = new RemoteCamera(client);
             remoteCamera.StartLiveStream();
+            Task.Run(() =>
+            {
+                try { SetRemoteCamCaptureSize(camera.RequestCaptureSize()); }
+                catch (Exception ex) { ErrorLog.LogError(ex, "Remote camera size"); }
+            });
         }
 
         public void CloseRemoteCamera()
         {
             if (remoteCamera == null)
                 return;
-            remoteCamera.PauseLiveStream();
+            remoteCamera.Close();
             remoteCamera = null;
             SetRemoteCamCaptureSize(ZuGraphics.Size.Empty);
         }
@@ -66,13 +115,35 @@ namespace ZuiOSLib
         }
 
         /// <summary>
-        /// Asks the remote camera for a photo, held frameHold frames. Without the phone peer's
-        /// transfer no photo comes, so the capture ends at once.
+        /// Asks the remote camera for a photo, which becomes the live image and is captured as a
+        /// frame held frameHold frames, on the GUI's thread. The capture ends when it is in, or
+        /// when the phone sent none.
         /// </summary>
         protected void CaptureRemoteImage(int frameHold)
         {
             InvokeOnMainThread(() => CaptureFrameStarted?.Invoke(this, EventArgs.Empty));
-            InvokeOnMainThread(() => CaptureFrameEnded?.Invoke(this, EventArgs.Empty));
+            RemoteCamera camera = remoteCamera;
+            Task.Run(() =>
+            {
+                try
+                {
+                    Bitmap photo = camera.RequestPhoto();
+                    if (photo != null)
+                        InvokeOnMainThread(() =>
+                        {
+                            ZuLiveImage.Instance.SetImage(new ZuGraphics.ZuImage(photo), false);
+                            PrideNixProject.theProject.CaptureNewImageFromLiveImage(frameHold);
+                        });
+                }
+                catch (Exception ex)
+                {
+                    ErrorLog.LogError(ex, "Remote camera capture");
+                }
+                finally
+                {
+                    InvokeOnMainThread(() => CaptureFrameEnded?.Invoke(this, EventArgs.Empty));
+                }
+            });
         }
     }
 }
