@@ -17,7 +17,7 @@ namespace ZuiOSLib
     /// </summary>
     public class ffmpegWrapper
     {
-        string pathToffmpeg = Application.StartupPath;
+        string pathToffmpeg = AppDomain.CurrentDomain.BaseDirectory;
         double duration;
         Size frameSize=Size.Empty;
         /// <summary>
