@@ -16,7 +16,7 @@ namespace ZuiOSLib
     /// smoothing.
     /// </summary>
     [Serializable]
-    public class ChromaEngine : ImageEditorBase, ISerializable
+    public partial class ChromaEngine : ImageEditorBase, ISerializable
     {
         private List<ChromaKey> chromaKeys = new List<ChromaKey>();
         private bool bSmooth = true;

@@ -10,7 +10,7 @@ namespace ZuiOSLib
     /// Transparent drawing layer over one animation frame, saved as a full-size PNG and a preview
     /// PNG. Every change to the bitmap happens under ImageLocker.
     /// </summary>
-    public class DrawingLayer : ImageEditorBase
+    public partial class DrawingLayer : ImageEditorBase
     {
         private Bitmap _theImage;
         public AnimationFrame ParentFrame;

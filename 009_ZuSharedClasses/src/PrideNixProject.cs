@@ -3017,7 +3017,7 @@ namespace ZuiOSLib
         {
             None,
             Drawing,
-            Captured
+            Captured, DrawingImage = Drawing, CapturedImage = Captured
         }
         
         public IxbeRix.ImageEditorBase GetImageEditor(AnimationFrame frame, ImageType imgType, bool loadimages)
