@@ -62,6 +62,8 @@ namespace ZuiOSLib
 
         public ImageType CurrentImageEditMode { get { return currentImageEditMode; } }
         public bool IsUsingFilmViewTool { get { return currentImageEditMode != ImageType.None; } }
+        /// <summary>Playback shows the preview-size images, which the tools don't edit.</summary>
+        public bool ShouldDisplayLowResImages { get { return IsPlaying; } }
         /// <summary>A brush or shape is being drawn on the active frame.</summary>
         public bool DrawingOnActiveFrame { get; private set; }
 

@@ -3,7 +3,6 @@ namespace PrideNix.Controls.CapturedImageTabs
     using System.Windows;
     using System.Windows.Controls;
     using LorriBex;
-    using ZuVCWrapperAPI;
     using System.Windows.Controls.Primitives;
     using ZuiOSLib;
     using ZuGraphics;
