@@ -17,6 +17,7 @@ namespace IxbeRix
             return new ZuGraphics (image);
         }
         
+        protected ZuGraphics () { }
         private ZuGraphics (Bitmap image)
         {
             refImage = image;
@@ -409,10 +410,15 @@ namespace IxbeRix
             return newSourceRect;
         }
         
+        // The values are the order of the settings list (PrideNix's ZuGeneralSettings); the
+        // further names are those the program's views and settings use for the same modes.
         public enum ResizeImageMode { 
-            Zoom,
-            Stretch,
-            Center,
+            Zoom = 2,
+            Stretch = 0,
+            Center = 1,
+            Letterbox = Stretch, Stretched = Stretch, StretchToFit = Stretch,
+            PillarBox = Center, StretchImageToFit = Center,
+            Crop = Zoom, Cropped = Zoom, AspectFill = Zoom,
         }
     }
 

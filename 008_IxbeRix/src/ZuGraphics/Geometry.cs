@@ -36,6 +36,8 @@ namespace ZuGraphics
         public static implicit operator System.Drawing.SizeF(SizeF s) { return new System.Drawing.SizeF((float)s.Width, (float)s.Height); }
         public static implicit operator SizeF(System.Drawing.SizeF s) { return new SizeF(s.Width, s.Height); }
         public static implicit operator SizeF(System.Drawing.Size s) { return new SizeF(s.Width, s.Height); }
+        /// <summary>A frame size picked as a SizeF, stored as the whole pixel size it names.</summary>
+        public static implicit operator System.Drawing.Size(SizeF s) { return new System.Drawing.Size((int)s.Width, (int)s.Height); }
         public static bool operator ==(SizeF a, SizeF b) { return a.Width == b.Width && a.Height == b.Height; }
         public static bool operator !=(SizeF a, SizeF b) { return !(a == b); }
         public override string ToString() { return "{Width=" + Width + ", Height=" + Height + "}"; }
