@@ -17,6 +17,8 @@ namespace IxbeRix
             return new ZuGraphics (image);
         }
         
+        internal ZuGraphics () { }
+
         private ZuGraphics (Bitmap image)
         {
             refImage = image;
@@ -410,9 +412,11 @@ namespace IxbeRix
         }
         
         public enum ResizeImageMode { 
-            Zoom,
-            Stretch,
-            Center,
+            Zoom = 2,
+            Stretch = 0,
+            Center = 1,
+            // PrideNix's names for the same modes (ZuGraphics.ZuImageTools.ResizeImageMode); its settings list is in value order.
+            StretchToFit = 0, Letterbox = 0, Stretched = 0, PillarBox = 1, StretchImageToFit = 1, Crop = 2, Cropped = 2, AspectFill = 2,
         }
     }
 

@@ -15,7 +15,7 @@ namespace ZuiOSLib
     #endregion using
 
     [Serializable()]
-    public class AnimationFrame: ISerializable,IComparable
+    public partial class AnimationFrame: ISerializable,IComparable
 	{
         public const int TLSSwitch = 30;
         private const float ZoomedOutZoomGradient = 15.0f;
