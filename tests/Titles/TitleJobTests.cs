@@ -108,6 +108,29 @@ namespace Tests.Titles
 		}
 
 		[Fact]
+		public void EditorPreviewShowsTheFilmAndOtherTitlesButNotTheOneBeingEdited()
+		{
+			PrideNixProject p = NewProject();
+			p.DefaultBackgroundColour = Color.Blue;
+			p.UserOverlayTextDialog();
+			Helper.SetTitleEffect(ZuTitleEditorHelper.TitleEffectLocation.Entrance, ZuTitle.TitleEffects.None);
+			TypeAndCommit("FIRST");
+			((ZuTitle)p.Titles[0]).Selected = true;
+			p.UserEditTitleDialog();
+			Func<ZuTitle, bool, Bitmap> preview = (exclude, lowRes) =>
+			{
+				var ctx = ZuGraphicsContext.ForImage(Out.Width, Out.Height);
+				p.DrawCompositeFrame(ctx, Out, 9, null, exclude, lowRes);
+				return ctx.UnderLyingImage;
+			};
+			Bitmap edited = preview(Helper.OriginalTitle, true);
+			Assert.Equal(0, Count(edited, Light));
+			Assert.Equal(Color.Black.ToArgb(), edited.GetPixel(320, 240).ToArgb());
+			Assert.True(Count(preview(null, false), Light) > 100);
+			ZuTitleEditorHelper.DisposeSharedHelper();
+		}
+
+		[Fact]
 		public void FontColourAndOutlineChangeTheRenderedText()
 		{
 			PrideNixProject p = NewProject();
