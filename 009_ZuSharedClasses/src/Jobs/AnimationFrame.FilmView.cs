@@ -141,6 +141,9 @@ namespace ZuiOSLib
 
 	public partial class PrideNixProject
 	{
+		/// <summary>Step 16's (its branch raises it in PrideNixProject.Window.cs); the film view subscribes. On merge keep that one.</summary>
+		public event Action ProjectAspectRatioChanged;
+
 		internal ZuVideoClip ClipOfFrame(AnimationFrame frame)
 		{
 			ZuVideoTrack track = frame == null ? null : VideoTracks.GetTrack(frame.VideoTrackID);
