@@ -18,7 +18,7 @@ namespace ZuiOSLib
 
         public Size PreviewFrameSize { get; set; } = new Size(320, 240);
         public ZuGraphics.SizeF CaptureFrameSize { get; set; } = new ZuGraphics.SizeF(640, 480);
-        public IxbeRix.ZuGraphics.ResizeImageMode NonConformingImagesMode { get; set; }
+        public IxbeRix.ZuGraphics.ResizeImageMode NonConformingImagesMode { get; set; } = IxbeRix.ZuGraphics.ResizeImageMode.Zoom;
         public bool ApplyChromaToLiveImage { get; set; }
         public bool ApplyChromaToCapturedImage { get; set; }
         public bool bShowHiddenFrames { get; set; }
