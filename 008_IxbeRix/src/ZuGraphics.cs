@@ -17,7 +17,8 @@ namespace IxbeRix
             return new ZuGraphics (image);
         }
         
-        protected ZuGraphics () { }
+        internal ZuGraphics () { }
+
         private ZuGraphics (Bitmap image)
         {
             refImage = image;
@@ -410,15 +411,12 @@ namespace IxbeRix
             return newSourceRect;
         }
         
-        // The values are the order of the settings list (PrideNix's ZuGeneralSettings); the
-        // further names are those the program's views and settings use for the same modes.
         public enum ResizeImageMode { 
             Zoom = 2,
             Stretch = 0,
             Center = 1,
-            Letterbox = Stretch, Stretched = Stretch, StretchToFit = Stretch,
-            PillarBox = Center, StretchImageToFit = Center,
-            Crop = Zoom, Cropped = Zoom, AspectFill = Zoom,
+            // PrideNix's names for the same modes (ZuGraphics.ZuImageTools.ResizeImageMode); its settings list is in value order.
+            StretchToFit = 0, Letterbox = 0, Stretched = 0, PillarBox = 1, StretchImageToFit = 1, Crop = 2, Cropped = 2, AspectFill = 2,
         }
     }
 

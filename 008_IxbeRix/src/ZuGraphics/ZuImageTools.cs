@@ -5,11 +5,11 @@ using System.Drawing.Imaging;
 namespace ZuGraphics
 {
     /// <summary>
-    /// Image tools beside IxbeRix's ZuGraphics, whose ResizeImageMode (how an image of another shape
-    /// is fitted to a frame) is the one the program names as ZuImageTools.ResizeImageMode: the core
-    /// draws with the mode the settings hold.
+    /// ResizeImageMode, how an image of another shape is fitted to a frame, is IxbeRix's own
+    /// (reached here by inheritance), so the core and the views share one enum. Its PrideNix names
+    /// in one group are one mode: the settings name it by its bars, the views by their scaling.
     /// </summary>
-    public class ZuImageTools : IxbeRix.ZuGraphics
+    public abstract class ZuImageTools : IxbeRix.ZuGraphics
     {
         /// <summary>A new image of the given pixel size with the whole image stretched onto it.</summary>
         public static ZuImage ResizeImage(ZuImage image, SizeF size)
