@@ -12,7 +12,7 @@ using Microsoft.DirectX.DirectSound;
 namespace ZuiOSLib
 {
 	[Serializable]
-	public class ZuSound:TimeLineObject, ISerializable, IComparable
+	public partial class ZuSound:TimeLineObject, ISerializable, IComparable
 	{
 		private const int SAMPLES = 1;						// The number of samples per frame (highest number is clearest quality... mono=1, stereo=2)
 
