@@ -17,7 +17,7 @@ namespace ZuiOSLib
 {
     using IxbeRix;
     [Serializable()]
-    public class PrideNixProject : ISerializable, System.Collections.IEnumerator
+    public partial class PrideNixProject : ISerializable, System.Collections.IEnumerator
     {
         #region Events, Variables & Fields
         public delegate void UpdateRedoMenuItemDelegate(string text, bool enable);
@@ -1157,7 +1157,7 @@ namespace ZuiOSLib
 
                 double progesPercPerSnd = 100.00d / (double)projToImport.ProjectSounds.Count;
                 int sndCount=0;
-                foreach (SndInfo s in projToImport.ProjectSounds)
+                foreach (SndInfo s in (ArrayList)projToImport.ProjectSounds)
                 {
                     // only import sounds that are used Active sounds
                     string filename = Path.GetFileName(s.ActiveFilename);

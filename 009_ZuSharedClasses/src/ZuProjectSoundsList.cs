@@ -9,7 +9,7 @@ namespace ZuiOSLib
     /// as text ("0", "1", ...).
     /// </summary>
     [Serializable()]
-    public class ZuProjectSoundsList : ArrayList, ISerializable
+    public partial class ZuProjectSoundsList : ArrayList, ISerializable
     {
         public ZuProjectSoundsList()
         {
@@ -32,7 +32,7 @@ namespace ZuiOSLib
         {
             info.AddValue("NumberOfSounds", this.Count);
             int c = 0;
-            foreach (SndInfo snd in this)
+            foreach (SndInfo snd in (ArrayList)this)
             {
                 info.AddValue(c.ToString(), snd);
                 c++;
@@ -49,7 +49,7 @@ namespace ZuiOSLib
             snd.OrignalFileName = OrginalFileName;
             snd.ActiveFilename = ActiveFileName;
 
-            foreach (SndInfo snInfo in this)
+            foreach (SndInfo snInfo in (ArrayList)this)
             {
                 if (snInfo.ActiveFilename == snd.ActiveFilename || snInfo.OrignalFileName == snd.OrignalFileName)
                     return 0; //No duplicates.
@@ -90,7 +90,7 @@ namespace ZuiOSLib
         /// <returns>If filename not found return null otherwise fullpath to filename.</returns>
         public string ActiveFileName(string filenameonly)
         {
-            foreach (SndInfo snd in this)
+            foreach (SndInfo snd in (ArrayList)this)
             {
                 // The stored name is lowered, but filenameonly is compared as given. A match needs
                 // a lower-case name without a directory.

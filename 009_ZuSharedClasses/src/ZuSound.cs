@@ -12,7 +12,7 @@ using Microsoft.DirectX.DirectSound;
 namespace ZuiOSLib
 {
 	[Serializable]
-	public class ZuSound:TimeLineObject, ISerializable, IComparable
+	public partial class ZuSound:TimeLineObject, ISerializable, IComparable
 	{
 		private const int SAMPLES = 1;						// The number of samples per frame (highest number is clearest quality... mono=1, stereo=2)
 
@@ -570,7 +570,7 @@ namespace ZuiOSLib
 					// The buffer may still hold a fade level from a previous frame, so full volume
 					// is restored before playing.
 					VolumeScaler = DefaultVolume;
-					soundBuffer.Play();
+					soundBuffer.Play(); WatchPlayback();
 				}
 
 			}
