@@ -10,7 +10,7 @@ namespace ZuiOSLib
 	/// <summary>
 	/// Frames at one timeline position, one per video track, indexed by track number.
 	/// </summary>
-	public class AnimationFrameCollection : IEnumerator,IEnumerable
+	public partial class AnimationFrameCollection : IEnumerator,IEnumerable
 	{
 		private ArrayList theList=new ArrayList();
 		public IEnumerator GetEnumerator() 
@@ -196,7 +196,7 @@ namespace ZuiOSLib
 
                     if (!this[i].IsEmpty)
                     {
-                        this[i].DrawFrameBitmap(pbg, destRect, sourceRect, imageType, transparency);
+                        PrideNixProject.theProject.DrawClipFrame(this[i], pbg, destRect, sourceRect, imageType, transparency);
 
                         if (useOutputProductionImage == false)
                             this[i].ClearImageCaches();

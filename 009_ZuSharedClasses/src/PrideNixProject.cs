@@ -21,16 +21,16 @@ namespace ZuiOSLib
     {
         #region Events, Variables & Fields
         public delegate void UpdateRedoMenuItemDelegate(string text, bool enable);
-        public UpdateRedoMenuItemDelegate UpdateRedoMenuItem;
+        public Action<string, bool> UpdateRedoMenuItem;
 
         public delegate void UpdateUndoMenuItemDelegate(string text, bool enable);
-        public UpdateUndoMenuItemDelegate UpdateUndoMenuItem;
+        public Action<string, bool> UpdateUndoMenuItem;
 
         public delegate void CurrentFrameChangingDelegate(AnimationFrameCollection oldFrames, AnimationFrame activeFrame);
         public CurrentFrameChangingDelegate CurrentFrameChanging;
 
         public delegate void CurrentFrameChangedDelegate();
-        public CurrentFrameChangedDelegate CurrentFrameChanged;
+        public Action CurrentFrameChanged;
 
         public delegate void AnimationLengthChangedDelegate();
         public AnimationLengthChangedDelegate AnimationLengthChanged;
@@ -668,11 +668,11 @@ namespace ZuiOSLib
                 return theInterfaceSettings.PreviewFrameSize;
             }
         }
-        public System.Drawing.Size CaptureFrameSize
+        public global::ZuGraphics.Size CaptureFrameSize
         {
             get
             {
-                return theInterfaceSettings.CaptureFrameSize;
+                return (global::ZuGraphics.Size)theInterfaceSettings.CaptureFrameSize;
             }
         }
         public IxbeRix.ZuGraphics.ResizeImageMode ImageResizeMode
@@ -696,7 +696,7 @@ namespace ZuiOSLib
                 return theInterfaceSettings.ApplyChromaToCapturedImage;
             }
         }
-        public System.Drawing.Color DefaultBackgroundColour
+        public global::ZuGraphics.ZuColor DefaultBackgroundColour
         {
             get
             {
@@ -3017,7 +3017,7 @@ namespace ZuiOSLib
         {
             None,
             Drawing,
-            Captured
+            Captured, DrawingImage = Drawing, CapturedImage = Captured
         }
         
         public IxbeRix.ImageEditorBase GetImageEditor(AnimationFrame frame, ImageType imgType, bool loadimages)
@@ -4306,7 +4306,7 @@ namespace ZuiOSLib
             bool ret =false;
             foreach (ZuVideoTrack vt in VideoTracks)
             {
-                ret  = ret || vt.UndoClipAction();
+                ret = vt.UndoClipAction() || ret;
             }
             return ret;
         }
@@ -4315,7 +4315,7 @@ namespace ZuiOSLib
             bool ret = false;
             foreach (ZuVideoTrack vt in VideoTracks)
             {
-                ret = ret || vt.RedoClipAction();
+                ret = vt.RedoClipAction() || ret;
             }
             return ret;
         }
