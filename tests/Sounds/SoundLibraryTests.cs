@@ -78,6 +78,26 @@ namespace Tests.Sounds
 		}
 
 		[Fact]
+		public void MutingTheSoundTrackFromTheTimelineMenuSilencesItsSounds()
+		{
+			PrideNixProject p = NewProject();
+			ZuSound sound = Import(p, Tests.Sound.SoundTests.WriteWave(44100, i => 500), "Beat");
+			ZuSound onTrack1 = p.AddSoundToTimeline(sound, 0, 1);
+			ZuSound onTrack0 = p.AddSoundToTimeline(sound, 0, 0);
+
+			PrideNixProject.TimelinePopupMenuItemList menu = p.UserContextPressOnTimeLine(new ZuGraphics.PointF(20, p.TopOfSoundTrack(1) + 2));
+			PrideNixProject.TimelineContentMenuItem mute = Assert.Single(menu.EnabledItems, i => i.Name == "Mute Audio Track");
+			Assert.False(mute.IsChecked);
+			mute.ActionOnClick();
+
+			Assert.True(p.IsAudioTrackMuted(1));
+			p.ActiveSounds.PlayFromFrame(2);
+			Assert.False(onTrack1.Playing);
+			Assert.True(onTrack0.Playing);
+			p.ActiveSounds.StopAllSounds();
+		}
+
+		[Fact]
 		public void RemovingASoundTakesItOffTheTimelineAndTheList()
 		{
 			PrideNixProject p = NewProject();

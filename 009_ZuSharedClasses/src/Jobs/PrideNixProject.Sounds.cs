@@ -72,6 +72,8 @@ namespace ZuiOSLib
             draggedProjectSound = null;
             ZuSound snd = AddActiveSound(projectSound);
             UpdateSoundPosition(snd, new Point((int)p.X, (int)p.Y), int.MaxValue);
+            if (RefreshTimeLine != null)
+                RefreshTimeLine();
         }
 
         public void UserDragSoundOverTimeline(ZuSound projectSound, ZuGraphics.PointF p)
@@ -79,18 +81,32 @@ namespace ZuiOSLib
             draggedProjectSound = projectSound;
             draggedSoundFrame = FrameIndxFromPixelX((int)p.X) - 1;
             draggedSoundTrack = GetSoundTrackIndxFromY((int)p.Y, int.MaxValue);
+            if (RefreshTimeLine != null)
+                RefreshTimeLine();
         }
 
         public void UserDragSoundOutOfTimeline(ZuSound projectSound, ZuGraphics.PointF p)
         {
             draggedProjectSound = null;
+            if (RefreshTimeLine != null)
+                RefreshTimeLine();
         }
 
         /// <summary>For the timeline drawing: outlines where a library sound dragged over it would land.</summary>
-        public void DrawDraggedProjectSound(Graphics g, int hScroll, int vScroll)
+        private void DrawDraggedProjectSound(Graphics g, int hScroll, int vScroll)
         {
             if (draggedProjectSound != null)
                 ZuSound.DrawFloatingSoundRect(g, draggedSoundFrame, draggedSoundFrame + draggedProjectSound.LengthInFrames, draggedSoundTrack, hScroll, vScroll);
+        }
+
+        /// <summary>For the timeline's menu: mutes or unmutes the sound track under the point.</summary>
+        private void AddSoundTrackMenuItems(TimelinePopupMenuItemList menu, Point p)
+        {
+            if (p.Y < TopOfSoundTrack(0))
+                return;
+            int track = GetSoundTrackIndxFromY(p.Y, int.MaxValue);
+            menu.AddSeparator();
+            menu.Add("_Mute_Audio_Track", true, () => ToggleAudioTrackMute(track), IsAudioTrackMuted(track));
         }
     }
 }

@@ -169,6 +169,7 @@ namespace ZuiOSLib
                     foreach (ZuTitle title in Titles)
                         title.DrawTitleOnTimeline(g, vis, timelineMousePos, timelineMouseAction, draggingFade);
                     DrawSounds(g, vis);
+                    DrawDraggedProjectSound(g, 0, 0);
                     float x = AnimationFrame.FrameLeftEdge(CurrentFrameIndex) + AnimationFrame.FrameWidth / 2;
                     using (Pen p = new Pen(Color.Red, 2))
                         g.DrawLine(p, x, vis.Top, x, vis.Bottom);
@@ -359,6 +360,7 @@ namespace ZuiOSLib
                 menu.AddSeparator();
                 menu.Add("_Change_Track_Transparency", OpenChangeVideoTrackTransDialog != null, () => OpenChangeVideoTrackTransDialog(trackID));
             }
+            AddSoundTrackMenuItems(menu, p);
             return menu;
         }
 
