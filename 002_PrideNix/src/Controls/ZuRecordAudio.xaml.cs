@@ -7,7 +7,6 @@ using System.Linq;
 using System.Threading;
 using System.Windows;
 using System.Windows.Controls;
-using Salaam.NAudio;
 using System.Windows.Threading;
 using ZuiOSLib;
 
