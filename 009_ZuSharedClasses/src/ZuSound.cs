@@ -570,7 +570,7 @@ namespace ZuiOSLib
 					// The buffer may still hold a fade level from a previous frame, so full volume
 					// is restored before playing.
 					VolumeScaler = DefaultVolume;
-					soundBuffer.Play();
+					soundBuffer.Play(); WatchPlayback();
 				}
 
 			}
