@@ -134,6 +134,25 @@ namespace Tests.Sounds
 		}
 
 		[Fact]
+		public void WhileNarrationIsRecordedTheFilmPlaysWithoutItsSounds()
+		{
+			PrideNixProject p = NewProject();
+			p.AddNewFrame(CoreSetup.Solid(Color.Red), p.CreateNewClip(0).ClipID, p.ActiveVideoTrackID, true);
+			ZuSound placed = p.AddSoundToTimeline(Import(p, Tests.Sound.SoundTests.WriteWave(44100, i => 500), "Music"), 0, 0);
+
+			p.TheInterfaceSettings.bMute = true;            // as the recorder starts
+			p.UserTogglePlay(PrideNixProject.PlayButton.Play);
+			Assert.True(p.IsPlaying);
+			Assert.False(placed.Playing);
+			p.UserTogglePlay(PrideNixProject.PlayButton.Play);
+
+			p.TheInterfaceSettings.bMute = false;           // as it stops
+			p.UserTogglePlay(PrideNixProject.PlayButton.Play);
+			Assert.True(placed.Playing);
+			p.UserTogglePlay(PrideNixProject.PlayButton.Play);
+		}
+
+		[Fact]
 		public void FileWithNoSoundIsRefusedAndNothingIsAdded()
 		{
 			PrideNixProject p = NewProject();

@@ -188,7 +188,8 @@ namespace ZuiOSLib
         void ShowPlaybackFrame(int index)
         {
             GotoFrameAtIndx(index);
-            ActiveSounds.PlayFromFrame(index);
+            if (theInterfaceSettings == null || !theInterfaceSettings.bMute)    // muted while narration is recorded
+                ActiveSounds.PlayFromFrame(index);
             RefreshFilmView();
         }
     }
