@@ -871,6 +871,8 @@ namespace PrideNix
 
 			ZuiOSLib.PrideNixProject.theProject.RequestGUIHelp = () => ShowHelpOverLay();
 
+			ZuiOSLib.PrideNixProject.theProject.SelectorPressOnFilmView = SelectorPressOnFilmView;
+
 			ZuiOSLib.PrideNixProject.theProject.ProjectAspectRatioChanged += () => this.aspectRatioController.AspectRatio = 1.0 / ZuiOSLib.PrideNixProject.theProject.TheInterfaceSettings.ProjectFrameRatio;
 
 			ZuiOSLib.PrideNixProject.theProject.InvokeOnMainThread += theAction => this.Dispatcher.InvokeAsync(theAction);
