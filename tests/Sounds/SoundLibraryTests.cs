@@ -98,6 +98,22 @@ namespace Tests.Sounds
 		}
 
 		[Fact]
+		public void DraggingTheEdgeOfASoundTrackSizesIt()
+		{
+			PrideNixProject p = NewProject();
+			p.AddSoundToTimeline(Import(p, Tests.Sound.SoundTests.WriteWave(44100, i => 500), "Beat"), 0, 0);
+			float top = p.TopOfSoundTrack(0), edge = p.BottomOfSoundTrack(0);
+
+			p.UserSinglePressOnTimeLine(new ZuGraphics.PointF(20, edge), false, false);
+			p.UserMoveOverTimeLine(new ZuGraphics.PointF(20, top + 70));
+			p.UserLiftOffTimeline(new ZuGraphics.PointF(20, top + 70));
+			Assert.Equal(70, p.HeightOfSoundTrack(0));
+
+			p.UserMoveOverTimeLine(new ZuGraphics.PointF(20, top + 20));     // released: moving no longer sizes
+			Assert.Equal(70, p.HeightOfSoundTrack(0));
+		}
+
+		[Fact]
 		public void RemovingASoundTakesItOffTheTimelineAndTheList()
 		{
 			PrideNixProject p = NewProject();

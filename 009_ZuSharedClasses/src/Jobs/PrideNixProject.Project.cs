@@ -242,14 +242,11 @@ namespace ZuiOSLib
 					if (RequestFrameCaptured != null)
 						RequestFrameCaptured(1);
 					break;
-				case ShortCutKeyActions.StepForward: TimelineStepForward(false); break;
-				case ShortCutKeyActions.StepBackward: TimelineStepBackwards(false); break;
-				case ShortCutKeyActions.GoToFirstFrame: GotoFirstFrame(); break;
-				case ShortCutKeyActions.GoToLastFrame: GotoLastFrame(); break;
-				case ShortCutKeyActions.DeleteFrame:
-					if (ActivePlaybackFrame != null)
-						DeleteCurrentFrame();
-					break;
+				case ShortCutKeyActions.StepForward: UserStepForward(); break;
+				case ShortCutKeyActions.StepBackward: UserStepBackwards(); break;
+				case ShortCutKeyActions.GoToFirstFrame: UserStopAtFirstFrame(); break;
+				case ShortCutKeyActions.GoToLastFrame: UserStopAtLastFrame(); break;
+				case ShortCutKeyActions.DeleteFrame: UserDeleteCurrentFrame(); break;
 				case ShortCutKeyActions.Undo: Undo(); break;
 				case ShortCutKeyActions.Redo: Redo(); break;
 				case ShortCutKeyActions.SaveProject: SaveProject(false); break;

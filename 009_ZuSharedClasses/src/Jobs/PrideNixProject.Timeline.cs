@@ -78,6 +78,7 @@ namespace ZuiOSLib
         float linearTimelineScale = -1;
         TimelineMouseMoveAction timelineMouseAction = TimelineMouseMoveAction.None;
         bool scrubbingTimeline;
+        int resizingAudioTrack = -1;
         Point timelineMousePos;
         double? fakeClipSpeed;
 
@@ -280,7 +281,7 @@ namespace ZuiOSLib
                 scrubbingTimeline = true;
                 GotoFrameAtIndx(Math.Max(0, FrameIndxFromPixelX(p.X)));
             }
-            else
+            else if ((resizingAudioTrack = MouseOverResizeAudioTrackRect(p.Y, (int)CalcTimelineSize(new SizeF(0, 0)).Height)) < 0)
             {
                 timelineMouseAction = CheckForClipFadeChangeStarting(p);
                 if (timelineMouseAction == TimelineMouseMoveAction.None)
@@ -296,6 +297,8 @@ namespace ZuiOSLib
             bool overGrab = false;
             if (scrubbingTimeline)
                 GotoFrameAtIndx(Math.Max(0, FrameIndxFromPixelX(p.X)));
+            else if (resizingAudioTrack >= 0)
+                SetAudioTrackHeight(resizingAudioTrack, p.Y - (int)TopOfSoundTrack(resizingAudioTrack));
             else if (timelineMouseAction == TimelineMouseMoveAction.VideoFadeInChanging)
                 UpdateClipFadeIn(p.X);
             else if (timelineMouseAction == TimelineMouseMoveAction.VideoFadeOutChanging)
@@ -320,6 +323,7 @@ namespace ZuiOSLib
                 StopChangingClipFadeOut();
             timelineMouseAction = TimelineMouseMoveAction.None;
             scrubbingTimeline = false;
+            resizingAudioTrack = -1;
             TimelineChanged();
         }
 

@@ -431,8 +431,8 @@ namespace PrideNix.Controls.Settings
             // and "Rotate270..." does not contain "90". The checkboxes here are only ever set,
             // never cleared.
             string transformation = PrideNixProject.theProject.TheInterfaceSettings.RotateFlipCaptureImage.ToString();
-            if (transformation.Contains("Y")) chkFlipHorizontally.IsChecked = true;
-            if (transformation.Contains("X")) chkFlipVertically.IsChecked = true;
+            if (transformation.Contains("X")) chkFlipHorizontally.IsChecked = true;
+            if (transformation.Contains("Y")) chkFlipVertically.IsChecked = true;
             if (transformation.Contains("90")) rbRotate90ClockWise.IsChecked = true;
             else if (transformation.Contains("270")) rbRotate90AntiClockwise.IsChecked = true;
             else rbNoRotate.IsChecked = true;
