@@ -12,12 +12,12 @@ namespace ColorFont
 {
     public class FontInfo
     {
+        /// <summary>stretch is taken as callers pass it; the font dialog has no stretch, so it is not kept.</summary>
         public FontInfo(FontFamily family, double size, FontStyle style, FontStretch stretch, FontWeight weight, SolidColorBrush brushColor)
         {
             Family = family;
             Size = size;
             Style = style;
-            Stretch = stretch;
             Weight = weight;
             BrushColor = brushColor;
         }
@@ -25,7 +25,6 @@ namespace ColorFont
         public FontFamily Family { get; private set; }
         public double Size { get; private set; }
         public FontStyle Style { get; private set; }
-        public FontStretch Stretch { get; private set; }
         public FontWeight Weight { get; private set; }
         public SolidColorBrush BrushColor { get; private set; }
     }

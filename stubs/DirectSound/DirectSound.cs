@@ -10,8 +10,8 @@ using Microsoft.Win32.SafeHandles;
 
 namespace Microsoft.DirectX.DirectSound
 {
-	public enum WaveFormatTag { Pcm = 1, Float = 3 }
-	public enum LockFlag { None = 0, FromWriteCursor = 1, EntireBuffer = 2 }
+	public enum WaveFormatTag { Pcm = 1 }
+	public enum LockFlag { None = 0 }
 	public enum BufferPlayFlags { Default = 0, Looping = 1 }
 
 	public struct WaveFormat

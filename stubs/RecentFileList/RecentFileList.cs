@@ -11,7 +11,7 @@ namespace Common
 {
     public class RecentFileList : MenuItem
     {
-        public const int MaxNumberOfFiles = 9;
+        const int MaxNumberOfFiles = 9;
 
         readonly RecentFilesSettings settings = new RecentFilesSettings();
 

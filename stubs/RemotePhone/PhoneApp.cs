@@ -21,7 +21,7 @@ namespace RemotePhone
 {
 	public class PhoneApp : IDisposable
 	{
-		public static readonly Size PhotoSize = new Size(640, 480);
+		private static readonly Size PhotoSize = new Size(640, 480);
 		private readonly TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
 		private readonly SalaamService video, camera;
 		private readonly string folder;

@@ -12,7 +12,7 @@ using System.Threading;
 
 namespace Dolphins.Salaam
 {
-	public class SalaamService : IDisposable
+	public class SalaamService
 	{
 		/// <summary>The UDP port announcements go to and browsers listen on.</summary>
 		public static int BroadCastPort { get; set; } = 45320;
@@ -55,8 +55,6 @@ namespace Dolphins.Salaam
 			timer = null;
 			Send("bye");
 		}
-
-		public void Dispose() { Unregister(); }
 
 		private void Send(string kind)
 		{

@@ -27,7 +27,6 @@ namespace ScrollAnimateBehavior.AttachedBehaviors
             new PropertyMetadata(0d, (d, e) => ((ScrollViewer)d).ScrollToVerticalOffset((double)e.NewValue)));
 
         public static void SetIsEnabled(ScrollViewer viewer, bool value) { viewer.SetValue(IsEnabledProperty, value); }
-        public static bool GetIsEnabled(ScrollViewer viewer) { return (bool)viewer.GetValue(IsEnabledProperty); }
         public static void SetTimeDuration(ScrollViewer viewer, TimeSpan value) { viewer.SetValue(TimeDurationProperty, value); }
         public static TimeSpan GetTimeDuration(ScrollViewer viewer) { return (TimeSpan)viewer.GetValue(TimeDurationProperty); }
         public static void SetPointsToScroll(ScrollViewer viewer, double value) { viewer.SetValue(PointsToScrollProperty, value); }

@@ -6,13 +6,10 @@ namespace WPF_Explorer_Tree
     {
         public string fullPath;
 
-        /// <summary>True when the folder itself holds project files (so it is not expanded further).</summary>
-        public bool hasProjectFiles;
-
+        /// <summary>hasProjectFiles is taken as callers pass it; nothing reads it back, so it is not kept.</summary>
         public TreeViewInfoItem(string fullPath, bool hasProjectFiles)
         {
             this.fullPath = fullPath;
-            this.hasProjectFiles = hasProjectFiles;
         }
     }
 }

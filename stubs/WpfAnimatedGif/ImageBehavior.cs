@@ -12,11 +12,6 @@ namespace WpfAnimatedGif
         public static readonly DependencyProperty AutoStartProperty = DependencyProperty.RegisterAttached("AutoStart", typeof(bool), typeof(ImageBehavior),
             new PropertyMetadata(false, (d, e) => OnAutoStartChanged(d as Image, (bool)e.NewValue)));
 
-        public static bool GetAutoStart(Image image)
-        {
-            return (bool)image.GetValue(AutoStartProperty);
-        }
-
         public static void SetAutoStart(Image image, bool value)
         {
             image.SetValue(AutoStartProperty, value);

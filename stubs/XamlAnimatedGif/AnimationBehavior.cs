@@ -13,11 +13,6 @@ namespace XamlAnimatedGif
         public static readonly DependencyProperty SourceUriProperty = DependencyProperty.RegisterAttached("SourceUri", typeof(Uri), typeof(AnimationBehavior),
             new PropertyMetadata(null, (d, e) => OnSourceUriChanged(d as Image, e.NewValue as Uri)));
 
-        public static Uri GetSourceUri(Image image)
-        {
-            return (Uri)image.GetValue(SourceUriProperty);
-        }
-
         public static void SetSourceUri(Image image, Uri value)
         {
             image.SetValue(SourceUriProperty, value);
