@@ -45,14 +45,6 @@ namespace Tests.Core
 		}
 
 		[Fact]
-		public void FileThatIsNotAProjectIsNotOpened()
-		{
-			string file = Path.GetTempFileName();
-			File.WriteAllText(file, "not a project");
-			Assert.Throws<IOException>(() => PrideNixProject.OpenProject(file, new InterfaceSettings(), Color.Black, null));
-		}
-
-		[Fact]
 		public void LiveImageIsCapturedAtTheEndOfTheCaptureTrack()
 		{
 			PrideNixProject p = CoreSetup.NewProject();

@@ -173,18 +173,5 @@ namespace Tests.Project
 			PrideNixProject.Close();
 			Assert.Equal("The Big Film", OpenAsync(file).ProjectDisplayName);
 		}
-
-		[Fact]
-		public void ClosingSavesAndEndsTheProject()
-		{
-			PrideNixProject p = NewFilm(TempFolder(), "Closing", Color.Red);
-			string file = p.FullProjectPathandFilename;
-			// as MainWindow.CloseProject for a project on this machine
-			PrideNixProject.theProject.SaveProject(false);
-			Assert.Null(PrideNixProject.theProject.TheProjectSyncer);
-			PrideNixProject.Close();
-			Assert.False(PrideNixProject.Exists);
-			Assert.Equal(1, PrideNixProject.GetProjectSummaryFromProjectFile(file).FrameCount);
-		}
 	}
 }

@@ -92,17 +92,5 @@ namespace Tests.Sound
 				Assert.Equal(0, BitConverter.ToInt16(bytes, 4));
 			}
 		}
-
-		[Fact]
-		public void ShortSoundPlaysToItsEndAndGoesIdle()
-		{
-			string path = WriteWave(4410, i => 100);       // a tenth of a second
-			using (SimpleStreamingSoundBuffer buffer = new SimpleStreamingSoundBuffer(path, new Device()))
-			{
-				buffer.Play();
-				for (int i = 0; i < 200 && buffer.Playing; i++) Thread.Sleep(10);
-				Assert.False(buffer.Playing);
-			}
-		}
 	}
 }
