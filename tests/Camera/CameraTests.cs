@@ -343,6 +343,50 @@ namespace Tests.Camera
 		}
 
 		[Fact]
+		public void PlaybackScrollsTheTimelineToThePlayCursorOnlyWhenItLeavesTheWindowAndTheSettingsSaySo()
+		{
+			PrideNixProject p = NewProject();
+			for (int i = 0; i < 6; i++)
+			{
+				Show(Color.FromArgb(i * 40, 0, 0));
+				p.UserCaptureNewImage(1);
+			}
+			long clock = 0;
+			p.GetMillisecondTimeStamp = () => clock;
+			p.SetFrameRate(10, false);
+			var scrolls = new List<double>();
+			// ZuTimeline's delegates: a window three frames wide, scrolled to the start.
+			p.GetTimeLineWindowSize = () => new ZuGraphics.SizeF(AnimationFrame.FrameLeftEdge(3), 100);
+			p.GetTimeLineWindowScroll = () => new ZuGraphics.PointF(0, 0);
+			p.UpdateTimelineScroll = (to, percent, allowNegative) => scrolls.Add(to.X);
+
+			p.UserTogglePlay(PrideNixProject.PlayButton.Play);
+			clock = 250;
+			p.TimerLoopTick();
+			Assert.Empty(scrolls);
+			clock = 450;
+			p.TimerLoopTick();
+			Assert.Equal(new double[] { AnimationFrame.FrameLeftEdge(4) }, scrolls);
+			p.TheInterfaceSettings.ScrollTimelineWhilePlaying = false;
+			clock = 550;
+			p.TimerLoopTick();
+			Assert.Single(scrolls);
+		}
+
+		[Fact]
+		public void TurningLiveVideoOffStopsTheLiveViewAndOnAgainRestartsIt()
+		{
+			PrideNixProject p = NewProject();
+			var calls = new List<string>();
+			p.StopLiveView += () => calls.Add("stop");
+			p.StartLiveView = () => calls.Add("start");
+			p.TheInterfaceSettings.LiveVideoMode = InterfaceSettings.DisplayLiveVideoMode.OverTrack;
+			p.TheInterfaceSettings.LiveVideoMode = InterfaceSettings.DisplayLiveVideoMode.Off;
+			p.TheInterfaceSettings.LiveVideoMode = InterfaceSettings.DisplayLiveVideoMode.AtEndOfCaptureTrack;
+			Assert.Equal(new[] { "stop", "start" }, calls);
+		}
+
+		[Fact]
 		public void PlayDoesNothingOnAnEmptyFilm()
 		{
 			PrideNixProject p = NewProject();

@@ -84,7 +84,19 @@ namespace ZuiOSLib
 		public bool DrawPlayCursorWhilstPlaying { get; set; } = true;
 		public bool ScrollTimelineWhilePlaying { get; set; } = true;
 
-		public DisplayLiveVideoMode LiveVideoMode { get; set; }
+		DisplayLiveVideoMode liveVideoMode;
+		/// <summary>Turning live video off or on stops or restarts the open project's live view.</summary>
+		public DisplayLiveVideoMode LiveVideoMode
+		{
+			get { return liveVideoMode; }
+			set
+			{
+				bool wasEnabled = LiveVideoEnabled;
+				liveVideoMode = value;
+				if (wasEnabled != LiveVideoEnabled)
+					PrideNixProject.LiveVideoSet(this);
+			}
+		}
 
 		public bool LiveVideoEnabled
 		{

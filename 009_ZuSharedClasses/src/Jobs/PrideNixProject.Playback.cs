@@ -190,7 +190,20 @@ namespace ZuiOSLib
             GotoFrameAtIndx(index);
             if (theInterfaceSettings == null || !theInterfaceSettings.bMute)    // muted while narration is recorded
                 ActiveSounds.PlayFromFrame(index);
+            ScrollTimelineToPlayCursor();
             RefreshFilmView();
+        }
+
+        /// <summary>As the settings say, a play cursor leaving the timeline's window brings its frame to the window's left edge.</summary>
+        void ScrollTimelineToPlayCursor()
+        {
+            if (theInterfaceSettings == null || !theInterfaceSettings.ScrollTimelineWhilePlaying || UpdateTimelineScroll == null ||
+                GetTimeLineWindowScroll == null || GetTimeLineWindowSize == null)
+                return;
+            ZuGraphics.PointF scroll = GetTimeLineWindowScroll();
+            float x = AnimationFrame.FrameLeftEdge(CurrentFrameIndex);
+            if (x < scroll.X || x + AnimationFrame.FrameWidth > scroll.X + GetTimeLineWindowSize().Width)
+                UpdateTimelineScroll(new ZuGraphics.PointF(x, scroll.Y), 0, true);
         }
     }
 }

@@ -172,8 +172,9 @@ namespace ZuiOSLib
                     DrawSounds(g, vis);
                     DrawDraggedProjectSound(g, 0, 0);
                     float x = AnimationFrame.FrameLeftEdge(CurrentFrameIndex) + AnimationFrame.FrameWidth / 2;
-                    using (Pen p = new Pen(Color.Red, 2))
-                        g.DrawLine(p, x, vis.Top, x, vis.Bottom);
+                    if (!IsPlaying || theInterfaceSettings.DrawPlayCursorWhilstPlaying)
+                        using (Pen p = new Pen(Color.Red, 2))
+                            g.DrawLine(p, x, vis.Top, x, vis.Bottom);
                 }
                 context.DrawImage(bmp, visibleArea);
             }

@@ -19,5 +19,14 @@ namespace ZuiOSLib
 			if (Exists && theProject.TheInterfaceSettings == settings && theProject.ProjectAspectRatioChanged != null)
 				theProject.ProjectAspectRatioChanged();
 		}
+
+		internal static void LiveVideoSet(InterfaceSettings settings)
+		{
+			if (!Exists || theProject.TheInterfaceSettings != settings)
+				return;
+			Action action = !settings.LiveVideoEnabled ? theProject.StopLiveView : theProject.DrawLiveImage ? theProject.StartLiveView : null;
+			if (action != null)
+				action();
+		}
 	}
 }

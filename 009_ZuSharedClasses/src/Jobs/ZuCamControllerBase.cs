@@ -29,7 +29,6 @@ namespace ZuiOSLib
             }
             public string ServerIP { get; private set; }
             public int Port { get; private set; }
-            public bool Streaming { get { return streaming; } }
 
             /// <summary>While streaming, each frame the phone sends becomes the live image.</summary>
             public void StartLiveStream()

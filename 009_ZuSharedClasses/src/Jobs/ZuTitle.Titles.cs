@@ -42,6 +42,7 @@ namespace ZuiOSLib
 		public PointF ExitZoomCenterPoint = new PointF(0.5, 0.5);
 		public bool ShowResizeHandles;
 
+		/// <summary>As ZuTitle(): a title reads the frame size it needs when it is drawn, so it keeps nothing of the project.</summary>
 		public ZuTitle(PrideNixProject project) { }
 
 		public int StartFrameIndex { get { return StartFrame; } }
