@@ -180,6 +180,8 @@ namespace ZuiOSLib
             // in every pass, and that is what CurrentCaptureTrackIndx is compared with.
             for (int i = Count-1; i>=0 ; i--)
             {
+                if (useOutputProductionImage == false)
+                    PrideNixProject.theProject.DrawGridOnExport(pbg, destRect, i);
                 if (PrideNixProject.theProject.IsVideoTrackHidden(i))
                 {
                     n++;
@@ -209,6 +211,8 @@ namespace ZuiOSLib
                 }
                 n++;
             }
+            if (useOutputProductionImage == false)
+                PrideNixProject.theProject.DrawGridOnExport(pbg, destRect, -1);
 
             // Same condition that created bm and ia above.
             if ( imageType!=AnimationFrame.FrameImageType.CreatePreview && trans < 1.0f)

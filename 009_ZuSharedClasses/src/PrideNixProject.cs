@@ -4127,6 +4127,7 @@ namespace ZuiOSLib
                 }
                 
                 GotoFrameAtIndx(info.CurrentIndx,vidtrackid);
+                RestoreUndoneShapes();
 
                 //////////////////////////// Below here can be canceled by the background worker.
                 if (bw == null || !bw.CancellationPending)
@@ -4262,6 +4263,7 @@ namespace ZuiOSLib
                 }
 
                 GotoFrameAtIndx(newIndx, vidtrackid);
+                RestoreUndoneShapes();
 
                 //////////////////////////// Below here can be canceled by the background worker.
                 if (bw == null || !bw.CancellationPending)
@@ -4550,6 +4552,7 @@ namespace ZuiOSLib
                                     }
                                 }
                             }
+                            TakeShapesFromUndo(frame, entry.Value.ID);
 
                             frame.LoadThumbnailImage(true);
                         }
@@ -4697,6 +4700,7 @@ namespace ZuiOSLib
                             else
                                 curFrame.CommitDrawingLayer(); // dont stop drawing mode if not in multiframe edit
                         }
+                        KeepShapesForUndo(curFrame, img.ID);
                         // Save the projects Image before we overwrite it
                         if (System.IO.File.Exists(curFrame.FullOverlayImagePath))
                         {

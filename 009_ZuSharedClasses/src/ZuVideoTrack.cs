@@ -1054,6 +1054,7 @@ namespace ZuiOSLib
                 }
                 LinkedList<AnimationFrame> copiedList = CloneFrameList(FrameList);
                 RedoFrameLists.Insert(0, copiedList);
+                KeepOpenDrawingLayers((LinkedList<AnimationFrame>)UndoFrameLists[0]);
                 // The outgoing list is cleared after its copy was pushed. The snapshot object
                 // itself becomes FrameList without another clone. RebuildFrameIndexesAndClips
                 // re-seats only the second pointer.
@@ -1085,6 +1086,7 @@ namespace ZuiOSLib
                 }
                 LinkedList<AnimationFrame> copiedList = CloneFrameList(FrameList);
                 UndoFrameLists.Insert(0, copiedList);
+                KeepOpenDrawingLayers((LinkedList<AnimationFrame>)RedoFrameLists[0]);
                 FrameList.Clear();
                 FrameList = (LinkedList<AnimationFrame>)RedoFrameLists[0];
                 RedoFrameLists.RemoveAt(0);
@@ -1093,6 +1095,19 @@ namespace ZuiOSLib
             }
             else
                 return false;
+        }
+
+        /// <summary>
+        /// The frames being drawn on keep their open layer, shapes and all, in the list that
+        /// replaces FrameList; the undone or redone drawing then sets its image and shapes.
+        /// </summary>
+        void KeepOpenDrawingLayers(LinkedList<AnimationFrame> incoming)
+        {
+            foreach (AnimationFrame frame in FrameList)
+                if (frame.InDrawingMode)
+                    foreach (AnimationFrame next in incoming)
+                        if (next.FrameID == frame.FrameID)
+                            next.TakeOpenDrawingLayer(frame);
         }
 
         internal void AddNewEmptyFrame()
@@ -1596,7 +1611,7 @@ namespace ZuiOSLib
         }
 
         /// <summary>
-        /// Opacity for a frame from its clip's Colour fades, by Index. Fade-in ramps 0 to 1 over
+        /// Opacity for a frame from its clip's Transparent fades, by Index. Fade-in ramps 0 to 1 over
         /// FadeInFrameCount frames from StartFrame. Example with count 4: StartFrame gives 0, +1
         /// gives 0.25, +4 gives 1. Fade-out mirrors this from EndFrame, and fade-in wins when both
         /// apply. The result is multiplied by the clip's Transparency and clamped to 0..1. A frame
@@ -1610,9 +1625,9 @@ namespace ZuiOSLib
             int posForward = frm.Index - thisClip.StartFrame;
             int posBack = thisClip.EndFrame - frm.Index;
             float transparency = 1f;
-            if (thisClip.FadeIn && thisClip.FadeInMode == ZuVideoClip.enFadeMode.Colour && posForward <= thisClip.FadeInFrameCount)
+            if (thisClip.FadeIn && thisClip.FadeInMode == ZuVideoClip.enFadeMode.Transparent && posForward <= thisClip.FadeInFrameCount)
                 transparency = 1f - (((float)(thisClip.FadeInFrameCount - posForward)) / thisClip.FadeInFrameCount);
-            else if (thisClip.FadeOut && thisClip.FadeOutMode == ZuVideoClip.enFadeMode.Colour && posBack <= thisClip.FadeOutFrameCount)
+            else if (thisClip.FadeOut && thisClip.FadeOutMode == ZuVideoClip.enFadeMode.Transparent && posBack <= thisClip.FadeOutFrameCount)
                 transparency = 1f - (((float)(thisClip.FadeOutFrameCount - posBack)) / thisClip.FadeOutFrameCount);
             transparency = transparency * thisClip.Transparency;
             if (transparency > 1f)
@@ -2888,6 +2903,7 @@ namespace ZuiOSLib
         internal ImportVideoInfo ImportVideo2(ImportVideoInfo info, string tmpFolder, BackgroundWorker bw, DoWorkEventArgs e)
         {
             string[] filesung = Directory.GetFiles(tmpFolder);
+            Array.Sort(filesung, StringComparer.Ordinal);
             AnimationFrame lastFrameOfImport = info.destFrame;
             // Inserting after the frame before destFrame places the import ahead of destFrame.
             // With destFrame first in the list, the import starts at the head.

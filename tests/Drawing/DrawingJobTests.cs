@@ -2,6 +2,7 @@ using System;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using Tests.Core;
 using Tests.Project;
@@ -199,6 +200,31 @@ namespace Tests.Drawing
 			Assert.Equal(Color.Red.ToArgb(), Drawn(f, 60, 20).ToArgb());
 		}
 
+		[Fact]
+		public void APopOutShapeIsDrawnAndStaysAShapeThroughUndoAndRedo()
+		{
+			PrideNixProject p = Film(1, g => g.Clear(Color.White));
+			p.GetBrushBackgroundColor = () => Color.Blue;
+			p.GetShapeFillMode = () => DrawingLayer.ShapeFillMode.Fill;
+			// IxbeRixTab: the shape pop-out's star comes as the tool Other.
+			p.UserSelectDrawingTool(PrideNixProject.DrawingTools.Other, PrideNixProject.DrawingShapes.Star);
+			Drag(p, 20, 20, 40, 40, 60, 60);
+			AnimationFrame f = p.ActivePlaybackFrame;
+			Assert.Equal(PrideNixProject.DrawingShapes.Star, Assert.Single(p.GetDrawingLayer(f, true).Shapes).Type);
+			Assert.Equal(Color.Blue.ToArgb(), Drawn(f, 40, 40).ToArgb());
+			// The selection pop-out's lasso is Other too, and draws no shape.
+			p.UserSelectDrawingTool(PrideNixProject.DrawingTools.Other);
+			Drag(p, 80, 20, 100, 40, 120, 60);
+			Assert.Single(p.GetDrawingLayer(f, true).Shapes);
+
+			p.Undo();
+			Assert.Empty(p.GetDrawingLayer(p.ActivePlaybackFrame, true).Shapes);
+			p.Redo();
+			f = p.ActivePlaybackFrame;
+			Assert.Single(p.GetDrawingLayer(f, true).Shapes);
+			Assert.Equal(Color.Blue.ToArgb(), Drawn(f, 40, 40).ToArgb());
+		}
+
 		/// <summary>MainWindow.MouseLeftDownForSelector's choice, as the film view's press reaches it.</summary>
 		static void Selector(PrideNixProject p, ZPointF at, bool ctrl)
 		{
@@ -309,7 +335,7 @@ namespace Tests.Drawing
 		[Fact]
 		public void TheGridImageHasTheRowsAndColumnsSetAndTheGridIsKeptWithTheSettings()
 		{
-			PrideNixProject p = Film(1, g => g.Clear(Color.White));
+			PrideNixProject p = Film(1, g => g.Clear(Color.Black));
 			p.TheInterfaceSettings.GridSettings = PrideNixProject.GetPresetGridSetup(PrideNixProject.GridPresets.Thirds);
 			p.TheInterfaceSettings.GridSettings.numRows = 2;
 			using (Bitmap img = (ZuGraphics.ZuImage)p.GetCurrentGridImage(new ZSizeF(301, 151)))
@@ -324,6 +350,17 @@ namespace Tests.Drawing
 				Assert.Equal(4, columns);
 				Assert.Equal(3, rows);
 			}
+			// Ticked "draw grid on export", the exported frame has the grid's lines.
+			Func<int> exportedLinePixels = () =>
+			{
+				Bitmap frame;
+				p.CreateCompositeFrame(p.GetFramesAtIndex(0), new Size(301, 151), out frame, false, false);
+				using (frame)
+					return Enumerable.Range(0, 301).Count(x => frame.GetPixel(x, 40).R > 100);
+			};
+			int without = exportedLinePixels();
+			p.TheInterfaceSettings.GridSettings.DrawOnExport = true;
+			Assert.True(exportedLinePixels() >= without + 4);
 			p.TheInterfaceSettings.GridSettings.DisplayGrid = false;
 			Assert.Null(p.GetCurrentGridImage(new ZSizeF(301, 151)));
 

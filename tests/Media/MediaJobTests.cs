@@ -37,11 +37,11 @@ namespace Tests.Media
 			}
 		}
 
-		/// <summary>A test film with a tone: 160x120, 25 frames a second.</summary>
+		/// <summary>A test film with a tone: 160x120, 25 frames a second, each frame brighter than the last.</summary>
 		static string MakeVideo(string dir, double seconds)
 		{
 			string file = Path.Combine(dir, "clip.mp4");
-			Run("ffmpeg", string.Format("-nostdin -f lavfi -i testsrc=size=160x120:rate=25:duration={0} -f lavfi -i sine=duration={0} -pix_fmt yuv420p \"{1}\"", seconds, file));
+			Run("ffmpeg", string.Format("-nostdin -f lavfi -i color=c=black:size=160x120:rate=25:duration={0},geq=lum=32+N*3:cb=128:cr=128 -f lavfi -i sine=duration={0} -pix_fmt yuv420p \"{1}\"", seconds, file));
 			return file;
 		}
 
@@ -80,6 +80,10 @@ namespace Tests.Media
 			p.UserAddMedaAsClip(new[] { MakeVideo(dir, 2) }, "clip", false).Wait();
 			Assert.Equal(24, ClipLength(p, 3));
 			Assert.Equal("clip", p.ClipFromFrame(p.GetFramesAtIndex(3)[0]).ClipName);
+			// The clip keeps its video for Trim Clip, and its frames come in the film's order.
+			Assert.StartsWith(dir, p.ClipFromFrame(p.GetFramesAtIndex(3)[0]).VideoSourceFile);
+			int[] brightness = Enumerable.Range(3, 24).Select(i => { using (Bitmap b = p.GetFramesAtIndex(i)[0].GetCapturedImage()) return (int)b.GetPixel(5, 5).R; }).ToArray();
+			Assert.True(brightness.Zip(brightness.Skip(1), (a, b) => a < b).All(up => up));
 			ZuSound sound = Assert.Single(p.ActiveSounds.Cast<ZuSound>());
 			Assert.Equal(3, sound.UnTrimmedStartFrame);
 		}

@@ -50,7 +50,7 @@ namespace Tests.PostInstall
 				Assert.Equal(0, p.ExitCode);
 			}
 			// regsvr32 is started, not waited for.
-			for (int i = 0; i < 300 && !File.Exists(log); i++)
+			for (int i = 0; i < 300 && !(File.Exists(log) && new FileInfo(log).Length > 0); i++)
 				System.Threading.Thread.Sleep(100);
 
 			string inst = XDocument.Load(values).Root.Elements("value").Where(v => (string)v.Attribute("name") == "MediaLibraryDir-inst").Select(v => v.Value).SingleOrDefault();

@@ -350,6 +350,7 @@ namespace Tests.Timeline
             p.UserDropFadeOntoTimeline(OnFrame(p, 3));
             Assert.True(ClipAt(p, 0).FadeOut);
             Assert.True(ClipAt(p, 4).FadeIn);
+            Assert.NotEqual(Color.Blue.ToArgb(), Pixel(p, 4).ToArgb());
             Assert.False(ClipAt(p, 0).FadeIn);
 
             // Off the clips nothing is dropped.

@@ -100,6 +100,9 @@ namespace Tests.Titles
 			p.GotoFrameAtIndx(5);
 			p.UserOverlayTextDialog();
 			Assert.Null(Helper.Background);
+			// The preview draws the film from where the title goes, where no title shows yet.
+			Assert.Equal(5, Helper.TheTitle.StartFrame);
+			p.DrawCompositeFrame(ZuGraphicsContext.ForImage(64, 48), new Size(64, 48), 5, null, null);
 			Helper.SetTitleEffect(ZuTitleEditorHelper.TitleEffectLocation.Entrance, ZuTitle.TitleEffects.None);
 			TypeAndCommit("OVER");
 			Assert.Equal(5, ((ZuTitle)p.Titles[0]).StartFrame);

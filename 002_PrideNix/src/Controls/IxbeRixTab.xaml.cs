@@ -101,7 +101,7 @@ namespace PrideNix.Controls
                 // This is set before ShowShapeSettings runs, because that method reads
                 // lastSelectedShape to set up the controller.
                 lastSelectedShape = shape;
-                PrideNixProject.theProject.UserSelectDrawingTool(tool);
+                PrideNixProject.theProject.UserSelectDrawingTool(tool, shape);
                 ShowShapeSettings();
                 imgShape.Source = img;
                 btnShape.HidePopOut();
@@ -311,7 +311,7 @@ namespace PrideNix.Controls
                     tool = PrideNixProject.DrawingTools.RightIsoscelesTriangle;
                     break;
             }
-            PrideNixProject.theProject.UserSelectDrawingTool(tool);
+            PrideNixProject.theProject.UserSelectDrawingTool(tool, lastSelectedShape);
             ShowShapeSettings();
         }
 

@@ -35,6 +35,14 @@ namespace ZuiOSLib
         {
             get { return inDrawingMode && theDrawingLayer != null && theDrawingLayer.Image != null ? new global::ZuGraphics.ZuImage(theDrawingLayer.Image) : null; }
         }
+
+        /// <summary>The open drawing layer of the same frame in a frame list that undo or redo replaces goes on here.</summary>
+        internal void TakeOpenDrawingLayer(AnimationFrame from)
+        {
+            theDrawingLayer = from.theDrawingLayer;
+            theDrawingLayer.ParentFrame = this;
+            inDrawingMode = hasDrawingLayer = true;
+        }
     }
 
     public partial class ChromaEngine

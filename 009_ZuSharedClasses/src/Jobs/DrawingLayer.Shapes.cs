@@ -91,6 +91,17 @@ namespace ZuiOSLib
             }
         }
 
+        /// <summary>The shapes of the copy, over the image they were drawn on.</summary>
+        internal void TakeShapes(DrawingLayer copy)
+        {
+            lock (ImageLocker)
+            {
+                shapesBase = new Bitmap(copy.shapesBase);
+                shapes.AddRange(copy.shapes.ConvertAll(s => s.Clone()));
+            }
+            RenderShapes();
+        }
+
         /// <summary>A copy of the layer's image and shapes, on the same frame.</summary>
         public DrawingLayer CreateDuplicate()
         {

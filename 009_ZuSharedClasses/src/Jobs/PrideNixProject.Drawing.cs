@@ -59,6 +59,8 @@ namespace ZuiOSLib
         Image clipboardImage;
         RectangleF clipboardRect, floatingRect;
         LayerUndoRecorder layerRecorder;
+        /// <summary>The shape tab's pick among the layer's own six shapes, which come as the tool Other.</summary>
+        DrawingShapes? otherShape;
 
         public ImageType CurrentImageEditMode { get { return currentImageEditMode; } }
         public bool IsUsingFilmViewTool { get { return currentImageEditMode != ImageType.None; } }
@@ -71,8 +73,15 @@ namespace ZuiOSLib
         {
             EndTool();
             currentDrawingTool = tool;
+            otherShape = null;
             currentChromaTool = ChromaTools.INVALID;
             currentImageEditMode = ImageType.Drawing;
+        }
+
+        public void UserSelectDrawingTool(DrawingTools tool, DrawingShapes shape)
+        {
+            UserSelectDrawingTool(tool);
+            otherShape = shape;
         }
 
         public void UserSelectChromaTool(ChromaTools tool)
@@ -245,6 +254,7 @@ namespace ZuiOSLib
                     case DrawingTools.IsoscelesTriangle: return DrawingShapes.IsoscelesTriangle;
                     case DrawingTools.EquilateralTriangle: return DrawingShapes.EquilateralTriangle;
                     case DrawingTools.RightIsoscelesTriangle: return DrawingShapes.RightIsoscelesTriangle;
+                    case DrawingTools.Other: return otherShape;
                 }
                 return null;
             }
@@ -444,6 +454,37 @@ namespace ZuiOSLib
                 frame.LoadThumbnailImage(true);
                 SetLastWholeClipAction(WholeClipActionDisplayMode.WholeClip, frame);
             }
+        }
+
+        /// <summary>The shapes of the layers being drawn on, by the undo state that holds the layer's image.</summary>
+        readonly Dictionary<Guid, DrawingLayer> undoShapes = new Dictionary<Guid, DrawingLayer>();
+        /// <summary>The shapes that came back with the images an undo or redo set, by frame.</summary>
+        readonly Dictionary<AnimationFrame, DrawingLayer> undoneShapes = new Dictionary<AnimationFrame, DrawingLayer>();
+
+        void KeepShapesForUndo(AnimationFrame frame, Guid undoImageID)
+        {
+            if (frame.InDrawingMode && frame.GetDrawingLayer(true, false).Shapes.Count > 0)
+                undoShapes[undoImageID] = frame.GetDrawingLayer(true, false).CreateDuplicate();
+        }
+
+        void TakeShapesFromUndo(AnimationFrame frame, Guid undoImageID)
+        {
+            DrawingLayer kept;
+            if (undoShapes.TryGetValue(undoImageID, out kept))
+                undoneShapes[frame] = kept;
+            undoShapes.Remove(undoImageID);
+        }
+
+        /// <summary>
+        /// Going to the frame closes its layer, so once undo or redo has gone there, the frame's
+        /// layer is opened again with the shapes that were on it with that image.
+        /// </summary>
+        void RestoreUndoneShapes()
+        {
+            foreach (KeyValuePair<AnimationFrame, DrawingLayer> kept in undoneShapes)
+                if (kept.Key == ActivePlaybackFrame)
+                    GetDrawingLayer(kept.Key, true).TakeShapes(kept.Value);
+            undoneShapes.Clear();
         }
 
         /// <summary>A shape the selector changed is kept in the frame's files.</summary>

@@ -70,5 +70,21 @@ namespace ZuiOSLib
             }
             return new global::ZuGraphics.CachedGraphics(new global::ZuGraphics.ZuImage(img));
         }
+
+        /// <summary>
+        /// With DrawOnExport, output frames get the grid where the film view shows it: under its
+        /// track, or over it (under the track drawn next). slot is the track about to be drawn, -1
+        /// once all are.
+        /// </summary>
+        internal void DrawGridOnExport(Graphics g, Rectangle rect, int slot)
+        {
+            InterfaceSettings.GridSetup gs = theInterfaceSettings.GridSettings;
+            if (gs == null || !gs.DrawOnExport || slot != (gs.Above ? gs.VideoTrackIndex - 1 : gs.VideoTrackIndex))
+                return;
+            Bitmap grid = (global::ZuGraphics.ZuImage)GetCurrentGridImage(new global::ZuGraphics.SizeF(rect.Width, rect.Height));
+            if (grid != null)
+                using (grid)
+                    g.DrawImage(grid, rect);
+        }
     }
 }

@@ -215,6 +215,7 @@ namespace ZuiOSLib
             AnimationFrame last = after == null ? FramesOf(track).First() : track.FindFrame(after).Next.Value;
             for (int i = 1; i < info.outFramesImported; i++)
                 last = track.FindFrame(last).Next.Value;
+            FindClip(last.ClipID).VideoSourceFile = videoFile;
 
             if (File.Exists(info.outSoundFilePath) && new FileInfo(info.outSoundFilePath).Length > 44)
             {

@@ -31,9 +31,11 @@ namespace ZuiOSLib
 					frames = frames ?? GetFramesAtIndex(frameIndex);
 					if (frames != null)
 						frames.DrawFrameImage(g, rect, rect, lowRes ? AnimationFrame.FrameImageType.Preview : AnimationFrame.FrameImageType.Production);
-					foreach (ZuTitle title in Titles.GetTitlesAtFrame(frameIndex))
-						if (title != excludeTitle)
-							title.CreateTitlesImage(g, size, frameIndex - title.StartFrame);
+					ZuTitleCollection titles = Titles.GetTitlesAtFrame(frameIndex);
+					if (titles != null)
+						foreach (ZuTitle title in titles)
+							if (title != excludeTitle)
+								title.CreateTitlesImage(g, size, frameIndex - title.StartFrame);
 				}
 				ctx.DrawImage(bmp, rect, !lowRes);
 			}

@@ -99,6 +99,7 @@ namespace ZuiOSLib
 			else
 			{
 				TheTitle = new ZuTitle(PrideNixProject.theProject);
+				TheTitle.startFrame = startFrame;
 				Size frame = PrideNixProject.theProject.CaptureFrameSize;
 				float h = 640f * frame.Height / frame.Width;
 				TitleTextBox tb = NewTextBox(initMode == ZuTitle.TitleInitMode.Credits ? ExampleCreditsText : ExampleTitleText);
