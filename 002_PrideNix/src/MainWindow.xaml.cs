@@ -2043,6 +2043,9 @@ namespace PrideNix
 					return;
 				}
 
+				// The open project is closed first, as closing it does; a refused close keeps it.
+				if (!CloseProject())
+					return;
 				ZuiOSLib.PrideNixProject.NewProject(projectname, newProject.SaveLocation, ZuiOSLib.InterfaceSettings.TheInterfaceSettings, ZuColor.Black);
 
 				if (this.avHomeScreen != null && avHomeScreen.IsLoaded)
@@ -2073,7 +2076,7 @@ namespace PrideNix
 		}
 
 		/// <summary>
-		/// Any project that is already open is saved and closed first. A project on a network path
+		/// Any project that is already open is closed first, as CloseProject does. A project on a network path
 		/// is copied to a local temporary folder, and the local copy is the one loaded. The load
 		/// itself is asynchronous, and its callbacks are marshalled back to the dispatcher.
 		/// </summary>
@@ -2092,8 +2095,9 @@ namespace PrideNix
 				if (ZuCamController.CamControl != null)
 					ZuCamController.CamControl.CloseCamera();
 
-				ZuiOSLib.PrideNixProject.theProject.SaveProject();
-				ZuiOSLib.PrideNixProject.Close();
+				// Closed as closing it does, so a network project is copied back to its share first.
+				if (!CloseProject())
+					return;
 			}
 
 			String networkLocation = null;

@@ -42,6 +42,8 @@ namespace DirXSound.MdxDirectSound
 		private bool m_MoreWaveDataAvailable;
 		private bool m_AbortDataTransfer;
 		private int m_dataBytesSoFar;
+		/// <summary>The byte of the wave data that the looping buffer's start holds when playing begins.</summary>
+		private int m_playStartByte;
 		private int m_secondaryBufferWritePosition;
 		/// <summary>
 		/// A single-entry array, because SetNotificationPositions takes an array; it replaces the
@@ -254,7 +256,7 @@ namespace DirXSound.MdxDirectSound
 			WriteBlockToSecondaryBuffer();
 
 			// now load the terminating block
-			int endIndex = m_dataBytesSoFar % m_StreamBufferSize;
+			int endIndex = (m_dataBytesSoFar - m_playStartByte) % m_StreamBufferSize;
 
 			// set the notification position for the end of the wave
 			SetEndNotification(endIndex);
@@ -419,7 +421,7 @@ namespace DirXSound.MdxDirectSound
 				SetFillNotifications(m_numberOfSectorsInBuffer);
 
 				// ready to start filling and playing
-				m_dataBytesSoFar = 0;
+				m_dataBytesSoFar = m_playStartByte = 0;
 				m_secondaryBufferWritePosition = 0;
 
 				// first seek to the start of the WaveFile data;
@@ -480,7 +482,7 @@ namespace DirXSound.MdxDirectSound
 				SetFillNotifications(m_numberOfSectorsInBuffer);
 
 				// ready to start filling and playing
-				m_dataBytesSoFar = bytes;
+				m_dataBytesSoFar = m_playStartByte = bytes;
 				m_secondaryBufferWritePosition = 0;
 
 				// first seek to the start of the WaveFile data;

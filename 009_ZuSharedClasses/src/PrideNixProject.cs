@@ -3251,7 +3251,7 @@ namespace ZuiOSLib
                 bool needLenghtUpdate = false;
                 foreach (ZuSound snd in ActiveSounds)
                 {
-                    needLenghtUpdate =needLenghtUpdate || snd.UpdateFrameRate();
+                    needLenghtUpdate = snd.UpdateFrameRate() || needLenghtUpdate;
                 }
 
                 // Framerate changed so update the sound lengths.

@@ -36,6 +36,11 @@ namespace Tests.Camera
 			File.SetLastWriteTimeUtc(f.FullCapturedImagePath, DateTime.UtcNow.AddMinutes(1));
 			Assert.Equal(Color.Blue.ToArgb(), ((Bitmap)f.CachedCapFullImage).GetPixel(5, 5).ToArgb());
 			Assert.False(full.isValid);
+			// The memory warning frees it; the next draw loads it again.
+			full = f.CachedCapFullImage;
+			p.ClearMemoryCaches();
+			Assert.False(full.isValid);
+			Assert.Equal(Color.Blue.ToArgb(), ((Bitmap)f.CachedCapFullImage).GetPixel(5, 5).ToArgb());
 
 			p.SetVideoTrackTransparency(p.ActiveVideoTrackID, 0.5f);
 			p.SetActiveClipCrops(new System.Drawing.RectangleF(0.25f, 0, 0.5f, 1));

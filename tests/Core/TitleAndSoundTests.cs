@@ -62,6 +62,13 @@ namespace Tests.Core
 			Assert.Equal(1, placed.SoundTrackIndx);
 			Assert.Contains(placed, p.GetSoundsOnTrack(1));
 			Assert.Equal(10 + placed.LengthInFrames, placed.AnimationEndFrame);
+
+			// A frame-rate change measures every placed sound again.
+			ZuSound beep = p.AddActiveSound(new ZuSound(Tests.Sound.SoundTests.WriteWave(66150, i => 0)));
+			int rate = (int)p.mFrameRate;
+			p.mFrameRate = 2 * rate;
+			Assert.Equal(4 * rate, placed.LengthInFrames);
+			Assert.Equal(3 * rate, beep.LengthInFrames);
 		}
 	}
 }

@@ -111,6 +111,7 @@ namespace Tests.Licence
 		public void ActivationWithExpiryRecordsTheDaysLeftButRegistersNothing()
 		{
 			ZuRegistration.RecordActivation("4F2A-99C1", "ZX81-0042", "Studio3", "Tester", DateTime.Now.AddDays(10).ToShortDateString());
+			Assert.False(ZuRegistration.Registered);
 			Assert.Equal(10, ZuRegistration.LicenceDaysLeft());
 			string licence = null;
 			Assert.False(ZuRegistration.CheckIfRegistered(ref licence));

@@ -92,5 +92,20 @@ namespace Tests.Sound
 				Assert.Equal(0, BitConverter.ToInt16(bytes, 4));
 			}
 		}
+
+		[Fact]
+		public void PlayingFromAPointEndsWhereTheDataEnds()
+		{
+			string path = WriteWave(88200, i => (short)(i % 2000));
+			using (SimpleStreamingSoundBuffer buffer = new SimpleStreamingSoundBuffer(path, new Device()))
+			{
+				// Two seconds played from half a second in: a second and a half.
+				var watch = System.Diagnostics.Stopwatch.StartNew();
+				buffer.PlayAt(88200);
+				while (buffer.Playing && watch.ElapsedMilliseconds < 4000)
+					Thread.Sleep(10);
+				Assert.InRange(watch.ElapsedMilliseconds, 1250, 1850);
+			}
+		}
 	}
 }

@@ -72,6 +72,7 @@ namespace PrideNix.Controls
                 lblTitle2.Visibility = Visibility.Hidden;
                 lblTitle.Content = ZuiOSLib.LC.gs("Sorry this licence has expired.");
                 rbContinueNow.IsEnabled = false;
+                rbRegister.IsChecked = true;
             }
         }
 

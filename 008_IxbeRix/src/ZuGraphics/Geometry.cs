@@ -114,6 +114,7 @@ namespace ZuGraphics
         RotateNoneFlipX = 4,
         Rotate90FlipX = 5,
         RotateNoneFlipY = 6,
+        Rotate270FlipX = 7,
         RotateNoneFlipXY = 2,
     }
 }

@@ -40,6 +40,18 @@ namespace ZuiOSLib
 			}
 		}
 
+		/// <summary>Frees the film view's images; they load again when next shown.</summary>
+		internal void ClearFilmViewCaches()
+		{
+			lock (DrawFrameLocker)
+			{
+				foreach (FilmViewCache cache in new[] { capCache, drawingCache, previewCache })
+					if (cache != null && cache.Image != null)
+						cache.Image.Dispose();
+				capCache = drawingCache = previewCache = null;
+			}
+		}
+
 		static Image Load(string path)
 		{
 			return File.Exists(path) ? IxbeRix.ZuGraphics.LoadImage(path) : null;

@@ -222,12 +222,15 @@ namespace ZuiOSLib
 
 		#endregion
 
-		/// <summary>Frees the full-size images the frames keep for drawing; they load again when next drawn.</summary>
+		/// <summary>Frees the full-size images the frames keep for drawing and the film view; they load again when next drawn.</summary>
 		public void ClearMemoryCaches()
 		{
 			foreach (ZuVideoTrack track in VideoTracks)
 				foreach (AnimationFrame frame in track)
+				{
 					frame.ClearImageCaches();
+					frame.ClearFilmViewCaches();
+				}
 		}
 
 		#region shortcut keys

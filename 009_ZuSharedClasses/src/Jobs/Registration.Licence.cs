@@ -93,6 +93,9 @@ namespace ZuiOSLib
             Exception x = Store.Write("ExpiryDate", expiryDate ?? "");
             if (x != null)
                 throw x;
+            // Registered only where the check at start accepts what was stored.
+            string licence = null;
+            CheckIfRegistered(ref licence);
         }
 
         /// <summary>The sessions a network licence allows at once, from its licence type.</summary>
