@@ -15,7 +15,9 @@ namespace ColorPicker
         public event EventHandler<ColourSelectEventArgs2> SelectedColourChanged;
 
         private readonly bool m_showOpacity;
-        private float m_hue, m_sat, m_bri;
+        private float m_hue;
+        private float m_sat;
+        private float m_bri;
         private int m_alpha = 255;
         private Color m_color = Color.Black;
         private int m_dragArea = -1;
@@ -54,8 +56,10 @@ namespace ColorPicker
         {
             int i = (int)(h / 60) % 6;
             float f = h / 60 - (int)(h / 60);
-            int p = (int)Math.Round(255 * v * (1 - s)), q = (int)Math.Round(255 * v * (1 - f * s));
-            int t = (int)Math.Round(255 * v * (1 - (1 - f) * s)), w = (int)Math.Round(255 * v);
+            int p = (int)Math.Round(255 * v * (1 - s));
+            int q = (int)Math.Round(255 * v * (1 - f * s));
+            int t = (int)Math.Round(255 * v * (1 - (1 - f) * s));
+            int w = (int)Math.Round(255 * v);
             switch (i)
             {
                 case 0: return Color.FromArgb(alpha, w, t, p);
@@ -76,14 +80,38 @@ namespace ColorPicker
                 return new Rectangle(8, 8, side, side);
             }
         }
-        private Rectangle HueRect { get { Rectangle s = SquareRect; return new Rectangle(s.Right + 8, s.Top, 20, s.Height); } }
-        private Rectangle AlphaRect { get { Rectangle h = HueRect; return new Rectangle(h.Right + 8, h.Top, 20, h.Height); } }
-        private Rectangle SwatchRect { get { Rectangle s = SquareRect; return new Rectangle(s.Left, s.Bottom + 8, Math.Max(10, Width - 16), 24); } }
+        private Rectangle HueRect
+        {
+            get
+            {
+                Rectangle s = SquareRect;
+                return new Rectangle(s.Right + 8, s.Top, 20, s.Height);
+            }
+        }
+        private Rectangle AlphaRect
+        {
+            get
+            {
+                Rectangle h = HueRect;
+                return new Rectangle(h.Right + 8, h.Top, 20, h.Height);
+            }
+        }
+        private Rectangle SwatchRect
+        {
+            get
+            {
+                Rectangle s = SquareRect;
+                return new Rectangle(s.Left, s.Bottom + 8, Math.Max(10, Width - 16), 24);
+            }
+        }
 
         protected override void OnPaint(PaintEventArgs e)
         {
             Graphics g = e.Graphics;
-            Rectangle sq = SquareRect, hue = HueRect, alpha = AlphaRect, sw = SwatchRect;
+            Rectangle sq = SquareRect;
+            Rectangle hue = HueRect;
+            Rectangle alpha = AlphaRect;
+            Rectangle sw = SwatchRect;
 
             using (SolidBrush b = new SolidBrush(FromHsv(255, m_hue, 1, 1)))
                 g.FillRectangle(b, sq);
@@ -91,7 +119,8 @@ namespace ColorPicker
                 g.FillRectangle(b, sq);
             using (LinearGradientBrush b = new LinearGradientBrush(sq, Color.FromArgb(0, Color.Black), Color.Black, LinearGradientMode.Vertical))
                 g.FillRectangle(b, sq);
-            int mx = sq.Left + (int)(m_sat * (sq.Width - 1)), my = sq.Top + (int)((1 - m_bri) * (sq.Height - 1));
+            int mx = sq.Left + (int)(m_sat * (sq.Width - 1));
+            int my = sq.Top + (int)((1 - m_bri) * (sq.Height - 1));
             g.DrawEllipse(m_bri > 0.5f ? Pens.Black : Pens.White, mx - 4, my - 4, 8, 8);
 
             using (LinearGradientBrush b = new LinearGradientBrush(hue, Color.Red, Color.Red, LinearGradientMode.Vertical))
@@ -133,10 +162,14 @@ namespace ColorPicker
 
         protected override void OnMouseDown(MouseEventArgs e)
         {
-            if (SquareRect.Contains(e.Location)) m_dragArea = 0;
-            else if (HueRect.Contains(e.Location)) m_dragArea = 1;
-            else if (m_showOpacity && AlphaRect.Contains(e.Location)) m_dragArea = 2;
-            else m_dragArea = -1;
+            if (SquareRect.Contains(e.Location))
+                m_dragArea = 0;
+            else if (HueRect.Contains(e.Location))
+                m_dragArea = 1;
+            else if (m_showOpacity && AlphaRect.Contains(e.Location))
+                m_dragArea = 2;
+            else
+                m_dragArea = -1;
             Pick(e.Location);
             base.OnMouseDown(e);
         }
@@ -161,10 +194,18 @@ namespace ColorPicker
             float fy = Math.Max(0, Math.Min(1, (p.Y - r.Top) / (float)(r.Height - 1)));
             switch (m_dragArea)
             {
-                case 0: m_sat = fx; m_bri = 1 - fy; break;
-                case 1: m_hue = Math.Min(359.9f, fy * 360); break;
-                case 2: m_alpha = (int)Math.Round(255 * (1 - fy)); break;
-                default: return;
+                case 0:
+                    m_sat = fx;
+                    m_bri = 1 - fy;
+                    break;
+                case 1:
+                    m_hue = Math.Min(359.9f, fy * 360);
+                    break;
+                case 2:
+                    m_alpha = (int)Math.Round(255 * (1 - fy));
+                    break;
+                default:
+                    return;
             }
             SetColor(FromHsv(m_alpha, m_hue, m_sat, m_bri));
         }

@@ -17,7 +17,11 @@ namespace Multimedia
         public void Start()
         {
             Stop();
-            timer = new System.Threading.Timer(o => Tick?.Invoke(this, EventArgs.Empty), null, Period, Period);
+            timer = new System.Threading.Timer(o =>
+            {
+                if (Tick != null)
+                    Tick(this, EventArgs.Empty);
+            }, null, Period, Period);
         }
 
         public void Stop()

@@ -35,7 +35,9 @@ namespace ZuiOSLib
                     return null;
                 VideoTrackLayer layers = videoTrackLayers[i];
                 bool drawing = PrideNixProject.theProject.CurrentImageEditMode == PrideNixProject.ImageType.DrawingImage;
-                return (drawing ? layers.DrawingLayer : layers.CapturedImageLayer) ?? layers.CapturedImageLayer ?? layers.DrawingLayer;
+                if (drawing && layers.DrawingLayer != null)
+                    return layers.DrawingLayer;
+                return layers.CapturedImageLayer != null ? layers.CapturedImageLayer : layers.DrawingLayer;
             }
         }
     }

@@ -37,7 +37,7 @@ namespace PrideNix.Controls
 
         void Start()
         {
-            timer.Interval = TimeSpan.FromSeconds(ndSeconds.Value ?? 5);
+            timer.Interval = TimeSpan.FromSeconds(ndSeconds.Value.GetValueOrDefault(5));
             ndSeconds.IsEnabled = false;
             btnStart.Content = LC.gs("Stop");
             timer.Start();

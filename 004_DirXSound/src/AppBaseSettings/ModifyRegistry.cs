@@ -23,7 +23,10 @@ namespace AppBaseSettings.ModifyRegistry
 		public string Read(string keyName)
 		{
 			using (RegistryKey sk = baseRegistryKey.OpenSubKey(SubKey))
-				return sk?.GetValue(keyName)?.ToString();
+			{
+				object value = sk == null ? null : sk.GetValue(keyName);
+				return value == null ? null : value.ToString();
+			}
 		}
 
 		/// <summary>

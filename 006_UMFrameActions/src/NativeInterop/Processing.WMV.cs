@@ -27,7 +27,8 @@ namespace NativeInterop
 
         static Process Ffmpeg(string arguments, bool input)
         {
-            ProcessStartInfo info = new ProcessStartInfo(ConfigurationManager.AppSettings["ffmpeg"] ?? "ffmpeg", "-y -loglevel error " + arguments);
+            string ffmpeg = ConfigurationManager.AppSettings["ffmpeg"];
+            ProcessStartInfo info = new ProcessStartInfo(ffmpeg != null ? ffmpeg : "ffmpeg", "-y -loglevel error " + arguments);
             info.UseShellExecute = false;
             info.RedirectStandardInput = input;
             return Process.Start(info);

@@ -14,7 +14,7 @@ namespace ZuGraphics
         Bitmap image;
         readonly float scale = 1;
 
-        public ZuImage(Image image) { this.image = image as Bitmap ?? new Bitmap(image); }
+        public ZuImage(Image image) { this.image = image is Bitmap ? (Bitmap)image : new Bitmap(image); }
 
         /// <summary>Null when the file is missing or is not an image.</summary>
         public static ZuImage FromFile(string path)

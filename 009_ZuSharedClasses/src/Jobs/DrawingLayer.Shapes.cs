@@ -281,7 +281,12 @@ namespace ZuiOSLib
     {
         static xOSMain instance;
 
-        public static xOSMain GetInstance() { return instance ?? (instance = new xOSMain()); }
+        public static xOSMain GetInstance()
+        {
+            if (instance == null)
+                instance = new xOSMain();
+            return instance;
+        }
 
         /// <summary>Asks the film view to show the layer as it is now.</summary>
         public void RefreshFilmView()

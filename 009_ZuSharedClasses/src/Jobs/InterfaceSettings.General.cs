@@ -38,7 +38,7 @@ namespace ZuiOSLib
 					ErrorLog.LogError(e, "Load settings");
 				}
 			}
-			TheInterfaceSettings = settings ?? new InterfaceSettings();
+			TheInterfaceSettings = settings != null ? settings : new InterfaceSettings();
 			return TheInterfaceSettings;
 		}
 

@@ -40,7 +40,8 @@ namespace ZuiOSLib
                 GotoFrame(frame);
             else
                 GotoFrameAtIndx(frame.Index + 1, frame.VideoTrackID);
-            FrameCaptured?.Invoke(frame);
+            if (FrameCaptured != null)
+                FrameCaptured(frame);
             RefreshFilmView();
             return frame;
         }

@@ -243,7 +243,7 @@ namespace ZuiOSLib
         /// <summary>No tab's button shows while nothing can be repeated; then this is a value no tab has.</summary>
         public WholeClipActionDisplayMode LastWholeClipActionDisplayMode
         {
-            get { return lastWholeClipAction ?? (WholeClipActionDisplayMode)(-1); }
+            get { return lastWholeClipAction.GetValueOrDefault((WholeClipActionDisplayMode)(-1)); }
         }
 
         public bool WholeClipProcessingActionIsUnderway { get { return wholeClipWorker != null; } }

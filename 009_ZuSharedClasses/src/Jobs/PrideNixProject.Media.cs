@@ -36,7 +36,7 @@ namespace ZuiOSLib
         /// <summary>Takes an extension as Path.GetExtension gives it, in any case.</summary>
         public static RecognisedFileTypes RecognisedFileType(string extension)
         {
-            string ext = (extension ?? "").TrimStart('.').ToLowerInvariant();
+            string ext = (extension == null ? "" : extension).TrimStart('.').ToLowerInvariant();
             if (VideoExtension.Contains(ext))
                 return RecognisedFileTypes.VideoFile;
             return ImageExtensions.Contains(ext) ? RecognisedFileTypes.ImageFile : RecognisedFileTypes.Unknown;

@@ -42,7 +42,8 @@ namespace ZuiOSLib
                 SetTimeBase(CurrentFrameIndex);
             mFrameRate = (float)frameRate;
             if (refreshDisplay)
-                RefreshFrameRateDisplay?.Invoke();
+                if (RefreshFrameRateDisplay != null)
+                    RefreshFrameRateDisplay();
         }
 
         /// <summary>The play cursor's time in the film, minutes:seconds.hundredths.</summary>
@@ -78,7 +79,8 @@ namespace ZuiOSLib
             playTo = last;
             loopPauseEnd = null;
             playBackMode = PlayBackMode.Playing;
-            PlayBackStarted?.Invoke();
+            if (PlayBackStarted != null)
+                PlayBackStarted();
             SetTimeBase(from);
             ShowPlaybackFrame(from);
         }
@@ -128,7 +130,8 @@ namespace ZuiOSLib
                 return;
             playBackMode = PlayBackMode.Free;
             ActiveSounds.StopAllSounds();
-            PlayBackStopped?.Invoke();
+            if (PlayBackStopped != null)
+                PlayBackStopped();
         }
 
         public void UserStopAtFirstFrame()
@@ -165,7 +168,8 @@ namespace ZuiOSLib
 
         public void RefreshFilmView()
         {
-            RefreshPartialFilmView?.Invoke(RefreshFilmViewMode.FullRefresh);
+            if (RefreshPartialFilmView != null)
+                RefreshPartialFilmView(RefreshFilmViewMode.FullRefresh);
         }
 
         /// <summary>The view's layers are laid out again at the new size.</summary>

@@ -266,7 +266,9 @@ namespace ZuiOSLib
                 ReselectFramesInSelectedClips();
                 return;
             }
-            TimeLineObject item = TimelineObjectAt<ZuTitle>(Titles, p) ?? (TimeLineObject)TimelineObjectAt<ZuSound>(ActiveSounds, p);
+            TimeLineObject item = TimelineObjectAt<ZuTitle>(Titles, p);
+            if (item == null)
+                item = TimelineObjectAt<ZuSound>(ActiveSounds, p);
             if (item == null || modifiers == Keys.None)
                 DeselectAll();
             if (item != null)

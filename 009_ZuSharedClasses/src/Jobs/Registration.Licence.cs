@@ -90,7 +90,7 @@ namespace ZuiOSLib
         public static void RecordActivation(string activationcode, string regcode, string productKey, string licencedTo, string expiryDate)
         {
             RecordActivation(activationcode, regcode, productKey, licencedTo);
-            Exception x = Store.Write("ExpiryDate", expiryDate ?? "");
+            Exception x = Store.Write("ExpiryDate", expiryDate != null ? expiryDate : "");
             if (x != null)
                 throw x;
             // Registered only where the check at start accepts what was stored.
@@ -116,7 +116,11 @@ namespace ZuiOSLib
         /// </summary>
         public static string SessionsFolder
         {
-            get { return Store.Read("NetworkSessionsFolder") ?? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "PrideNix", "Sessions"); }
+            get
+            {
+                string folder = Store.Read("NetworkSessionsFolder");
+                return folder != null ? folder : Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "PrideNix", "Sessions");
+            }
         }
 
         static string sessionFile;
@@ -171,10 +175,12 @@ namespace ZuiOSLib
         /// </summary>
         public static int CompareVersions(string first, string second)
         {
-            int[] a = VersionParts(first), b = VersionParts(second);
+            int[] a = VersionParts(first);
+            int[] b = VersionParts(second);
             for (int i = 0; i < Math.Max(a.Length, b.Length); i++)
             {
-                int x = i < a.Length ? a[i] : 0, y = i < b.Length ? b[i] : 0;
+                int x = i < a.Length ? a[i] : 0;
+                int y = i < b.Length ? b[i] : 0;
                 if (x != y)
                     return y > x ? 1 : -1;
             }
@@ -183,7 +189,7 @@ namespace ZuiOSLib
 
         static int[] VersionParts(string version)
         {
-            return (version ?? "").Split('.').Select(p =>
+            return (version == null ? "" : version).Split('.').Select(p =>
             {
                 int n;
                 int.TryParse(new string(p.Trim().TakeWhile(char.IsDigit).ToArray()), out n);

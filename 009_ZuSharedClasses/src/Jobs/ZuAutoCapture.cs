@@ -86,14 +86,16 @@ namespace ZuiOSLib
             DifferenceToLast = Difference(sample, last);
             float toCaptured = Difference(sample, captured);
             last = sample;
-            OnAutoCaptureDifferenceChanged?.Invoke(this, new AutoCaptureThresholdEventArgs(DifferenceToLast, toCaptured));
+            if (OnAutoCaptureDifferenceChanged != null)
+                OnAutoCaptureDifferenceChanged(this, new AutoCaptureThresholdEventArgs(DifferenceToLast, toCaptured));
 
             if (!changed)
             {
                 if (toCaptured > HandInThreshold)
                 {
                     changed = true;
-                    OnAutoCaptureFrameChanged?.Invoke(this, EventArgs.Empty);
+                    if (OnAutoCaptureFrameChanged != null)
+                        OnAutoCaptureFrameChanged(this, EventArgs.Empty);
                 }
                 return;
             }
@@ -106,7 +108,8 @@ namespace ZuiOSLib
             {
                 changed = false;
                 SetSteadyShots(0);
-                OnAutoCapturedFrameReverted?.Invoke(this, EventArgs.Empty);
+                if (OnAutoCapturedFrameReverted != null)
+                    OnAutoCapturedFrameReverted(this, EventArgs.Empty);
                 return;
             }
             SetSteadyShots(numberSteadyShots + 1);
@@ -115,7 +118,8 @@ namespace ZuiOSLib
                 changed = false;
                 captured = sample;
                 PrideNixProject.theProject.UserCaptureNewImage(1);
-                OnAutoCaptureFrameTaken?.Invoke(this, EventArgs.Empty);
+                if (OnAutoCaptureFrameTaken != null)
+                    OnAutoCaptureFrameTaken(this, EventArgs.Empty);
                 numberSteadyShots = 0;
             }
         }
@@ -125,7 +129,8 @@ namespace ZuiOSLib
             if (n == numberSteadyShots)
                 return;
             numberSteadyShots = n;
-            OnNumberSteadyShotsChanged?.Invoke(this, EventArgs.Empty);
+            if (OnNumberSteadyShotsChanged != null)
+                OnNumberSteadyShotsChanged(this, EventArgs.Empty);
         }
 
         /// <summary>The image shrunk to a small 24-bit grid of BGR bytes; null with no image.</summary>

@@ -75,8 +75,8 @@ namespace ZuiOSLib
 				lock (reporter.tasks)
 					args = new BackgroundTaskEventArgs
 					{
-						ShortMessage = shortMessage ?? DefaultShortMessage,
-						LongMessage = longMessage ?? DefaultLongMessage,
+						ShortMessage = shortMessage != null ? shortMessage : DefaultShortMessage,
+						LongMessage = longMessage != null ? longMessage : DefaultLongMessage,
 						ProgressPercentage = Progress,
 						Status = status,
 						CurrentNumberOfRunningTasks = reporter.tasks.Count

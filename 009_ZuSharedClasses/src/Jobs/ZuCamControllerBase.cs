@@ -110,7 +110,11 @@ namespace ZuiOSLib
             if (size == remoteCamCaptureSize)
                 return;
             remoteCamCaptureSize = size;
-            InvokeOnMainThread(() => RemoteCamCaptureSizeChanged?.Invoke(this, EventArgs.Empty));
+            InvokeOnMainThread(() =>
+            {
+                if (RemoteCamCaptureSizeChanged != null)
+                    RemoteCamCaptureSizeChanged(this, EventArgs.Empty);
+            });
         }
 
         /// <summary>
@@ -120,7 +124,11 @@ namespace ZuiOSLib
         /// </summary>
         protected void CaptureRemoteImage(int frameHold)
         {
-            InvokeOnMainThread(() => CaptureFrameStarted?.Invoke(this, EventArgs.Empty));
+            InvokeOnMainThread(() =>
+            {
+                if (CaptureFrameStarted != null)
+                    CaptureFrameStarted(this, EventArgs.Empty);
+            });
             RemoteCamera camera = remoteCamera;
             Task.Run(() =>
             {
@@ -140,7 +148,11 @@ namespace ZuiOSLib
                 }
                 finally
                 {
-                    InvokeOnMainThread(() => CaptureFrameEnded?.Invoke(this, EventArgs.Empty));
+                    InvokeOnMainThread(() =>
+                    {
+                        if (CaptureFrameEnded != null)
+                            CaptureFrameEnded(this, EventArgs.Empty);
+                    });
                 }
             });
         }

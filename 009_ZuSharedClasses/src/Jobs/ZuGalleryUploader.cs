@@ -26,7 +26,13 @@ namespace PrideNix.MyFilms.Gallery
 
         static string ServiceUrl
         {
-            get { return (ConfigurationManager.AppSettings["GalleryUploadURL"] ?? Environment.GetEnvironmentVariable("GalleryUploadURL") ?? "").TrimEnd('/') + "/"; }
+            get
+            {
+                string url = ConfigurationManager.AppSettings["GalleryUploadURL"];
+                if (url == null)
+                    url = Environment.GetEnvironmentVariable("GalleryUploadURL");
+                return (url != null ? url : "").TrimEnd('/') + "/";
+            }
         }
 
         public void SetUserDetails(string author, string email, string school)
@@ -41,7 +47,7 @@ namespace PrideNix.MyFilms.Gallery
             client = new WebClient();
             foreach (var field in new[] { Tuple.Create("title", title), Tuple.Create("description", description), Tuple.Create("tags", tags),
                 Tuple.Create("author", author), Tuple.Create("email", email), Tuple.Create("school", school) })
-                client.QueryString[field.Item1] = field.Item2 ?? "";
+                client.QueryString[field.Item1] = field.Item2 != null ? field.Item2 : "";
             client.UploadProgressChanged += (s, e) =>
             {
                 if (UploadProgressChanged != null && e.TotalBytesToSend > 0)

@@ -44,7 +44,8 @@ namespace ZuiOSLib
             }
             this.liveImageRaw = image;
             this.needToFlipY = needToFlipY;
-            ImageUpdated?.Invoke(this, EventArgs.Empty);
+            if (ImageUpdated != null)
+                ImageUpdated(this, EventArgs.Empty);
         }
 
         public void ClearImage()
@@ -56,7 +57,8 @@ namespace ZuiOSLib
                 this.theImage = null;
                 this.liveImageRaw = null;
             }
-            ImageUpdated?.Invoke(this, EventArgs.Empty);
+            if (ImageUpdated != null)
+                ImageUpdated(this, EventArgs.Empty);
         }
 
         /// <summary>A copy of the live image and the chroma keys set for it; null before the first image.</summary>

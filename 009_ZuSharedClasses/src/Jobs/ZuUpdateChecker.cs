@@ -60,8 +60,8 @@ namespace ZuiOSLib
         {
             get
             {
-                return new AppBaseSettings.ModifyRegistry.ModifyRegistry(Registry.LocalMachine).Read("UpdateURL")
-                    ?? new Uri(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Updates", "UpdateInfo.xml")).AbsoluteUri;
+                string url = new AppBaseSettings.ModifyRegistry.ModifyRegistry(Registry.LocalMachine).Read("UpdateURL");
+                return url != null ? url : new Uri(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Updates", "UpdateInfo.xml")).AbsoluteUri;
             }
         }
 
@@ -97,12 +97,15 @@ namespace ZuiOSLib
             {
                 if (e.Error != null)
                 {
-                    UpdateCheckError?.Invoke(this, e);
+                    if (UpdateCheckError != null)
+                        UpdateCheckError(this, e);
                     return;
                 }
                 UpdateInfo info = e.Result as UpdateInfo;
                 UpdateCheckCompleteEventArgs args = new UpdateCheckCompleteEventArgs { UpdateInfo = info, UserPrompted = userPrompted, Error = e.Result as string };
-                (info != null ? UpdateCheckComplete : UpdateCheckFailed)?.Invoke(this, args);
+                EventHandler<UpdateCheckCompleteEventArgs> handler = info != null ? UpdateCheckComplete : UpdateCheckFailed;
+                if (handler != null)
+                    handler(this, args);
             };
             worker.RunWorkerAsync();
         }

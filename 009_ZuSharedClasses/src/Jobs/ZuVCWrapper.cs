@@ -27,7 +27,7 @@ namespace ZuVCWrapper
         /// <summary>ffmpegFolder: where ffmpeg.exe is; null means the folder ffmpegWrapper uses.</summary>
         public ZuVCWrapper(string ffmpegFolder = null)
         {
-            this.ffmpegFolder = ffmpegFolder ?? new ffmpegWrapper().PathToFFMPEG;
+            this.ffmpegFolder = ffmpegFolder != null ? ffmpegFolder : new ffmpegWrapper().PathToFFMPEG;
         }
 
         /// <summary>Raised when the process ends, however it ends.</summary>

@@ -37,7 +37,11 @@ namespace PrideNix.ZuWebActivation
 
         public static string ActivationURL
         {
-            get { return new AppBaseSettings.ModifyRegistry.ModifyRegistry(Registry.LocalMachine).Read("ActivationURL") ?? "http://127.0.0.1:8731/activate/"; }
+            get
+            {
+                string url = new AppBaseSettings.ModifyRegistry.ModifyRegistry(Registry.LocalMachine).Read("ActivationURL");
+                return url != null ? url : "http://127.0.0.1:8731/activate/";
+            }
         }
 
         public void ActivateCodeAsync(string activationCode, string registeredTo, bool upgrade)
@@ -62,7 +66,8 @@ namespace PrideNix.ZuWebActivation
             {
                 if (e.Error != null)
                 {
-                    ValidationError?.Invoke(this, e);
+                    if (ValidationError != null)
+                        ValidationError(this, e);
                     return;
                 }
                 Dictionary<string, string> answer = (Dictionary<string, string>)e.Result;
@@ -76,7 +81,9 @@ namespace PrideNix.ZuWebActivation
                     ExpiryDate = DateTime.TryParseExact(value("ExpiryDate"), "yyyy-MM-dd", CultureInfo.InvariantCulture, DateTimeStyles.None, out expiry) ? expiry : (DateTime?)null,
                     Error = value("Error")
                 };
-                (value("Result") == "Activated" ? ValidationComplete : ValidationFailed)?.Invoke(this, args);
+                EventHandler<ValidationCompleteEventArgs> handler = value("Result") == "Activated" ? ValidationComplete : ValidationFailed;
+                if (handler != null)
+                    handler(this, args);
             };
             worker.RunWorkerAsync();
         }

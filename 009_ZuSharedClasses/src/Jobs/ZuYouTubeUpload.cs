@@ -24,7 +24,13 @@ namespace ZuYouTubeUpload
 
         static string ServiceUrl
         {
-            get { return (ConfigurationManager.AppSettings["YouTubeUploadURL"] ?? Environment.GetEnvironmentVariable("YouTubeUploadURL") ?? "").TrimEnd('/') + "/"; }
+            get
+            {
+                string url = ConfigurationManager.AppSettings["YouTubeUploadURL"];
+                if (url == null)
+                    url = Environment.GetEnvironmentVariable("YouTubeUploadURL");
+                return (url != null ? url : "").TrimEnd('/') + "/";
+            }
         }
 
         public async Task GetCredential(string username)

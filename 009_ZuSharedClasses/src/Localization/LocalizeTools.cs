@@ -12,7 +12,8 @@ namespace ZuiOSLib
 
         public static string GetString(string key)
         {
-            return strings.GetString(key) ?? key.Replace('_', ' ').Trim();
+            string text = strings.GetString(key);
+            return text != null ? text : key.Replace('_', ' ').Trim();
         }
     }
 }
