@@ -58,7 +58,7 @@ namespace ColorPicker
         {
             if(e.TabPage == m_knownColorsTabPage)
                 m_colorList.SelectColor(m_colorPicker.SelectedColor);
-            if (e.TabPage == m_colorTabPage)
+            if (e.TabPage == m_colorTabPage && m_colorList.SelectedItem != null)
                 m_colorPicker.SelectedColor = (Color)m_colorList.SelectedItem;
         }
 
