@@ -45,8 +45,7 @@ namespace PrideNix.Controls.Importing
 
         /// <summary>
         /// One row of dgSounds. Building a row opens the file with MediaFoundationReader, so a file
-        /// it cannot decode throws here, and the caller's catch then stops listing the rest of that
-        /// folder.
+        /// it cannot decode throws here, and the caller logs it and skips that file.
         /// </summary>
         public class SoundFileData
         {
@@ -214,13 +213,14 @@ namespace PrideNix.Controls.Importing
             // throws is logged and skipped.
             System.Threading.Tasks.Task.Factory.StartNew(() =>
             {
+                List<BrowseLocations> drives = new List<BrowseLocations>();
                 foreach (DriveInfo item in System.IO.DriveInfo.GetDrives())
                 {
                     try
                     {
                         if (item.IsReady)
                         {
-                            this.browseLocations.Add(new BrowseLocations()
+                            drives.Add(new BrowseLocations()
                             {
                                 FullPath = item.Name,
                                 DisplayName = item.VolumeLabel + " (" + item.Name + ")"
@@ -232,11 +232,13 @@ namespace PrideNix.Controls.Importing
                         ErrorLog.LogError(ex, "SetupLocations - DriveInfo");
                     }
                 }
+                return drives;
             }).ContinueWith(t =>
             {
-                // Resetting ItemsSource on the UI thread makes the combo box show the drives added
+                // Refreshing the items on the UI thread makes the combo box show the drives added
                 // by the background task; a List gives no change notice by itself.
-                this.cbBrowseLocation.ItemsSource = this.browseLocations;
+                this.browseLocations.AddRange(t.Result);
+                this.cbBrowseLocation.Items.Refresh();
             }, System.Threading.Tasks.TaskScheduler.FromCurrentSynchronizationContext());
         }
 
@@ -407,7 +409,14 @@ namespace PrideNix.Controls.Importing
                         .Contains(o.Extension.Trim(".".ToCharArray())
                         .ToLower())).ToArray())
                 {
-                    this._SoundFileCollection.Add(new SoundFileData(fileInfo));
+                    try
+                    {
+                        this._SoundFileCollection.Add(new SoundFileData(fileInfo));
+                    }
+                    catch (Exception fileEx)
+                    {
+                        ErrorLog.LogError(fileEx, "foldersItem_SelectedItemChanged");
+                    }
                 }
             }
             catch (Exception ex)
@@ -486,6 +495,11 @@ namespace PrideNix.Controls.Importing
                 catch (Exception ex)
                 {
                     ErrorLog.LogError(ex, "Create MediaFoundationReader", filename);
+                    if (this.reader != null)
+                    {
+                        this.reader.Dispose();
+                        this.reader = null;
+                    }
                 }
             }
 
