@@ -327,6 +327,9 @@ namespace PrideNix.Controls.Importing {
 				}
 			} catch (Exception ex) {
 				MessageBox.Show(ex.Message);
+				btnImport.IsEnabled = true;
+				dgRemoteItems.IsEnabled = true;
+				sckPanelCameras.IsEnabled = true;
 				return;
 			}
 
@@ -384,6 +387,7 @@ namespace PrideNix.Controls.Importing {
 					bl.DisplayName = System.IO.Path.GetFileNameWithoutExtension(dlg.FileName);
 					bl.FullPath = dlg.FileName;
 					this.browseLocations.Add(bl);
+					this.cbBrowseLocation.Items.Refresh();
 					// Selecting the new entry raises SelectionChanged again, but its FullPath is
 					// set, so the picker does not reopen.
 					this.cbBrowseLocation.SelectedIndex = this.browseLocations.Count - 1;
