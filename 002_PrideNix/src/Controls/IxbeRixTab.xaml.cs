@@ -155,12 +155,12 @@ namespace PrideNix.Controls
 
 			// In any other state the active tool is deselected before the buttons are set.
 			DeselectTool();
-			btnRubber.IsEnabled = true;
-			btnBrush.IsEnabled = true;
-			btnSelection.IsEnabled = true;
-			btnFill.IsEnabled = true;
-			btnSprite.IsEnabled = true;
-			btnShape.IsEnabled = true;
+			btnRubber.IsEnabled = false;
+			btnBrush.IsEnabled = false;
+			btnSelection.IsEnabled = false;
+			btnFill.IsEnabled = false;
+			btnSprite.IsEnabled = false;
+			btnShape.IsEnabled = false;
 		}
 
 		#region ShowControllers
