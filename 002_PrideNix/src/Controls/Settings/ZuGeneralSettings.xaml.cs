@@ -332,7 +332,8 @@ namespace PrideNix.Controls.Settings
             theInterfaceSettings.AutoSaveProjectOnChange = chkAutoSaveOnChange.IsChecked.Value;
             double auto = 5;
             // The interval comes from the up-down control's text.
-            double.TryParse(tbAutoSaveMins.Text, out auto);
+            if (!double.TryParse(tbAutoSaveMins.Text, out auto))
+                auto = theInterfaceSettings.AutosaveFrequencyMins;
             theInterfaceSettings.AutosaveFrequencyMins = auto;
 
             theInterfaceSettings.DrawPlayCursorWhilstPlaying = chkDrawPlayCursor.IsChecked.Value;
@@ -341,9 +342,11 @@ namespace PrideNix.Controls.Settings
             ZuiOSLib.PrideNixProject.theProject.DefaultBackgroundColour = new ZuGraphics.ZuColor(colBtnBackgroundColour.SelectedColor.Value);
 
             double ar = theInterfaceSettings.AspectRatioHeight;
-            double.TryParse(tbARHeight.Text, out ar);
+            if (!double.TryParse(tbARHeight.Text, out ar))
+                ar = theInterfaceSettings.AspectRatioHeight;
             double arW = theInterfaceSettings.AspectRatioWidth;
-            double.TryParse(tbARWidth.Text, out arW);
+            if (!double.TryParse(tbARWidth.Text, out arW))
+                arW = theInterfaceSettings.AspectRatioWidth;
             theInterfaceSettings.LiveVideoMode = (ZuiOSLib.InterfaceSettings.DisplayLiveVideoMode)cbShowLiveVideo.SelectedIndex;
 
             var resMode=(ZuGraphics.ZuImageTools.ResizeImageMode)cbNonConformingImages.SelectedIndex;
@@ -363,7 +366,8 @@ namespace PrideNix.Controls.Settings
             
             theInterfaceSettings.GreenPlackBackButtonAction = psGreenButton.GetSettings();
             theInterfaceSettings.LoopPlayback=chkLoop.IsChecked.Value;
-            theInterfaceSettings.PauseBeforeLoopSeconds = tbLoopPause.Value.Value;
+            if (tbLoopPause.Value.HasValue)
+                theInterfaceSettings.PauseBeforeLoopSeconds = tbLoopPause.Value.Value;
 
             // Clip sizes derived from the film view window are recalculated once all the new
             // settings are in place.
