@@ -22,9 +22,10 @@ namespace PrideNix.Controls.Settings
             // The combo item order must match PlayAction's numeric values, since the index is cast
             // directly.
             pla.PlackbackAction = (ZuiOSLib.PlayAction)this.cbPlayAction.SelectedIndex;
-            // Value is nullable; if the user clears the box, .Value throws
-            // InvalidOperationException.
-            pla.PreviewFrames = this.tbPreviewFrames.Value.Value;
+            // Value is nullable; if the user clears the box, the default PreviewFrames
+            // of the new PlayButtonAction is kept.
+            if (this.tbPreviewFrames.Value.HasValue)
+                pla.PreviewFrames = this.tbPreviewFrames.Value.Value;
             return pla;
         }
         public void Setup(ZuiOSLib.PlayButtonAction plbuttonAction)
