@@ -93,7 +93,8 @@ namespace PrideNix.Controls.TitlesTabs
 
 		void b_MouseLeave(object sender, MouseEventArgs e)
 		{
-			((ZuPresetStyleTableEntry)sender).Background = null;
+			var entry = (ZuPresetStyleTableEntry)sender;
+			entry.Background = entry.Selected ? Brushes.Blue : null;
 		}
 
 		void b_MouseEnter(object sender, MouseEventArgs e)
