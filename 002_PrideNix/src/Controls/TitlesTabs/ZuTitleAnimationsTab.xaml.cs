@@ -149,7 +149,7 @@ namespace PrideNix.Controls.TitlesTabs
 					// letter. With maximum 15, 1 frame per letter gives slider value 15, and 15
 					// frames gives 1.
 					sliderAnimationSpeed.Value = sliderAnimationSpeed.Maximum - tb.TypeOutFramesPerLetter + 1;
-					typeOutExampleTitle.TextBoxes[0].TypeOutFramesPerLetter = (int)sliderAnimationSpeed.Value;
+					typeOutExampleTitle.TextBoxes[0].TypeOutFramesPerLetter = (int)(sliderAnimationSpeed.Maximum - sliderAnimationSpeed.Value) + 1;
 
 					typeOutExampleTitle.EntranceEffect = ZuTitle.TitleEffects.kZuTitleEffectNone;
 					typeOutExampleTitle.ExitEffect = ZuTitle.TitleEffects.kZuTitleEffectNone;
