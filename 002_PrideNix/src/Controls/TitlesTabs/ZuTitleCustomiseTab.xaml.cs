@@ -98,19 +98,21 @@ namespace PrideNix.Controls.TitlesTabs
         #endregion
 
         /// <summary>
-        /// Text that doesn't parse leaves newval at zero, because TryParse writes zero on failure,
-        /// and zero is still sent to SetFontSize. Parsed values outside 2..100 also reach the
+        /// Text that doesn't parse leaves newval at the slider's current value, which is still
+        /// sent to SetFontSize. Parsed values outside 2..100 also reach the
         /// helper, but they do not move the slider.
         /// </summary>
         private void tbFontSize_TextChanged(object sender, TextChangedEventArgs e)
         {
             double newval;
+            double parsed;
 
             newval = sliderFontSize.Value;
 
             if (sliderFontSize != null &&
-                double.TryParse(tbFontSize.Text, out newval))
+                double.TryParse(tbFontSize.Text, out parsed))
             {
+                newval = parsed;
                 if (newval >= sliderFontSize.Minimum && newval <= sliderFontSize.Maximum)
                 {
                     sliderFontSize.Value = newval;
