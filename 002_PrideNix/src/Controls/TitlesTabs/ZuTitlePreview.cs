@@ -90,6 +90,8 @@ namespace PrideNix.Controls.TitlesTabs
             
             base.OnRenderSizeChanged(sizeInfo);
             
+            tbImags = null;
+            
             Refresh();
         }
         
