@@ -79,6 +79,7 @@ namespace PrideNix.Controls
                     imgButtonLabels.Stretch = System.Windows.Media.Stretch.None;
                     imgButtonLabels.Source = ZuiOSLib.LocalizeTools.SoundsLabel.Img;
                     }
+                contentsPanel = null;
                 scrollProjectSounds.Content = imgButtonLabels;
                 }
             else
