@@ -41,20 +41,30 @@ namespace PrideNix.Controls
 
 			loaded = true;
 
-			PrideNixProject.theProject.FrameCaptured += (AnimationFrame fr) => 
-			{
-				// Shows the full count still needed after a capture, e.g. 3 required steady shots
-				// shows 4.
-				lblSteadyShots.Content = (ZuAutoCapture.Instance.AutoCapRequiredNumberSteadyShots+1).ToString();
-			};
+			SubscribeProjectFrameCaptured();
 
 			PrideNixProject.SetProjectDelegates += PrideNixProject_SetProjectDelegates;
 
 		}
 
+		private void SubscribeProjectFrameCaptured()
+		{
+			if (PrideNixProject.theProject == null)
+				return;
+			PrideNixProject.theProject.FrameCaptured -= Project_FrameCaptured;
+			PrideNixProject.theProject.FrameCaptured += Project_FrameCaptured;
+		}
+
+		private void Project_FrameCaptured(AnimationFrame fr)
+		{
+			// Shows the full count still needed after a capture, e.g. 3 required steady shots
+			// shows 4.
+			lblSteadyShots.Content = (ZuAutoCapture.Instance.AutoCapRequiredNumberSteadyShots+1).ToString();
+		}
+
 		void PrideNixProject_SetProjectDelegates(object sender, EventArgs e)
 		{
-			
+			SubscribeProjectFrameCaptured();
 		}
 
 		void Instance_OnNumberSteadyShotsChanged(object sender, EventArgs e)
