@@ -413,12 +413,14 @@ namespace PrideNix.Controls
         }
 		
 		/// <summary>
-		/// Selection happens on mouse up, with a position relative to this canvas. The Enabled flag
-		/// is not checked here.
+		/// Selection happens on mouse up, with a position relative to this canvas. Clicks are
+		/// ignored while Enabled is false.
 		/// </summary>
 		protected override void OnMouseUp (System.Windows.Input.MouseButtonEventArgs e)
 		{
 			base.OnMouseUp (e);
+			if (!Enabled)
+				return;
 			PointF location = (PointF)e.GetPosition(this);
 			
 			SelectColour(location, false);
