@@ -284,7 +284,8 @@ namespace PrideNix.Controls
 				// The continuation disposes the loaded image straight after handing it to the
 				// layer, so the layer must not need the image object after SetImageToLayer
 				// returns.
-				imgToDisplay.Dispose();
+				if (imgToDisplay != null)
+					imgToDisplay.Dispose();
 				imgToDisplay = null;
 				if (onComplete != null)
 					onComplete();
@@ -330,8 +331,8 @@ namespace PrideNix.Controls
 				// the live view and faded frame go 5 and 6 above the capture track.
 				int zPosition = (fc.Length - i) * 10;
 
-				// The layer list only grows. A null slot past its end gets no entry unless the
-				// drawing tool needs one, so later indexes can shift against fc.
+				// The layer list only grows. A null slot past its end gets an empty entry, or a
+				// drawing layer when the drawing tool needs one, so indexes stay aligned with fc.
 				if (hlper.videoTrackLayers.Count <= i)
 				{
 					ZuiOSLib.VideoTrackLayer vtl = new VideoTrackLayer();
@@ -350,6 +351,10 @@ namespace PrideNix.Controls
 					else if (drawFullDrawingToolFilmView)//just add drawing layer;
 					{
 						vtl.DrawingLayer = AddNewLayer(zPosition + 1);
+						hlper.videoTrackLayers.Add(vtl);
+					}
+					else
+					{
 						hlper.videoTrackLayers.Add(vtl);
 					}
 				}
@@ -1061,9 +1066,9 @@ namespace PrideNix.Controls
 
 		public void UpdateZoom(double zoomAmount)
 		{
-			// dScale is based on the difference between zooms, not their ratio: going from 1 to
-			// 1.5 gives 1.5, but from 2 to 2.5 also gives 1.5.
-			double dScale = 1 + (zoomAmount - lastZoom);
+			// dScale is the ratio between zooms: going from 1 to 1.5 gives 1.5, and from 2 to
+			// 2.5 gives 1.25.
+			double dScale = lastZoom > 0 ? zoomAmount / lastZoom : 1;
 			lastZoom = zoomAmount;
 			// The new offset scales the old one and adds half the growth of the viewport, so the
 			// view grows about its centre.
@@ -1105,9 +1110,8 @@ namespace PrideNix.Controls
 				inSizeF = (SizeF)this.RenderSize;
 
 
-				// This call reads hlper.CurrentDisplayLayer.Mapping without the null check made
-				// above.
-				var g = PrideNixProject.theProject.GetCurrentSelectionImage(inSizeF, this.RenderSize.Width / 640.0, (PointF)Mouse.GetPosition(this), hlper.CurrentDisplayLayer.Mapping);
+				// Without a current display layer an identity mapping is passed.
+				var g = PrideNixProject.theProject.GetCurrentSelectionImage(inSizeF, this.RenderSize.Width / 640.0, (PointF)Mouse.GetPosition(this), hlper.CurrentDisplayLayer != null ? hlper.CurrentDisplayLayer.Mapping : new ZuMatrix());
 
 				if (g == null)
 					return;
