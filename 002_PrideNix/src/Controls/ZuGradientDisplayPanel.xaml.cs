@@ -24,7 +24,12 @@ namespace PrideNix.Controls
 
         //Properties
         public static readonly DependencyProperty GradientModeProperty =
-            DependencyProperty.Register("GradientMode", typeof(GradientModes), typeof(ZuGradientDisplayPanel), new UIPropertyMetadata(GradientModes.Linear));
+            DependencyProperty.Register("GradientMode", typeof(GradientModes), typeof(ZuGradientDisplayPanel), new UIPropertyMetadata(GradientModes.Linear, OnGradientModeChanged));
+
+        private static void OnGradientModeChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            ((ZuGradientDisplayPanel)d).UpdateBackground();
+        }
 
         ZuColor topColor = ZuColor.Blue;
         public ZuColor TopColor
@@ -68,8 +73,8 @@ namespace PrideNix.Controls
         public GradientModes GradientMode
         {
             get { return (GradientModes)GetValue(GradientModeProperty); }
-            // Only this wrapper redraws. Values set by binding, style or XAML go straight through
-            // SetValue and leave the background as it was.
+            // Values set by binding, style or XAML go straight through SetValue; the change
+            // callback redraws the background for them as well.
             set
             {
                 SetValue(GradientModeProperty, value);
@@ -96,7 +101,7 @@ namespace PrideNix.Controls
                 // already hold at least two stops.
                 if (!((gradientPanel.Background) is LinearGradientBrush))
                 {
-                    gradientPanel.Background = new LinearGradientBrush();
+                    gradientPanel.Background = new LinearGradientBrush(topColor.BaseColor, bottomColor.BaseColor, new Point(0, 0), new Point(0, 1));
                 }
                 ((LinearGradientBrush)gradientPanel.Background).GradientStops[0].Color = topColor.BaseColor;
                 ((LinearGradientBrush)gradientPanel.Background).GradientStops[1].Color = bottomColor.BaseColor;
