@@ -46,6 +46,7 @@ namespace PrideNix.Controls
 
         void ZuMainTab_Loaded(object sender, RoutedEventArgs e)
         {
+            Loaded -= ZuMainTab_Loaded;
             DoSetup();
         }
 
