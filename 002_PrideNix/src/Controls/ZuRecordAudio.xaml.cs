@@ -289,6 +289,15 @@ namespace PrideNix.Controls
 			}
 			catch (Exception exc)
 			{
+				if (capture != null)
+				{
+					capture.Dispose();
+					capture = null;
+				}
+				PrideNixProject.theProject.TheInterfaceSettings.bMute = false;
+				lblMeterText.Content = "";
+				btnRecord.Selected = false;
+				btnPlay.IsEnabled = true;
 				System.Windows.MessageBox.Show(exc.Message);
 			}
 		}
@@ -349,9 +358,16 @@ namespace PrideNix.Controls
 			
 			
 
-			var defaultDevice = enumarator.GetDefaultAudioEndpoint(DataFlow.Capture, Role.Console);
+			MMDevice defaultDevice = null;
+			try
+			{
+				defaultDevice = enumarator.GetDefaultAudioEndpoint(DataFlow.Capture, Role.Console);
+			}
+			catch (Exception)
+			{
+			}
 			// Null if the default device is not among the active capture endpoints.
-			SelectedDevice = CaptureDevices.FirstOrDefault(c => c.ID == defaultDevice.ID);
+			SelectedDevice = defaultDevice == null ? null : CaptureDevices.FirstOrDefault(c => c.ID == defaultDevice.ID);
 
             cbDevices.ItemsSource = CaptureDevices;
             cbDevices.SelectedItem = SelectedDevice;
@@ -407,6 +423,11 @@ namespace PrideNix.Controls
                 // Recording is disabled during playback and enabled again when playback stops.
                 btnRecord.IsEnabled = false;
                 Play();
+                if (!btnPlay.Selected)
+                {
+                    btnRecord.IsEnabled = true;
+                    return;
+                }
                 if (!PrideNixProject.theProject.IsPlaying)
                 {
 
@@ -482,6 +503,17 @@ namespace PrideNix.Controls
             catch (Exception er)
             {
                 ErrorLog.LogError(er, "meter stream volume");
+                if (player != null)
+                {
+                    player.Dispose();
+                    player = null;
+                }
+                if (file != null)
+                {
+                    file.Dispose();
+                    file = null;
+                }
+                return;
             }
             btnPlay.Selected = true;
 
