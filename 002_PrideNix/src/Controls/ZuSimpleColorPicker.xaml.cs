@@ -28,8 +28,8 @@ namespace PrideNix.Controls
                 PrideNixProject.theProject.GetBrushBackgroundColor += () =>
                 {
                     // Off the UI thread the picker cannot be read, so a fixed fallback colour is
-                    // returned. The UI thread path calls .Value and needs a selected colour.
-                    if (this.Dispatcher.CheckAccess())
+                    // returned. The UI thread path returns the same fallback when nothing is selected.
+                    if (this.Dispatcher.CheckAccess() && this.fillColorPicker.SelectedColor.HasValue)
                     {
                         return new ZuColor(this.fillColorPicker.SelectedColor.Value);
                     }
@@ -41,7 +41,7 @@ namespace PrideNix.Controls
 
                 PrideNixProject.theProject.GetBrushForegroundColor += () =>
                 {
-                    if (this.Dispatcher.CheckAccess())
+                    if (this.Dispatcher.CheckAccess() && this.brushColourPicker.SelectedColor.HasValue)
                     {
                         return new ZuColor(this.brushColourPicker.SelectedColor.Value);
                     }
