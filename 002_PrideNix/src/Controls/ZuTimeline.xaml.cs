@@ -112,6 +112,12 @@ namespace PrideNix.Controls
         private void AutoScroll()
         {
             System.Windows.Point p = Mouse.GetPosition(this);
+            if (!IsMouseCaptured)
+            {
+                lastScrollPos = p;
+                autoscrollpending = false;
+                return;
+            }
             // Both the current and the previous position must be beyond the right edge. A single
             // sample outside the control therefore never scrolls, and moving back toward the
             // control stops the loop.
