@@ -41,7 +41,8 @@ namespace PrideNix.Controls
 
         private void MainWindow_PreviewMouseDown(object sender, MouseButtonEventArgs e)
         {
-            StopEditingTitle();
+            if (!tbFilmName.IsMouseOver)
+                StopEditingTitle();
         }
         private void TbFilmName_PreviewMouseDown(object sender, MouseButtonEventArgs e)
         {
@@ -80,8 +81,10 @@ namespace PrideNix.Controls
         void syncDisplayWindow_Closed(object sender, EventArgs e)
         {
             // Clearing the reference lets the next ShowSyncStatus open a new window.
-            syncDisplayWindow.ClearContents();
-            syncDisplayWindow = null;
+            var closedWindow = (ZuAlertView)sender;
+            closedWindow.ClearContents();
+            if (syncDisplayWindow == closedWindow)
+                syncDisplayWindow = null;
             if (SyncDisplayClosed != null)
                 SyncDisplayClosed(this, null);
         }
