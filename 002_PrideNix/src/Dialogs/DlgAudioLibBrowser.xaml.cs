@@ -99,13 +99,14 @@ namespace PrideNix.Dialogs
       // drive that throws is logged and skipped, so the rest are still listed.
       Task.Factory.StartNew(() =>
       {
+        var drives = new List<BrowseLocations>();
         foreach (DriveInfo d in DriveInfo.GetDrives())
         {
           try
           {
             if (d.IsReady == true)
             {
-              browseLocations.Add(new BrowseLocations() { FullPath = d.Name, DisplayName = d.VolumeLabel + " (" + d.Name + ")" });
+              drives.Add(new BrowseLocations() { FullPath = d.Name, DisplayName = d.VolumeLabel + " (" + d.Name + ")" });
             }
           }
           catch (Exception ex)
@@ -113,9 +114,11 @@ namespace PrideNix.Dialogs
             ZuiOSLib.ErrorLog.LogError(ex, "SetupLocations - DriveInfo");
           }
         }
+        return drives;
       }).ContinueWith(t =>
       {
-        cbBrowseLocation.ItemsSource = browseLocations;
+        browseLocations.AddRange(t.Result);
+        cbBrowseLocation.Items.Refresh();
       }, TaskScheduler.FromCurrentSynchronizationContext());
     }
 
@@ -246,9 +249,16 @@ namespace PrideNix.Dialogs
         FileInfo[] filesInDirectory = dirInfo.GetFiles().Where(o => ZuiOSLib.PrideNixProject.AudioExtension.Contains(o.Extension.Trim(".".ToCharArray()).ToLower())).ToArray();
           foreach (FileInfo fSounds in filesInDirectory)
           {
-            // Each file is opened to read its length, so one unreadable file throws, the catch
-            // below runs, and the rest of the folder is not listed.
-            SoundFileCollection.Add(new SoundFileData(fSounds));
+            // Each file is opened to read its length; an unreadable file is logged and skipped,
+            // and the rest of the folder is still listed.
+            try
+            {
+              SoundFileCollection.Add(new SoundFileData(fSounds));
+            }
+            catch (Exception ex)
+            {
+              ZuiOSLib.ErrorLog.LogError(ex, "foldersItem_SelectedItemChanged", fSounds.FullName);
+            }
           }
         
       }
@@ -357,12 +367,17 @@ namespace PrideNix.Dialogs
           reader = new MediaFoundationReader(fileName);
 
           lastPlayed = fileName;
-          // If Init throws, reader is left set while the player was never set up with it.
+          // If Init throws, the reader is released below so nothing is played.
           wavePlayer.Init(reader);
         }
         catch (Exception ex)
         {
           ZuiOSLib.ErrorLog.LogError(ex, "Create MediaFoundationReader", fileName);
+          if (reader != null)
+          {
+            reader.Dispose();
+            reader = null;
+          }
         }
       }
       if (reader == null)
