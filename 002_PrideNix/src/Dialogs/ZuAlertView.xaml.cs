@@ -174,7 +174,9 @@ namespace PrideNix.Dialogs
 			if (animateSizeChanges)
 			{
 				Size desiredSize = sizeFromContents( (UserControl)sender );
-				AnimateHeightChange( desiredSize.Height );
+				// An unset explicit Height (NaN) gives no target height, so nothing is animated.
+				if( !double.IsNaN( desiredSize.Height ) )
+					AnimateHeightChange( desiredSize.Height );
 			}
 		}
 
@@ -183,6 +185,7 @@ namespace PrideNix.Dialogs
 			// Detaching the content on close lets the same UserControl be placed in another dialog
 			// afterwards.
 			ClearContents();
+			Owner.LocationChanged -= Owner_LocationChanged;
 			Owner.Focus();
 		}
 
@@ -243,12 +246,12 @@ namespace PrideNix.Dialogs
 
 			// adjust for dpi
 			Point loc = Owner.PointToScreen(new Point(r.Left, r.Top));
-			// PointToScreen returns device pixels, which this scales by DPI/96. At 144 DPI a point
-			// at 400 becomes 600.
+			// PointToScreen returns device pixels, which this scales by 96/DPI. At 144 DPI a point
+			// at 600 becomes 400.
 			using (System.Drawing.Graphics g = System.Drawing.Graphics.FromHwnd( IntPtr.Zero ) )
 			{
-				loc.X = (int)( loc.X * g.DpiX / 96 );
-				loc.Y = (int)( loc.Y * g.DpiY / 96 );
+				loc.X = (int)( loc.X * 96 / g.DpiX );
+				loc.Y = (int)( loc.Y * 96 / g.DpiY );
 			}
 
 			Top = loc.Y;
@@ -526,6 +529,12 @@ namespace PrideNix.Dialogs
 				Cursor = Cursors.SizeNS;
 
 			Point pt = PointToScreen( mousePos );
+			// convert device pixels to 96-DPI units to match Left and Top
+			using (System.Drawing.Graphics g = System.Drawing.Graphics.FromHwnd( IntPtr.Zero ) )
+			{
+				pt.X = pt.X * 96 / g.DpiX;
+				pt.Y = pt.Y * 96 / g.DpiY;
+			}
 
 			// this is under the assumption that when left button is pressed, borderPath has been captured,
 			// but the border could slip away
