@@ -701,6 +701,7 @@ namespace PrideNix.Dialogs
                     // SelectionChanged, which loads that folder. An existing entry is not
                     // duplicated, but index 0 is still selected.
                     addLocationIfNotExists(loc, 0);
+                    cbBrowseLocation.Items.Refresh();
 
                     cbBrowseLocation.SelectedIndex = 0;
                 }
