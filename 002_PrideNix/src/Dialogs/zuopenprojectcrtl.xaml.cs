@@ -259,6 +259,7 @@ namespace PrideNix.Dialogs
                     // The new entry is appended after the picker entry, so it lands at the last
                     // index; selecting it raises SelectionChanged and loads its projects.
                     browseLocations.Add(bl);
+                    cbBrowseLocation.Items.Refresh();
                     cbBrowseLocation.SelectedIndex = browseLocations.Count - 1;
                 }
             }
@@ -276,7 +277,18 @@ namespace PrideNix.Dialogs
             // rereading the disk.
             projectsList.Clear(); 
 
-            foreach (var s in System.IO.Directory.GetDirectories(folder))
+            string[] folders;
+            try
+            {
+                folders = System.IO.Directory.GetDirectories(folder);
+            }
+            catch (Exception ex)
+            {
+                ZuiOSLib.ErrorLog.LogError(ex, "Load project list", new string[] { folder });
+                folders = new string[0];
+            }
+
+            foreach (var s in folders)
             {
                 try
                 {
