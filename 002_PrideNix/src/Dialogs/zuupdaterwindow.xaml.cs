@@ -141,7 +141,7 @@ namespace PrideNix.Dialogs
         {
             double bytesIn = double.Parse(e.BytesReceived.ToString());
             double totalBytes = double.Parse(e.TotalBytesToReceive.ToString());
-            double percentage = bytesIn / totalBytes * 100;
+            double percentage = totalBytes > 0 ? bytesIn / totalBytes * 100 : 0;
 
             this.pbDowload.Value = int.Parse(Math.Truncate(percentage).ToString());
             TaskbarItemInfo.ProgressState = TaskbarItemProgressState.Normal;
