@@ -466,7 +466,7 @@ namespace PrideNix
 						Filter newFilter = foundDevices[0];
 						// Live view restarts automatically only when the new device is the camera
 						// this project last used. Any other new camera is left alone.
-						if (ZuiOSLib.PrideNixProject.theProject.TheInterfaceSettings.LastUsedCameraMonikerString == newFilter.MonikerString)
+						if (ZuiOSLib.PrideNixProject.theProject != null && ZuiOSLib.PrideNixProject.theProject.TheInterfaceSettings.LastUsedCameraMonikerString == newFilter.MonikerString)
 						{
 							// set new camera
 							ZuCamController.CamControl.SetupForBestCamera();
@@ -827,8 +827,10 @@ namespace PrideNix
 			ZuiOSLib.PrideNixProject.theProject.UpdateAnimationLength();
 			RefreshDisplay(ZuiOSLib.RefreshFilmViewMode.FullRefresh);
 
+			((MenuItem)(mainMenu.Items[0])).Items.Remove(RecentFileList);
 			this.mainMenu.Items.Clear();
 			AddMenuItems(this.mainMenuController.MenuItems, this.mainMenu);
+			((MenuItem)(mainMenu.Items[0])).Items.Insert(((MenuItem)(mainMenu.Items[0])).Items.Count-1, RecentFileList);
 
 			ZuiOSLib.PrideNixProject.theProject.UpdateDerivedVideoClipSizes((ZuGraphics.Size)ZuiOSLib.PrideNixProject.theProject.GetFilmViewWindowSize());
 
@@ -1439,6 +1441,8 @@ namespace PrideNix
 			else
 			{
 				e.Cancel = true;
+				if (this.badbadMemoryTimer != null)
+					this.badbadMemoryTimer.Start();
 			}
 		}
 
@@ -2257,6 +2261,12 @@ namespace PrideNix
 							// Choosing No leaves the project open and returns false.
 							return CloseProject();
 						}
+						// The project stays open, so what the close took down comes back.
+						this.closingProject = false;
+						this.wholeScreenGrid.Visibility = Visibility.Visible;
+						if (ZuCamController.CamControl != null)
+							ZuCamController.CamControl.SetupForBestCamera();
+						return false;
 					}
 				}
 				else
