@@ -303,6 +303,11 @@ namespace PrideNix
             helpTitle.Text = LC.gs("_Click_on_a_question_mark_or_watch_the_video");
             helpDescription.Text = "";
             helpReferenceImageView.Source = null;
+            if (lastShownHelpItem != null)
+            {
+                lastShownHelpItem.ShowQMark();
+                lastShownHelpItem = null;
+            }
         }
 
         private void PlayVideo()
@@ -466,10 +471,10 @@ namespace PrideNix
             else
             {
                 // Update layout.
-                Helpers.PositionElementToRect(helpInfoDisplay, fRect);
+                Helpers.PositionElementToRect(helpInfoDisplayBorder, fRect);
                 Helpers.PositionElementToRect(btnClose2, closeBtnRect);
                 Helpers.PositionElementToRect(helpTitle, displayTitleRect);
-                Helpers.PositionElementToRect(helpReferenceImageView, overlayCloseBtnRect2);
+                Helpers.PositionElementToRect(helpImageHolder, overlayCloseBtnRect2);
                 Helpers.PositionElementToRect(btnClose, closeBtnRectFinal);
                 Helpers.PositionElementToRect(btnVideo, instructionVideoBtnRectFinal);
             }
