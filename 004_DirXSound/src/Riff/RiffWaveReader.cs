@@ -194,9 +194,15 @@ namespace DirXSound.Riff
 				//--------------------------------------------------------
 				// "data" header                                          |
 				//--------------------------------------------------------
-				do
+				chunkname = Next4chars(m_Reader);
+				while (m_Stream.Position < m_Stream.Length && chunkname != "data")
 				{
-				} while (m_Stream.Position < m_Stream.Length &&  Next4chars(m_Reader) != "data");
+					// The size is read before the position moves; an odd-sized chunk is followed by
+					// one pad byte.
+					long size = m_Reader.ReadUInt32();
+					m_Stream.Position += size + (size & 1);
+					chunkname = Next4chars(m_Reader);
+				}
 
 				// Reaching the end of the stream means no data chunk was found. A data chunk id
 				// that ends exactly at end of file is also reported as missing.
