@@ -219,8 +219,9 @@ namespace DirXSound.MdxDirectSound
 				}
 
 				// Waits with no timeout, so the abort flag is checked only after a notification
-				// arrives; a buffer that has stopped can leave the thread blocked.
+				// arrives or EndDataTransferThread signals the event.
 				m_NotificationEvent.WaitOne( -1, true );
+				if ( m_AbortDataTransfer ) return;
 				// A notification while the cursor is still in the sector about to be written is
 				// skipped, so data that has not played yet is not overwritten.
 				inPlaySector = NotificationInPlaySector();
@@ -248,6 +249,7 @@ namespace DirXSound.MdxDirectSound
 			while(inPlaySector)
 			{
 				m_NotificationEvent.WaitOne( -1, true );
+				if ( m_AbortDataTransfer ) return;
 				inPlaySector = NotificationInPlaySector();
 			}
 
@@ -273,6 +275,7 @@ namespace DirXSound.MdxDirectSound
 			while(!EndOfWaveReached)
 			{
 				m_NotificationEvent.WaitOne( -1, true );
+				if ( m_AbortDataTransfer ) return;
 
 				// get the current play position of the buffer
 				int playPos;
@@ -394,9 +397,12 @@ namespace DirXSound.MdxDirectSound
 			if(m_DataTransferThread.IsAlive)
 			{
 				m_AbortDataTransfer = true;
-				// Join has no timeout, and the thread can be blocked in WaitOne(-1), so Stop or
-				// Dispose can block the caller for as long as no notification arrives.
+				// Signal the event so a thread blocked in WaitOne(-1) wakes, sees the abort flag
+				// and returns before Join.
+				m_NotificationEvent.Set();
 				m_DataTransferThread.Join();
+				// a signal the thread did not take must not wake the next one
+				m_NotificationEvent.Reset();
 			}
 
 			m_DataTransferThread = null;
@@ -562,8 +568,6 @@ namespace DirXSound.MdxDirectSound
 			// stopped.
 			m_SecondaryBuffer.Volume = -10000;
 			UnPause();
-			// This must come after UnPause, because the thread only notices the abort flag after a
-			// notification, and that needs the buffer to be playing.
 			EndDataTransferThread();
 			m_SecondaryBuffer.Stop();
 			m_State = BufferPlayState.Idle;
