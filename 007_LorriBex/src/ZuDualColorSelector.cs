@@ -29,6 +29,7 @@ namespace LorriBex
 			set{
 				lineColour = value;
 				UpdateColorDisplay();
+				Invalidate();
 			}
 		}
 		private System.Drawing.Color fillColour = Color.Red;
@@ -40,6 +41,7 @@ namespace LorriBex
 			set{
 				fillColour = value;
 				UpdateColorDisplay();
+				Invalidate();
 			}
 		}
 		[Category("Appearance"),Description("Active Colour")]
@@ -103,9 +105,9 @@ namespace LorriBex
 		private System.Drawing.Rectangle bottomTab;
 		private int cornerRad = 7;
 		
-		static private IxbeRix.ZuImagePathEffects mainAreaImage;
-		static private IxbeRix.ZuImagePathEffects topTabImage;
-		static private IxbeRix.ZuImagePathEffects bottomTabImage;
+		private IxbeRix.ZuImagePathEffects mainAreaImage;
+		private IxbeRix.ZuImagePathEffects topTabImage;
+		private IxbeRix.ZuImagePathEffects bottomTabImage;
 		
 		
 		private CurrentColorMode _currentMode = CurrentColorMode.FillColour;
