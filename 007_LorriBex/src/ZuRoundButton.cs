@@ -718,6 +718,9 @@ namespace LorriBex
 
 
 
+            this.MouseEnter += new EventHandler(ZuImageButton_MouseEnter);
+            this.MouseLeave += new EventHandler(ZuImageButton_MouseLeave);
+            this.PreviewKeyDown += new PreviewKeyDownEventHandler(ZuImageButton_PreviewKeyDown);
             this.LostFocus += new EventHandler(ZuImageButton_LostFocus);
             this.GotFocus += new EventHandler(ZuImageButton_GotFocus);
 
