@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel;
+using System.Linq;
 using System.Windows.Forms;
 
 using IxbeRix;
@@ -48,8 +49,8 @@ namespace LorriBex
             // Pressing the already selected button does nothing and raises no event.
             if (btn.Selected) return;
 
-            // Assumes every child is a ZuRoundButton; any other control makes the cast throw.
-            foreach (ZuRoundButton eachbtn in this.Controls)
+            // Only ZuRoundButton children take part; other controls are skipped.
+            foreach (ZuRoundButton eachbtn in this.Controls.OfType<ZuRoundButton>())
             {
                 if (eachbtn.Selected && eachbtn != btn)
                 {
@@ -62,7 +63,7 @@ namespace LorriBex
         }
         public void SelectButton(ZuRoundButton sbtn)
         {
-            foreach (ZuRoundButton btn in this.Controls)
+            foreach (ZuRoundButton btn in this.Controls.OfType<ZuRoundButton>())
             {
                 if (btn.Selected && btn != sbtn)
                 {
@@ -87,7 +88,7 @@ namespace LorriBex
                 ZuRoundButton selBtnNow = sender as ZuRoundButton;
                 if (selBtnNow.Selected)
                 {
-                    foreach (ZuRoundButton btn in this.Controls)
+                    foreach (ZuRoundButton btn in this.Controls.OfType<ZuRoundButton>())
                     {
                         if (btn.Selected && btn != selBtnNow)
                         {
@@ -109,7 +110,7 @@ namespace LorriBex
             // Enum values are assigned from last to first in child order, so the first child gets
             // the last value; extra children keep their Value, extra values are ignored.
             int i = values.Length - 1;
-            foreach (ZuRoundButton btn in this.Controls)
+            foreach (ZuRoundButton btn in this.Controls.OfType<ZuRoundButton>())
             {
                 if (i >= 0)
                     btn.Value = values.GetValue(i--);
@@ -119,7 +120,7 @@ namespace LorriBex
         {
             get
             {
-                foreach (ZuRoundButton btn in this.Controls)
+                foreach (ZuRoundButton btn in this.Controls.OfType<ZuRoundButton>())
                 {
                     if (btn.Selected)
                     {
