@@ -72,7 +72,7 @@ namespace LorriBex
 		public Color BoxColor
 		{
 			get { return _boxColor; }
-			set { _boxColor = value; }
+			set { _boxColor = value; this.GradientColor1 = value; this.GradientColor2 = value; }
 		}
 
 		[DesignerSerializationVisibility(DesignerSerializationVisibility.Content)]
@@ -118,8 +118,8 @@ namespace LorriBex
 			// add contentPanel to this panel
 			this.Controls.Add(contentPanel);
 
-			// These setters run before the panel is sized. The box colour applies only as it
-			// stands at Init time, because setting BoxColor later does not reach the gradient.
+			// These setters run before the panel is sized. The box colour is applied here and
+			// again whenever BoxColor is set later.
 			this.CornerRadius = 2;
 			this.GradientColor1 = _boxColor;
 			this.GradientColor2 = _boxColor;
