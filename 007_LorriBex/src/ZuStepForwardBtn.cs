@@ -75,10 +75,10 @@ namespace LorriBex
                 Matrix m = new Matrix();
                 // A negative X scale mirrors the shape about the Y axis, putting it at negative X.
                 m.Scale(-scaleFactor, scaleFactor);
-				// Translate is prepended by default, so it runs before the mirror: the bounds X is
+				// Translate is prepended by default, so it runs before the mirror: the bounds right edge is
 				// subtracted first, and after mirroring the shape's leftmost point sits at the
 				// origin.
-				m.Translate (-this.CustomPath.GetBounds().X, 0.0f) ;
+				m.Translate (-this.CustomPath.GetBounds().Right, 0.0f) ;
                 this.CustomPath.Transform(m);
                 m.Dispose();
             }
