@@ -537,6 +537,7 @@ namespace LorriBex.WinForms // LorriBex.ZuTabCtrl is the WPF tab control (src/Wp
                     scrollup();
                 } while (curScroll > VScrollMaximum && curScroll != 0);
             }
+            base.OnResize(e);
         }
 
         // define whether or not we are allowed to scroll up
