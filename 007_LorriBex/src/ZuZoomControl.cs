@@ -77,7 +77,7 @@ namespace LorriBex
 
         public void DoUpdate()
         {
-            csZoom.Value = 1000 - (int)(zoomAmount * 100);
+            csZoom.Value = Math.Max(0, 1000 - (int)(zoomAmount * 100));
             lbZoomAmount.Text = ((int)(zoomAmount * 100)).ToString() + "%";
          }
 
@@ -349,7 +349,7 @@ namespace LorriBex
 
             // Zoom is recomputed after clamping, because clamping can change the width.
             zoomAmount = (double)plImage.Width / (double)smZoomWindow.Width;
-            csZoom.Value = 1000 - (int)(zoomAmount * 100);
+            csZoom.Value = Math.Max(0, 1000 - (int)(zoomAmount * 100));
 
             if(ZoomWindowChanged!=null)
                 ZoomWindowChanged(this, null);
@@ -371,7 +371,7 @@ namespace LorriBex
             KeepSmallWindowInView();
 
             zoomAmount = (double)plImage.Width / (double)smZoomWindow.Width;
-            csZoom.Value = 1000 - (int)(zoomAmount * 100);
+            csZoom.Value = Math.Max(0, 1000 - (int)(zoomAmount * 100));
 
             if(ZoomWindowChanged!=null)
                 ZoomWindowChanged(this, null);
