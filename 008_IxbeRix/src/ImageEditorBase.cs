@@ -308,7 +308,7 @@ namespace IxbeRix
         /// <param name="disposeImage">Dispose the memory allocated for the image after it has been pasted?</param>
         public virtual void CommitSelection(Image imgMoveSelection, GraphicsPath SelectionPath, Size DisplaySize, Boolean disposeImage, ZuGraphics.ResizeImageMode reszizeMode)
         {
-            // A null image does nothing, and this method takes no lock on ImageLocker.
+            // A null image does nothing, and the bitmap is drawn under ImageLocker.
             if (imgMoveSelection != null)
             {
                 GraphicsPath imagePath = ScalePathToImage(SelectionPath, DisplaySize, reszizeMode);
@@ -320,11 +320,13 @@ namespace IxbeRix
                     return;
                 Rectangle commitRect = new Rectangle((int)Math.Floor(selectionRec.X), (int)Math.Floor(selectionRec.Y), (int)Math.Ceiling(selectionRec.Width), (int)Math.Ceiling(selectionRec.Height));
 
+                lock (ImageLocker) {
                 Graphics g = Graphics.FromImage(theImage);
                 g.InterpolationMode = InterpolationMode.HighQualityBicubic;
                 g.SmoothingMode = SmoothingMode.HighQuality;
                 g.DrawImage(imgMoveSelection, commitRect.X, commitRect.Y, commitRect.Width, commitRect.Height);
                 g.Dispose();
+                }
                 // Setting the parameter to null only clears the local copy; the caller's reference
                 // still points to the disposed image.
                 if (disposeImage)
