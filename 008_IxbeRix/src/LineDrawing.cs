@@ -50,7 +50,7 @@ namespace IxbeRix
 
 		public override int GetHashCode ()
 		{
-			return base.GetHashCode ();
+			return id.GetHashCode ();
 		}
 		
 		/// <summary>
