@@ -97,7 +97,7 @@ namespace IxbeRix
             set
             {
                 _brushColor = value;
-                if (BrushShapeArray != null)
+                if (BrushShapeArray != null || Shape == BrushShape.Square)
                     CreateBrushImage();
             }
         }
@@ -175,10 +175,11 @@ namespace IxbeRix
         /// </summary>
         public void ClearMagicSourceImage()
         {
-            // Disposes the image but keeps the reference, so a later LoadMagicSourceBitmapData
-            // would use a disposed bitmap.
+            // Disposes the image and drops the reference, so a later LoadMagicSourceBitmapData
+            // returns null until a new source is set.
             if (magicSourceImage != null)
                 magicSourceImage.Dispose();
+            magicSourceImage = null;
         }
 
         /// <summary>
@@ -265,7 +266,7 @@ namespace IxbeRix
                         double magnitudeScale = 0;
                         if (distfromBrushCenter <= radiusSq)
                         {
-                            if (distfromBrushCenter >= fuzzyStart)
+                            if (distfromBrushCenter > fuzzyStart)
                             {
                                 // Maps the fuzzy band onto 0 to 4.7, and the Gaussian falls from 1
                                 // to about e^-11, close to zero, at the edge.
