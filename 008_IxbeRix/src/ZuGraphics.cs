@@ -94,9 +94,10 @@ namespace IxbeRix
             
             var msStream = new System.IO.MemoryStream ();
             msStream.Write (bytes, 0, (int)length);
+            msStream.Position = 0;
             
+            // The Bitmap reads from msStream for as long as it lives, so the stream stays open.
             Bitmap tempBitmap = new Bitmap  (msStream);
-            msStream.Close ();
             
             return tempBitmap;
         }
