@@ -615,7 +615,7 @@ namespace IxbeRix {
                 placeX += OuterBevelOffset + DropShadowDistance;
                 placeY += OuterBevelOffset + DropShadowDistance;
                 if (ShowDropShadow)
-                    g.DrawImage(DropShadowImage, placeX, placeY);
+                    g.DrawImage(DropShadowImage, placeX - DropShadowDistance, placeY - DropShadowDistance);
 
 
                 placeX -= DropShadowDistance;
