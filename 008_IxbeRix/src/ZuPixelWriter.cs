@@ -13,9 +13,8 @@ public class ZuPixelWriter
 	[Obsolete("this is slow")]
 	public static void DrawBrush (Bitmap img, Point pos, ZuBrush brush)
 	{
-		// Stamping happens through a read-only lock, so whether the pixels written come back to
-		// img depends on GDI+ and the pixel format.
-		BitmapData bmData = img.LockBits (new Rectangle (0, 0, img.Width, img.Height), ImageLockMode.ReadOnly, img.PixelFormat);
+		// Stamping happens through a read-write lock, so the pixels written come back to img.
+		BitmapData bmData = img.LockBits (new Rectangle (0, 0, img.Width, img.Height), ImageLockMode.ReadWrite, img.PixelFormat);
 		DrawBrush (bmData, pos, brush);
 		img.UnlockBits (bmData);
 	}
@@ -137,9 +136,8 @@ public class ZuPixelWriter
 			ffV = 1;
 		}
 		double iV = 1 - brushVal; // inverse fill value
-		// Alpha mixes a 0..1 destination alpha with sa in 0..255, so any brushVal above about
-		// 0.004 with sa 255 pushes v4 past 1 and newA saturates at 255.
-		double v4 = iV * bA + sa * brushVal;		
+		// Alpha mixes the 0..1 destination alpha with the 0..1 brush opacity.
+		double v4 = iV * bA + opacity * brushVal;		
 		int newA = (int)(255 * v4);
 		if (newA > 255) {
 			newA = 255;
@@ -269,7 +267,7 @@ public class ZuPixelWriter
 		} else {
 			theImage2 = theImage;
 		}
-		BitmapData theImageBMData = theImage2.LockBits (new Rectangle (0, 0, theImage2.Width, theImage2.Height), ImageLockMode.ReadOnly, theImage.PixelFormat);
+		BitmapData theImageBMData = theImage2.LockBits (new Rectangle (0, 0, theImage2.Width, theImage2.Height), ImageLockMode.ReadOnly, PixelFormat.Format32bppArgb);
 		// There is one bin per colour distance, 0..449, so GetColourDistance must return values
 		// under 450.
 		int[] memory = new int[450];
@@ -418,8 +416,8 @@ public class ZuPixelWriter
 		oldisave = maxi; // remember, last maxima
 		oldplat = 0;
 
-		// This walks right until a peak reaches data.Length - 2, which is where the right-hand
-		// searches stop.
+		// This walks right until a search reaches data.Length - 2, which is where the right-hand
+		// searches stop, or until no valley is found past the peak.
 		do {
 			newi = FindNextMinima (data, oldisave, true, out  oldplat);
 			if (newi != maxi && newi != data.Length - 2) {
@@ -431,7 +429,7 @@ public class ZuPixelWriter
 					myHistMaxMin.Add (new HistMax (oldisave, data [oldisave]));
 				}
 			}
-		} while (oldisave < data.Length - 2);
+		} while (oldisave < data.Length - 2 && newi != maxi && newi != data.Length - 2);
 
 		myHistMax.Sort (); // sort by index
 		myHistMaxMin.Sort (); // sort by index
@@ -555,8 +553,8 @@ public class ZuPixelWriter
 		}
 		pl = plateauLength;
 		// The index steps back by the plateau count so a flat valley gives its first point. Going
-		// left, this moves away from the start side instead.
-		min_indx -= pl; // shift to get the first point
+		// left, it steps forward by the same count, back towards the start side.
+		min_indx += goRight ? -pl : pl; // shift to get the first point
 		return min_indx;
 	}
 
@@ -603,7 +601,7 @@ public class ZuPixelWriter
 	[Obsolete ("this is slow")]
 	public static void DrawLine (Bitmap img, PointF from, PointF to, ZuBrush brush)
 	{
-		BitmapData bmData = img.LockBits (new Rectangle (0, 0, img.Width, img.Height), ImageLockMode.ReadOnly, img.PixelFormat);
+		BitmapData bmData = img.LockBits (new Rectangle (0, 0, img.Width, img.Height), ImageLockMode.ReadWrite, img.PixelFormat);
 		DrawLine (bmData, from, to, brush);
 		img.UnlockBits (bmData);
 	}
@@ -1006,7 +1004,7 @@ public class ZuPixelWriter
 		grp.CompositingQuality = CompositingQuality.HighQuality;
 		grp.InterpolationMode = InterpolationMode.HighQualityBicubic;
 		grp.SetClip (clipPath);
-		grp.DrawImage (sourceImage, DX, DY, srcRect, GraphicsUnit.Pixel);
+		grp.DrawImage (srcImgWithAlpha, DX, DY, srcRect, GraphicsUnit.Pixel);
 		grp.Dispose ();
 		
 		grp = Graphics.FromImage (destImage);
@@ -1017,7 +1015,7 @@ public class ZuPixelWriter
 		grp.DrawImage (sourceImage, DX, DY, srcRect, GraphicsUnit.Pixel);
 		grp.Dispose ();
 		
-		RestorePixelData (destImage, destImgWithAlpha);
+		RestorePixelData (destImgWithAlpha, destImage);
 		
 		destImgWithAlpha.Dispose ();
 		srcImgWithAlpha.Dispose ();
@@ -1124,7 +1122,7 @@ public class ZuPixelWriter
 			targetImg = new Bitmap (theImage);
 			targetBMData = targetImg.LockBits (new Rectangle (0, 0, targetImg.Width, targetImg.Height), ImageLockMode.WriteOnly, targetImg.PixelFormat);
 		} 
-		BitmapData orgBMData = theImage.LockBits (new Rectangle (0, 0, theImage.Width, theImage.Height), ImageLockMode.ReadOnly, theImage.PixelFormat);
+		BitmapData orgBMData = theImage.LockBits (new Rectangle (0, 0, theImage.Width, theImage.Height), ImageLockMode.ReadWrite, theImage.PixelFormat);
 		BitmapData blurBMData = theImageBlurred.LockBits (new Rectangle (0, 0, theImageBlurred.Width, theImageBlurred.Height), ImageLockMode.ReadOnly, theImageBlurred.PixelFormat);
 		
 		int bpc = 4; // bytes per color
@@ -1138,7 +1136,7 @@ public class ZuPixelWriter
 				destRow = (byte*)(void*)targetBMData.Scan0 + (offY * targetBMData.Stride);
 			} else {
 				// With generateNewImage false, theImage is changed in place through a lock opened
-				// as ReadOnly.
+				// as ReadWrite.
 				destRow = orgRow;
 			}
 
@@ -1256,7 +1254,7 @@ public class ZuPixelWriter
 	 */
 	public static unsafe void ContractImage (Bitmap Image)
 	{
-		BitmapData imageData = Image.LockBits (new System.Drawing.Rectangle (0, 0, Image.Width, Image.Height), ImageLockMode.ReadOnly, Image.PixelFormat);
+		BitmapData imageData = Image.LockBits (new System.Drawing.Rectangle (0, 0, Image.Width, Image.Height), ImageLockMode.ReadWrite, Image.PixelFormat);
 		int bpc = 4; // bytes per color
 		int dataWidth = imageData.Width * bpc;
 		for (int y = 0; y < imageData.Height; y++) {
@@ -1286,14 +1284,15 @@ public class ZuPixelWriter
 			for (int j = 0; j < imageData.Height; j++) {
 				byte* row = (byte*)(void*)imageData.Scan0 + (j * imageData.Stride);
 				int iAlpha = i + 3;
-				// Rows 0 and 1 are skipped. The checks read the pixel to the right, not below, and
-				// on the last column this reads past the row's pixels.
-				if (j - 1 > 0) {
+				// Rows 0 and 1 and the last row are skipped, so the check of the pixel below stays
+				// inside the image.
+				if (j - 1 > 0 && j + 1 < imageData.Height) {
 					byte* prevRow = (byte*)(void*)imageData.Scan0 + ((j - 1) * imageData.Stride);
-					if (*(row + iAlpha) == 255 && lastAlpha == 0 && *(row + (iAlpha + 4)) == 255) {
+					byte* nextRow = (byte*)(void*)imageData.Scan0 + ((j + 1) * imageData.Stride);
+					if (*(row + iAlpha) == 255 && lastAlpha == 0 && *(nextRow + iAlpha) == 255) {
 						lastAlpha = *(row + iAlpha);
 						*(row + iAlpha) = 0;
-					} else if (lastAlpha == 255 && *(row + iAlpha) == 0 && *(row + (iAlpha + 4)) == 0) {
+					} else if (lastAlpha == 255 && *(row + iAlpha) == 0 && *(nextRow + iAlpha) == 0) {
 						lastAlpha = *(row + iAlpha);
 						*(prevRow + iAlpha) = 0;
 					} else {
@@ -1307,8 +1306,8 @@ public class ZuPixelWriter
 	
 	public unsafe void ExpandImage (Bitmap Image)
 	{
-		// Lock the source bitmap into system memory with read access.
-		BitmapData imageData = Image.LockBits (new System.Drawing.Rectangle (0, 0, Image.Width, Image.Height), ImageLockMode.ReadOnly, Image.PixelFormat);
+		// Lock the source bitmap into system memory with read and write access.
+		BitmapData imageData = Image.LockBits (new System.Drawing.Rectangle (0, 0, Image.Width, Image.Height), ImageLockMode.ReadWrite, Image.PixelFormat);
 		int bpc = 4; // bytes per color
 		int dataWidth = imageData.Width * bpc;
 		for (int y = 0; y < imageData.Height; y++) {
@@ -1340,7 +1339,7 @@ public class ZuPixelWriter
 					byte* prevRow = (byte*)(void*)imageData.Scan0 + ((j - 1) * imageData.Stride);
 					if (*(row + iAlpha) == 255 && lastAlpha == 0) {
 						lastAlpha = *(row + iAlpha);
-						*(row + (iAlpha - 4)) = 255;
+						*(prevRow + iAlpha) = 255;
 					} else if (lastAlpha == 255 && *(row + iAlpha) == 0) {
 						lastAlpha = *(row + iAlpha);
 						*(prevRow + iAlpha) = 255;
@@ -1358,7 +1357,7 @@ public class ZuPixelWriter
 	/// </summary>
 	public static Bitmap ScaleAlpha (Bitmap image, double alphaScale)
 	{
-		BitmapData bmData1 = image.LockBits (new System.Drawing.Rectangle (0, 0, image.Width, image.Height), ImageLockMode.ReadOnly, image.PixelFormat);
+		BitmapData bmData1 = image.LockBits (new System.Drawing.Rectangle (0, 0, image.Width, image.Height), ImageLockMode.ReadOnly, PixelFormat.Format32bppArgb);
 		Bitmap bm1 = new Bitmap (image.Width, image.Height, PixelFormat.Format32bppArgb);
 		BitmapData bmData2 = bm1.LockBits (new Rectangle (0, 0, bm1.Width, bm1.Height), ImageLockMode.WriteOnly, bm1.PixelFormat);
 		IntPtr Scan01 = bmData1.Scan0;
@@ -1378,13 +1377,12 @@ public class ZuPixelWriter
 
 		System.Runtime.InteropServices.Marshal.Copy (Scan01, data, 0, bytes1);
 		image.UnlockBits (bmData1);
-		// The copy assumes tightly packed rows of 3 or 4 bytes per pixel. Any format other than
-		// 32bppArgb is read as 3 bytes, and the source is read with its stride ignored.
+		// The source is locked as 32bppArgb, so its rows are tightly packed at 4 bytes per pixel.
 		int Blength = image.Width * image.Height;
 		int j = 0;
 		// loop over array until the length
 		int iInc = 3;
-		if (image.PixelFormat == PixelFormat.Format32bppArgb) {
+		if (bmData1.PixelFormat == PixelFormat.Format32bppArgb) {
 			iInc = 4;
 		}
 
@@ -1428,7 +1426,7 @@ public class ZuPixelWriter
 
 	public static Bitmap AddAlphaLayerToBitmap (Bitmap image, byte alpha)
 	{	
-		BitmapData bmData1 = image.LockBits (new System.Drawing.Rectangle (0, 0, image.Width, image.Height), ImageLockMode.ReadOnly, image.PixelFormat);
+		BitmapData bmData1 = image.LockBits (new System.Drawing.Rectangle (0, 0, image.Width, image.Height), ImageLockMode.ReadOnly, PixelFormat.Format32bppArgb);
 		Bitmap bm1 = new Bitmap (image.Width, image.Height, PixelFormat.Format32bppArgb);
 		BitmapData bmData2 = bm1.LockBits (new Rectangle (0, 0, bm1.Width, bm1.Height), ImageLockMode.WriteOnly, bm1.PixelFormat);
 		IntPtr Scan01 = bmData1.Scan0;
@@ -1450,7 +1448,7 @@ public class ZuPixelWriter
 		int j = 0;
 		// loop over array until the length
 		int iInc = 3;
-		if (image.PixelFormat == PixelFormat.Format32bppArgb) {
+		if (bmData1.PixelFormat == PixelFormat.Format32bppArgb) {
 			iInc = 4;
 		}
 		for (int i = 0; i < iInc * Blength; i = i + iInc) {
@@ -1534,10 +1532,9 @@ public class ZuPixelWriter
         
         
 		double sum = 0.0;
-		for (int i = -r; i <= r; i++) { 
+		for (int i = -r; i < size - r; i++) { 
 			// The kernel is a sampled normal density with sigma sig, size taps centred on zero. An
-			// even size leaves coefArray[size-1] unfilled, and the loop then writes
-			// coefArray[size], which is out of range.
+			// even size puts the extra tap on the negative side.
 			double gFilter = 1.0 / Math.Sqrt(2 * Math.PI * Math.Pow(sig, 2)) * Math.Exp(-Math.Pow(i, 2) / (2 * Math.Pow(sig, 2)));
 			coefArray [i + r] = gFilter;
 			sum = sum + gFilter;
