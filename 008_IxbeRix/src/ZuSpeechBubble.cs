@@ -29,6 +29,11 @@ namespace IxbeRix
 			return other != null && ID == other.ID;
 		}
 
+		public override int GetHashCode()
+		{
+			return ID.GetHashCode();
+		}
+
 		//the base ellipse location
 		public Point BaseEllipseLocation;
 		//the base ellipse size
@@ -95,6 +100,11 @@ namespace IxbeRix
 			catch {
 				pathTransForms = new Matrix();
 			}
+
+			// The flip flags are not stored; the loaded transform shows which flips it holds, as a
+			// mirrored axis has a negative scale.
+			bFlipHorizontal = pathTransForms.Elements[0] < 0;
+			bFlipVertical = pathTransForms.Elements[3] < 0;
 
 			// An ID that is empty or was never read gets a fresh one, so loaded bubbles never
 			// share the empty ID.
