@@ -29,8 +29,8 @@ namespace IxbeRix
             threshold = thres;
         }
         /// <summary>
-        /// Looks for the first pixel after lastFinishPoint that matches oldColour in the source and
-        /// lies inside CompletePath, so it is a hole pixel not yet traced. Returns Point.Empty when
+        /// Looks for the first pixel after lastFinishPoint that does not match oldColour in the source
+        /// and lies inside CompletePath, so it is a hole pixel not yet traced. Returns Point.Empty when
         /// none is left.
         /// </summary>
         unsafe Point FindHoleSeed(Point lastFinishPoint)
@@ -58,16 +58,15 @@ namespace IxbeRix
             {
                 byte* pW = (byte*)(void*)bitmapData.Scan0 + (Y * bitmapData.Stride);
                 byte* pP = (byte*)(void*)pathData.Scan0 + (Y * pathData.Stride);
-                // Rows above the last seed are skipped, and on every row only X greater than
-                // lastFinishPoint.X is tested. A hole to the left of the previous seed on a later
-                // row is therefore not found.
+                // Rows above the last seed are skipped, and on the seed's own row only X greater
+                // than lastFinishPoint.X is tested. Later rows are tested in full.
                 if (Y >= lastFinishPoint.Y)
                 {
                     for (int cX = 0; cX < w; cX += scanLength)
                     {
                         Point cP = new Point(cX / scanLength, Y);
-                        if (cP.X > lastFinishPoint.X &&
-                            ZuPixelWriter.FuzzyPixelCompare(pW + cX, oldColour, threshold) &&
+                        if ((Y > lastFinishPoint.Y || cP.X > lastFinishPoint.X) &&
+                            !ZuPixelWriter.FuzzyPixelCompare(pW + cX, oldColour, threshold) &&
                             ZuPixelWriter.FuzzyPixelCompare(pP + cX, Color.Black, threshold))
                         {
                             foundPoint = cP;
@@ -220,27 +219,29 @@ namespace IxbeRix
                 return !PixComp(CurrentPosition.X, CurrentPosition.Y, oldColour, threshold, fillType);
         }
         /// <summary>
-        /// Wall-following walk with one recursive call per step. It stops only when the walker
-        /// lands back on StartPoint, so long outlines give deep recursion.
+        /// Wall-following walk with one loop iteration per step. It stops only when the walker
+        /// lands back on StartPoint.
         /// </summary>
         void Run(ref List<PointF> fillPath, FillType filltype)
         {            
-            MoveForward();
-            if(CurrentPosition==StartPoint)
-                return;
-
-            if (InWall(filltype))
+            while (true)
             {
-                // Each wall cell is recorded at most once. Contains is a linear search, so
-                // building the path costs quadratic time in its length.
-                if (fillPath.Contains(CurrentPosition) == false) fillPath.Add(CurrentPosition);
-                // Steps back off the wall and turns left, keeping the wall on one side while the
-                // walk goes on.
-                MoveBackwards(); TurnLeft();
-                Run(ref fillPath, filltype);
-            }
-            else{
-                TurnRight();Run(ref fillPath, filltype);
+                MoveForward();
+                if(CurrentPosition==StartPoint)
+                    return;
+
+                if (InWall(filltype))
+                {
+                    // Each wall cell is recorded at most once. Contains is a linear search, so
+                    // building the path costs quadratic time in its length.
+                    if (fillPath.Contains(CurrentPosition) == false) fillPath.Add(CurrentPosition);
+                    // Steps back off the wall and turns left, keeping the wall on one side while the
+                    // walk goes on.
+                    MoveBackwards(); TurnLeft();
+                }
+                else{
+                    TurnRight();
+                }
             }
         }
 
