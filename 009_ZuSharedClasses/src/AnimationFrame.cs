@@ -387,10 +387,11 @@ namespace ZuiOSLib
             this.imageID = this.frameID;
             this.videoTrackID = vidTrackID;
 
+            Size dataImageSize = dataImage.Size;
             SaveImage(dataImage, disposeImage);
             if (ChromaKeys != null)
             {
-                theChromaEngine = new ChromaEngine(this, ChromaKeys, smoothChroma, dataImage.Size);
+                theChromaEngine = new ChromaEngine(this, ChromaKeys, smoothChroma, dataImageSize);
                 if (applyChroma == true)
                 {
                     theChromaEngine.Start();
@@ -1622,6 +1623,16 @@ namespace ZuiOSLib
 			{
 				overlayImageID = frameID;
 			}
+			if (drawingImageIsCopy == true)
+			{
+				string oldPath = FullOverlayImagePath;
+				overlayImageID = frameID;
+				drawingImageIsCopy = false;
+				if (File.Exists(oldPath) && oldPath != FullOverlayImagePath)
+				{
+					File.Copy(oldPath, FullOverlayImagePath, true);
+				}
+			}
 			
 			Bitmap destBitmap = null;
 			Bitmap souceBitmap = null;
@@ -1779,6 +1790,9 @@ namespace ZuiOSLib
 				return;
 			}
 			if (HasCapturedImage == false){
+				return;
+			}
+			if (source.theChromaEngine == null){
 				return;
 			}
 
