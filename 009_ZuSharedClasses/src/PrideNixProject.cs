@@ -1014,7 +1014,15 @@ namespace ZuiOSLib
 
             stream = File.Open(projectPathandFilename, FileMode.Open);
             System.Runtime.Serialization.Formatters.Binary.BinaryFormatter bformatter = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
-            PrideNixProject projToImport = (PrideNixProject)bformatter.Deserialize(stream);
+            PrideNixProject projToImport;
+            try
+            {
+                projToImport = (PrideNixProject)bformatter.Deserialize(stream);
+            }
+            finally
+            {
+                stream.Close();
+            }
 
             string projPath = Path.GetDirectoryName(projectPathandFilename);
             projToImport.SetProjectPaths(projPath, Path.GetFileNameWithoutExtension(projectPathandFilename));
@@ -1043,7 +1051,9 @@ namespace ZuiOSLib
                 if (VideoTrackCount < i + 1)
                 {
                     AddVideoTrackAtBottom();
-
+                    RebuildAllFramesList(-1, false);
+                    if (insertAfterFrames != null)
+                        insertAfterFrames = GetFramesAtIndex(destIndx - 1);
                 }
 
                 AnimationFrame lastFrm = null;
@@ -1603,11 +1613,12 @@ namespace ZuiOSLib
 
         #endregion
 
-        public void SaveProject()
+        public bool SaveProject()
         {
             version = pridenixProjectVersion;
             SaveProjectThumbnail();
             
+            bool saved = false;
             if(!t)
                     try
                     {
@@ -1620,18 +1631,20 @@ namespace ZuiOSLib
                             System.Runtime.Serialization.Formatters.Binary.BinaryFormatter bformatter = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
                             bformatter.Serialize(stream, this);
                             stream.Close();
+                            saved = true;
 
                         }
                     }
                     catch (Exception er)
                     {
-                        string s = er.Message;
+                        ErrorLog.LogError(er, "Saving project");
                     }
                     finally
                     {
                         t = false;
                     }
 
+            return saved;
             }
 
         public void SaveProjectAs(string sProjectName, string sDataFolder, string sProjectPath)
@@ -1691,6 +1704,7 @@ namespace ZuiOSLib
             projectPath = null;
             dataFolder = null;
 
+            if (clearStaticStuff)
             try
             {
                 string[] files = Directory.GetFiles(Utilities.GetLocalTempPath(), "*" + UndoFileExt);
@@ -2077,8 +2091,12 @@ namespace ZuiOSLib
 
             // Start the search from the end of the list
             currentNode = AllTracksFrameList.Last;
+            if (currentNode != null && currentNode.Value != null)
+            {
+                frameIndx = currentNode.Value.Index;
+            }
             
-            do
+            while (currentNode != null && currentNode != AllTracksFrameList.First && frameIndx != indx)
             {
                 currentNode = currentNode.Previous;
                 if (currentNode != null)
@@ -2089,7 +2107,6 @@ namespace ZuiOSLib
                     }
                 }
             }
-            while (currentNode != AllTracksFrameList.First && frameIndx != indx);
         }
         public void GotoFrameAtIndx(int index)
         {
@@ -2696,7 +2713,7 @@ namespace ZuiOSLib
             g = Graphics.FromImage(resultImage);
 
 
-            if (IncludeTitles)
+            if (IncludeTitles && frames != null)
             {
                 ZuTitleCollection titles = this.Titles.GetTitlesAtFrame(frames.Index);
                 if (titles != null)
@@ -3902,7 +3919,7 @@ namespace ZuiOSLib
             }
             if (UndoActions.Count > MaxUndos)
             {
-                UndoActions.RemoveRange(MaxUndos - 1, UndoActions.Count - MaxUndos);
+                UndoActions.RemoveRange(MaxUndos, UndoActions.Count - MaxUndos);
             }
             RedoActions.Clear();
             if (UpdateRedoMenuItem != null)
@@ -4138,7 +4155,7 @@ namespace ZuiOSLib
                         RedoActions.Insert(0, info);
                         if (RedoActions.Count > MaxUndos)
                         {
-                            RedoActions.RemoveRange(MaxUndos - 1, RedoActions.Count - MaxUndos);
+                            RedoActions.RemoveRange(MaxUndos, RedoActions.Count - MaxUndos);
                         }
                         if (UpdateRedoMenuItem != null)
                         {
@@ -4272,7 +4289,7 @@ namespace ZuiOSLib
 
                     if (UndoActions.Count > MaxUndos)
                     {
-                        UndoActions.RemoveRange(MaxUndos - 1, UndoActions.Count - MaxUndos);
+                        UndoActions.RemoveRange(MaxUndos, UndoActions.Count - MaxUndos);
                     }
                     if (UpdateUndoMenuItem != null)
                     {
@@ -4783,7 +4800,7 @@ namespace ZuiOSLib
                                         File.Delete(DrawingMultiSelectUndoList[i]);
                                     }
                                 }
-                                DrawingMultiSelectUndoList.RemoveRange(MaxUndos - 1, DrawingMultiSelectUndoList.Count - MaxUndos);
+                                DrawingMultiSelectUndoList.RemoveRange(MaxUndos, DrawingMultiSelectUndoList.Count - MaxUndos);
                             }
                         }
                         else
@@ -4798,7 +4815,7 @@ namespace ZuiOSLib
                                         File.Delete(DrawingMultiSelectRedoList[i]);
                                     }
                                 }
-                                DrawingMultiSelectRedoList.RemoveRange(MaxUndos - 1, DrawingMultiSelectRedoList.Count - MaxUndos);
+                                DrawingMultiSelectRedoList.RemoveRange(MaxUndos, DrawingMultiSelectRedoList.Count - MaxUndos);
                             }
                         }
                     }
@@ -4820,7 +4837,7 @@ namespace ZuiOSLib
                 undoSnd.SoundID = (Guid)snd.ID;
                 undoSnd.AnimationStartFrame = snd.UnTrimmedStartFrame;
                 undoSnd.EndOffsetFrameCount = snd.EndOffsetFrameCount;
-                undoSnd.SoundTrackIndx = snd.SoundTrackID;
+                undoSnd.SoundTrackIndx = snd.SoundTrackIndx;
                 undoSnd.StartOffsetFrameCount = snd.StartOffsetFrameCount;
                 undoSnd.filename = snd.Filename;
                 undoSnd.FadeIn = snd.FadeIn;
@@ -4834,7 +4851,7 @@ namespace ZuiOSLib
                 SoundUndoActions.Insert(0, state);
                 if (SoundUndoActions.Count > MaxUndos)
                 {
-                    SoundUndoActions.RemoveRange(MaxUndos - 1, SoundUndoActions.Count - MaxUndos);
+                    SoundUndoActions.RemoveRange(MaxUndos, SoundUndoActions.Count - MaxUndos);
                 }
             }
             else
@@ -4842,7 +4859,7 @@ namespace ZuiOSLib
                 SoundRedoActions.Insert(0, state);
                 if (SoundRedoActions.Count > MaxUndos)
                 {
-                    SoundRedoActions.RemoveRange(MaxUndos - 1, SoundRedoActions.Count - MaxUndos);
+                    SoundRedoActions.RemoveRange(MaxUndos, SoundRedoActions.Count - MaxUndos);
                 }
             }
         }
@@ -4922,7 +4939,7 @@ namespace ZuiOSLib
                 }
                 if (list.Count > MaxUndos)
                 {
-                    list.RemoveRange(MaxUndos - 1, list.Count - MaxUndos);
+                    list.RemoveRange(MaxUndos, list.Count - MaxUndos);
                 }
 
                 ActionList.RemoveAt(0);

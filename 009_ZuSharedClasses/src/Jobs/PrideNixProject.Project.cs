@@ -90,7 +90,8 @@ namespace ZuiOSLib
         /// <summary>Saves the project; then, if asked and it is kept on the network, copies it there.</summary>
         public void SaveProject(bool syncWithNetwork)
         {
-            SaveProject();
+            if (!SaveProject())
+                return;
             clearDirty();
             lastSave = DateTime.Now;
             if (syncWithNetwork && TheProjectSyncer != null)
