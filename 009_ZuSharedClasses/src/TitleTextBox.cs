@@ -372,6 +372,8 @@ namespace ZuiOSLib
 		#region custom fonts
 
 		private static System.Drawing.Text.PrivateFontCollection privateFonts; 
+		// Unmanaged copies of the font data, kept for as long as the collection may read them.
+		private static System.Collections.ArrayList privateFontMemory = new System.Collections.ArrayList();
 		[DllImport("gdi32.dll", EntryPoint = "AddFontMemResourceEx", ExactSpelling = true)] 
 		private static extern IntPtr AddFontMemResourceEx(byte[] pbFont, int cbFont, IntPtr pdv, out uint pcFonts);
 		[DllImport("gdi32.dll", EntryPoint = "RemoveFontMemResourceEx")] 
@@ -416,7 +418,7 @@ namespace ZuiOSLib
 					// with. PrivateFontCollection alone only serves GDI+ drawing.
 					AddFontMemResourceEx(buffer, buffer.Length, IntPtr.Zero, out dummy);
 
-					System.Runtime.InteropServices.Marshal.FreeCoTaskMem(data1); 
+					TitleTextBox.privateFontMemory.Add(data1); 
 					} 
 				} 
 			}
@@ -1039,6 +1041,8 @@ namespace ZuiOSLib
 			// Re-entry guard: a nested call returns at once and leaves the current image in place.
 			if (drawing == true) return;
 			drawing = true;
+			try
+			{
 
 			Boolean UseQuality = true;				// for now
 			Boolean FullImage = (curTick == -1);
@@ -1213,7 +1217,11 @@ namespace ZuiOSLib
 			shad.Dispose();
 			outl.Dispose();
 			g.Dispose();
-			drawing = false;
+			}
+			finally
+			{
+				drawing = false;
+			}
 		}
 
 		private void DrawShadOutLine( RectangleF drect, Graphics g,
