@@ -87,11 +87,11 @@ namespace ZuiOSLib
             // if loading an old file without track info, recreate it from the tracks
             if (VideoTracksInfo.Count == 0)
             {
-                // The rebuilt order follows theList. Every non-null track gets an entry, including
-                // tracks marked Deleted.
+                // The rebuilt order follows theList. Every non-null track not marked Deleted gets
+                // an entry.
                 for (int i = 0; i < theList.Count; ++i)
                 {
-                    if (theList[i] != null)
+                    if (theList[i] != null && !theList[i].Deleted)
                     {
                         VidTrackInfo trackInfo = new VidTrackInfo();
                         trackInfo.TrackID = theList[i].VideoTrackID;
