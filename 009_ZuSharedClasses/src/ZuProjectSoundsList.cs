@@ -92,9 +92,9 @@ namespace ZuiOSLib
         {
             foreach (SndInfo snd in (ArrayList)this)
             {
-                // The stored name is lowered, but filenameonly is compared as given. A match needs
-                // a lower-case name without a directory.
-                if (System.IO.Path.GetFileName(snd.ActiveFilename).ToLower() == filenameonly)
+                // Both the stored name and filenameonly are lowered. A match needs a name without
+                // a directory.
+                if (filenameonly != null && System.IO.Path.GetFileName(snd.ActiveFilename).ToLower() == filenameonly.ToLower())
                     return snd.ActiveFilename;
             }
             return null;
