@@ -111,8 +111,8 @@ namespace ZuiOSLib
 				mFilename = Path.Combine(theProject.SoundsPath, Path.GetFileName(mFilename));
 			}
 
-			// Fields are read in order, and the first missing one skips every field after it,
-			// leaving their defaults. New fields must be added after the existing ones.
+			// Fields are read in order, and the first missing one skips every field after it in
+			// its block, leaving their defaults. New fields must be added after the existing ones.
 			try
 			{
 				try
@@ -126,8 +126,11 @@ namespace ZuiOSLib
 				}
 				catch
 				{
-					int STrack = (int)(info.GetValue("SoundTrack", typeof(int)));
-					SoundTrack = PrideNixProject.theProject.GetSoundTrackAtIndx(STrack);
+					if(SoundTrack == null)
+					{
+						int STrack = (int)(info.GetValue("SoundTrack", typeof(int)));
+						SoundTrack = PrideNixProject.theProject.GetSoundTrackAtIndx(STrack);
+					}
 
 				}
 				UnTrimmedStartFrame = (int)(info.GetValue("AnimationStartFrame",typeof(int)));
@@ -279,13 +282,17 @@ namespace ZuiOSLib
 			mFilename = Filename;
 		}
 		/// <summary>
-		/// Shared by every sound and overwritten by whichever sound last ran UpdateFrameRate. The
-		/// static byte counts below use that value.
+		/// Shared by every sound and overwritten by whichever sound last ran UpdateFrameRate.
 		/// </summary>
 		private static int mSamplesPerFrame
 		{
 			get {return spf;}
 			set {spf = value;}
+		}
+
+		private int SoundSamplesPerFrame
+		{
+			get {return (int)Math.Round(soundBuffer.Frequency / theProject.mFrameRate);}
 		}
 
 		// The start frame (ref to AnimationStartFrame) does not define the start of the displayed sound when it is trimmed.
@@ -548,7 +555,7 @@ namespace ZuiOSLib
 				mLengthInFrames =  (int)Math.Ceiling((float)LengthInSamples / (float)mSamplesPerFrame);
 				if(mLengthInFrames == oldLengthInFrames)
 					return false;
-				double FrameChangeRatio = ((double)theProject.mFrameRate/(double)mAnimationFrameRate);
+				double FrameChangeRatio = (oldLengthInFrames > 0) ? ((double)mLengthInFrames/(double)oldLengthInFrames) : 1.0;
 				EndOffsetFrameCount = (int)((double)EndOffsetFrameCount * FrameChangeRatio);
 				return true;
 			}
@@ -635,7 +642,7 @@ namespace ZuiOSLib
                 // Frame index to byte offset in the sound's own data, counted from the untrimmed
                 // start. At 44100 Hz and 30 fps, 1470 samples per frame, 16-bit stereo gives 5880
                 // bytes per frame, so frame 10 starts at byte 58800.
-                int startOffsetBytes = (mSamplesPerFrame * soundBuffer.Channels * BytesPerSample) * frame;
+                int startOffsetBytes = (SoundSamplesPerFrame * soundBuffer.Channels * BytesPerSample) * frame;
 				if(!Muted)
 					soundBuffer.PlayAt(startOffsetBytes);
 			}
@@ -659,13 +666,13 @@ namespace ZuiOSLib
 					UpdateVolume(frame);
 				}
 
-				int startOffsetBytes = (mSamplesPerFrame * soundBuffer.Channels * BytesPerSample) * frame;
+				int startOffsetBytes = (SoundSamplesPerFrame * soundBuffer.Channels * BytesPerSample) * frame;
 				
 				// Create the bytes array to dump the samples into
-				byte[] bytes = new byte[BytesPerSample * mSamplesPerFrame * soundBuffer.Channels];
+				byte[] bytes = new byte[BytesPerSample * SoundSamplesPerFrame * soundBuffer.Channels];
 				
 				// get the samples
-				soundBuffer.GetDataBytes(ref bytes, startOffsetBytes, BytesPerSample * mSamplesPerFrame * soundBuffer.Channels);
+				soundBuffer.GetDataBytes(ref bytes, startOffsetBytes, BytesPerSample * SoundSamplesPerFrame * soundBuffer.Channels);
 
 				// Scale the volume according to the fade property values
 				double ScaledVol = VolumeScaler;
@@ -712,7 +719,7 @@ namespace ZuiOSLib
 			get 
 			{
 				if (soundBuffer != null)
-					return BytesPerSample * mSamplesPerFrame * soundBuffer.Channels;	// frame byte count NOT total length in bytes
+					return BytesPerSample * SoundSamplesPerFrame * soundBuffer.Channels;	// frame byte count NOT total length in bytes
 				else
 					return 0;
 			}
@@ -753,7 +760,7 @@ namespace ZuiOSLib
 			{
 				WaveFormat retVal = GetOutputWaveFormat();
 				// At 1470 samples per frame this is 2 * 1470 * 2 = 5880 bytes.
-				return ((retVal.BitsPerSample / 8)* mSamplesPerFrame * GetOutputWaveFormat().Channels);
+				return ((retVal.BitsPerSample / 8)* (int)Math.Round(retVal.SamplesPerSecond / theProject.mFrameRate) * GetOutputWaveFormat().Channels);
 			}
 		}
 
@@ -762,7 +769,7 @@ namespace ZuiOSLib
 			get 
 			{
 				WaveFormat retVal = GetOutputWaveFormat();
-				return ((retVal.BitsPerSample / 8)* mSamplesPerFrame * GetOutputWaveFormat().Channels);
+				return ((retVal.BitsPerSample / 8)* (int)Math.Round(retVal.SamplesPerSecond / theProject.mFrameRate) * GetOutputWaveFormat().Channels);
 			}
 		}
 
