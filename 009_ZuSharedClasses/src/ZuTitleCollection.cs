@@ -189,7 +189,7 @@ namespace ZuiOSLib
             UndoCollections.Insert(0, currentCollection);
             if (UndoCollections.Count > maxUndos)
             {
-                UndoCollections.RemoveRange(maxUndos - 1, UndoCollections.Count - maxUndos);
+                UndoCollections.RemoveRange(maxUndos, UndoCollections.Count - maxUndos);
             }
         }
 
@@ -200,7 +200,7 @@ namespace ZuiOSLib
             RedoCollections.Insert(0, currentCollection); 
             if (RedoCollections.Count > maxUndos)
             {
-                RedoCollections.RemoveRange(maxUndos - 1, RedoCollections.Count - maxUndos);
+                RedoCollections.RemoveRange(maxUndos, RedoCollections.Count - maxUndos);
             }
         }
 
