@@ -342,6 +342,15 @@ namespace ZuiOSLib
         }
 
         /// <summary>
+        /// Hash code from ClipID, matching <see cref="Equals"/>.
+        /// </summary>
+        /// <returns></returns>
+        public override int GetHashCode()
+        {
+            return this.ClipID.GetHashCode();
+        }
+
+        /// <summary>
         /// This helper method copies important clip info from specified clip. Prupose is to allow successive copies when 
         /// clips are repeatly replaced when adding a texture file. It doesn't make sense to have to reset most of these
         /// values.
