@@ -275,6 +275,12 @@ namespace PrideNix.Dialogs
                 this.Cursor = Cursors.SizeNS;
 
             Point mousePos = PointToScreen(curPos);
+            // convert device pixels to 96-DPI units to match Left and Top
+            using (System.Drawing.Graphics g = System.Drawing.Graphics.FromHwnd(IntPtr.Zero))
+            {
+                mousePos.X = mousePos.X * 96 / g.DpiX;
+                mousePos.Y = mousePos.Y * 96 / g.DpiY;
+            }
 
             if (Mouse.LeftButton == MouseButtonState.Pressed)
             {
