@@ -247,7 +247,7 @@ namespace ZuiOSLib
             if (UndoCollections.Count > maxUndos)
             {
                 // One entry is added per call, so this brings the list back to maxUndos entries.
-                UndoCollections.RemoveRange(maxUndos - 1, UndoCollections.Count - maxUndos);
+                UndoCollections.RemoveRange(maxUndos, UndoCollections.Count - maxUndos);
             }
         }
 
@@ -258,7 +258,7 @@ namespace ZuiOSLib
             RedoCollections.Insert(0, currentCollection); 
             if (RedoCollections.Count > maxUndos)
             {
-                RedoCollections.RemoveRange(maxUndos - 1, RedoCollections.Count - maxUndos);
+                RedoCollections.RemoveRange(maxUndos, RedoCollections.Count - maxUndos);
             }
         }
 
