@@ -122,5 +122,27 @@ namespace Tests.Core
 			Assert.Same(f[2], p.LastNonEmptyFrame(p.ActiveVideoTrackID));
 			Assert.Same(p.ClipFromFrame(f[3]), p.ClipFromFrame(f[2]));
 		}
+
+		[Fact]
+		public void ProjectWithMoreTracksIsImportedAfterTheChosenFrameOnEveryTrack()
+		{
+			PrideNixProject source = CoreSetup.NewProject();
+			source.AddVideoTrackAtBottom();
+			for (int t = 0; t < 2; t++)
+				source.AddNewFrame(CoreSetup.Solid(Color.Blue), source.CreateNewClip(t).ClipID, source.VideoTrackIDFromIndx(t), true);
+			source.RebuildAllFrameIndexesAndClips();
+			source.SaveProject();
+			string file = source.FullProjectPathandFilename;
+
+			PrideNixProject p = CoreSetup.NewProject();
+			AddFrames(p, Color.Red);
+			p.ImportProject(file, 1, false, false, false, false, new System.ComponentModel.BackgroundWorker { WorkerReportsProgress = true });
+
+			Assert.Equal(2, p.VideoTrackCount);
+			Assert.True(p.GetFramesAtIndex(1)[0].HasCapturedImage);
+			// the new track's frame lands beside the first track's, after the red frame
+			Assert.False(p.GetFramesAtIndex(0)[1].HasCapturedImage);
+			Assert.True(p.GetFramesAtIndex(1)[1].HasCapturedImage);
+		}
 	}
 }

@@ -70,5 +70,25 @@ namespace Tests.Core
 			Assert.Equal(4 * rate, placed.LengthInFrames);
 			Assert.Equal(3 * rate, beep.LengthInFrames);
 		}
+
+		[Fact]
+		public void SoundSavedBeforeTheLabelSettingKeepsItsStartFrameWhenLoaded()
+		{
+			PrideNixProject p = CoreSetup.NewProject();
+			ZuSound.ApplicationDevice = new Device();
+			ZuSound placed = p.AddActiveSound(new ZuSound(Tests.Sound.SoundTests.WriteWave(44100, i => 0)));
+			p.UpdateSoundPosition(placed, 10, 0);
+
+			// as a file from before ShowSoundLabel was saved holds it
+			System.Runtime.Serialization.SerializationInfo saved = new System.Runtime.Serialization.SerializationInfo(typeof(ZuSound), new System.Runtime.Serialization.FormatterConverter());
+			placed.GetObjectData(saved, new System.Runtime.Serialization.StreamingContext());
+			System.Runtime.Serialization.SerializationInfo old = new System.Runtime.Serialization.SerializationInfo(typeof(ZuSound), new System.Runtime.Serialization.FormatterConverter());
+			foreach (System.Runtime.Serialization.SerializationEntry e in saved)
+				if (e.Name != "ShowSoundLabel")
+					old.AddValue(e.Name, e.Value, e.ObjectType);
+
+			ZuSound loaded = new ZuSound(old, new System.Runtime.Serialization.StreamingContext());
+			Assert.Equal(10, loaded.UnTrimmedStartFrame);
+		}
 	}
 }

@@ -192,6 +192,89 @@ namespace Tests.IxbeRix
         }
 
         [Fact]
+        public void MagicWandOnALargePlainAreaReturnsItsOutline()
+        {
+            // A plain 2000 x 2000 area gives an outline of about 8000 steps.
+            using (Bitmap b = Canvas(2000, 2000, Color.White))
+            {
+                GraphicsPath path = new Editor(b).MagicWandSelect(new Point(1000, 1000), b.Size, 10, global::IxbeRix.ZuGraphics.ResizeImageMode.Stretch);
+                Assert.True(path.IsVisible(1000, 1000));
+                Assert.InRange(path.GetBounds().Width, 1990, 2002);
+            }
+        }
+
+        [Fact]
+        public void MagicWandCutsOutAHoleInTheSelection()
+        {
+            using (Bitmap b = BoxOnWhite())
+            {
+                using (Graphics g = Graphics.FromImage(b)) g.FillRectangle(Brushes.Black, 17, 15, 6, 5);
+                GraphicsPath path = new Editor(b).MagicWandSelect(new Point(12, 12), b.Size, 10, global::IxbeRix.ZuGraphics.ResizeImageMode.Stretch);
+                Assert.True(path.IsVisible(12, 12));
+                Assert.True(path.IsVisible(28, 23));
+                Assert.False(path.IsVisible(19, 17));
+            }
+        }
+
+        [Fact]
+        public void GaussianBlurTakesAnEvenKernelSize()
+        {
+            using (Bitmap b = Canvas(9, 9, Color.Black))
+            {
+                b.SetPixel(4, 4, Color.White);
+                Assert.True(ZuPixelWriter.GaussianBlur(b, 1.0, 4));
+                Assert.InRange(b.GetPixel(4, 4).R, 1, 254);
+                Assert.True(b.GetPixel(3, 4).R > 0);
+            }
+        }
+
+        [Fact]
+        public void AutoDistanceOfAFullyTransparentImageReturns()
+        {
+            using (Bitmap b = new Bitmap(20, 20, PixelFormat.Format32bppArgb))
+            {
+                ChromaKey key = new ChromaKey();
+                key.KeyColour = Color.FromArgb(0, 255, 0);
+                var search = System.Threading.Tasks.Task.Run(() => ZuPixelWriter.FindAutoDist(b, key));
+                Assert.True(search.Wait(10000), "FindAutoDist did not return");
+                Assert.Equal(0, search.Result);
+            }
+        }
+
+        [Fact]
+        public void SpeechBubbleFlipsUndoAfterReload()
+        {
+            ZuSpeechBubble sb = new ZuSpeechBubble(new Point(5, 5), new Size(40, 20));
+            sb.StartNewSegment(SegmentType.Curve);
+            foreach (Point q in new[] { new Point(5, 5), new Point(45, 5), new Point(45, 25), new Point(20, 40) })
+                sb.AddPointToCurrentSegment(q);
+            sb.CloseSegment(0);
+            sb.RefreshPath();
+            PointF[] plain = sb.GraphicsPath.PathPoints;
+            sb.FlipHorizontal();
+            sb.FlipVertical();
+
+            // A reloaded bubble keeps both flips, and flipping again undoes them.
+            ZuSpeechBubble sb2 = RoundTrip(sb);
+            sb2.FlipVertical();
+            sb2.FlipHorizontal();
+            Assert.Equal(plain, sb2.GraphicsPath.PathPoints);
+        }
+
+        [Fact]
+        public void SquareBrushPaintsTheColourSetAfterIt()
+        {
+            // As 009's MakeBrush does: the brush is made, then given its colour.
+            using (Bitmap b = Canvas(40, 40, Color.White))
+            {
+                ZuBrush brush = new ZuBrush(3, 0, ZuBrush.BrushMode.Normal, ZuBrush.BrushShape.Square);
+                brush.BrushColor = Color.Blue;
+                new Editor(b).DrawBrush(brush, new Point(20, 20));
+                Assert.Equal(Color.Blue.ToArgb(), b.GetPixel(20, 20).ToArgb());
+            }
+        }
+
+        [Fact]
         public void VectorLayerRendersItsLineAtAnySize()
         {
             VectorLayer layer = new VectorLayer(new Size(100, 100), Color.White);

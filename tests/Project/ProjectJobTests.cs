@@ -173,5 +173,16 @@ namespace Tests.Project
 			PrideNixProject.Close();
 			Assert.Equal("The Big Film", OpenAsync(file).ProjectDisplayName);
 		}
+
+		[Fact]
+		public void SaveThatCannotWriteTheFileLeavesTheFilmUnsaved()
+		{
+			PrideNixProject p = NewFilm(TempFolder(), "Locked", Color.Red);
+			p.makeDirty();
+			File.Delete(p.FullProjectPathandFilename);
+			Directory.CreateDirectory(p.FullProjectPathandFilename);   // the project file cannot be written
+			p.SaveProject(false);
+			Assert.True(p.IsDirty);
+		}
 	}
 }

@@ -63,6 +63,42 @@ namespace Tests.Sound
 		}
 
 		[Fact]
+		public void ChunksBetweenFmtAndDataAreSkippedWithTheirPadBytes()
+		{
+			// A 6-byte LIST chunk, then a 3-byte chunk followed by its pad byte, before data.
+			byte[] wave = File.ReadAllBytes(WriteWave(10, i => (short)(i + 1)));
+			byte[] extra = { (byte)'L', (byte)'I', (byte)'S', (byte)'T', 6, 0, 0, 0, 1, 2, 3, 4, 5, 6,
+				(byte)'j', (byte)'u', (byte)'n', (byte)'k', 3, 0, 0, 0, 7, 8, 9, 0 };
+			string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".wav");
+			using (FileStream file = File.Create(path))
+			{
+				file.Write(wave, 0, 36);
+				file.Write(extra, 0, extra.Length);
+				file.Write(wave, 36, wave.Length - 36);
+			}
+			using (RiffWaveReader reader = new RiffWaveReader(path))
+			{
+				Assert.Equal(40, reader.DataLength);
+				Assert.Equal(36 + extra.Length + 8, reader.DataStart);
+				Pcm16Frame[] frames = new Pcm16Frame[1];
+				Assert.Equal(1, reader.GetPCM16DataFrames(ref frames, 0, 1));
+				Assert.Equal(1, frames[0].Lch);
+			}
+		}
+
+		[Fact]
+		public void PausedStreamingBufferIsDisposedWithoutHanging()
+		{
+			string path = WriteWave(80000, i => (short)(i % 2000));
+			StreamingSoundBuffer buffer = new StreamingSoundBuffer(path, new Device());
+			buffer.Play();
+			Thread.Sleep(100);
+			buffer.Pause();
+			// A paused buffer sends no notifications, so only the abort can end the transfer thread.
+			Assert.True(System.Threading.Tasks.Task.Run(() => buffer.Dispose()).Wait(5000));
+		}
+
+		[Fact]
 		public void StreamingBufferPlaysPausesStopsAndReadsTheFile()
 		{
 			// one second of sound: longer than the 256 KiB looping buffer, so the transfer thread streams

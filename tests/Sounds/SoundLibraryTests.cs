@@ -205,5 +205,23 @@ namespace Tests.Sounds
 			Assert.True(ended.WaitOne(3000));
 			Assert.False(sound.Playing);
 		}
+
+		[Fact]
+		public void ASoundAtAnotherRateLeavesTheOtherSoundsAndTheMixFrameSizes()
+		{
+			PrideNixProject p = NewProject();
+			p.mFrameRate = 12;
+			ZuSound cd = p.AddActiveSound(new ZuSound(Tests.Sound.SoundTests.WriteWave(44100, i => 0)));
+			string half = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".wav");
+			using (NAudio.Wave.WaveFileWriter writer = new NAudio.Wave.WaveFileWriter(half, new NAudio.Wave.WaveFormat(22050, 16, 2)))
+				for (int i = 0; i < 2 * 22050; i++)
+					writer.WriteSample(0);
+			p.AddActiveSound(new ZuSound(half));
+
+			// 44100 Hz at 12 fps is 3675 samples a frame, 4 bytes each in 16-bit stereo
+			Assert.Equal(4 * 3675, cd.FrameByteCount);
+			Assert.Equal(4 * 3675, cd.GetSoundFrameBytes(0).Length);
+			Assert.Equal(4 * 3675, ZuSound.OutputFrameByteCount);
+		}
 	}
 }
