@@ -9,7 +9,7 @@ namespace ZuiOSLib
     /// </summary>
     public partial class PrideNixProject
     {
-        /// <summary>An open-file dialog pattern for every image extension (Step 14's list).</summary>
+        /// <summary>An open-file dialog pattern for every image extension (ImageExtensions).</summary>
         public static string ImageExtensionFilter
         {
             get { return string.Join(";", ImageExtensions.Select(e => "*." + e)); }
