@@ -57,8 +57,8 @@ namespace ZuiOSLib
 		/// <summary>Names of the WPF key numbers the standard keys use.</summary>
 		static readonly Dictionary<int, string> keyNames = new Dictionary<int, string>
 		{
-			{ 6, "Enter" }, { 13, "Esc" }, { 18, "Space" }, { 21, "End" }, { 22, "Home" }, { 23, "Left" },
-			{ 24, "Up" }, { 25, "Right" }, { 26, "Down" }, { 32, "Del" }
+			{ 6, "Enter" }, { 13, "Esc" }, { Keys.Space, "Space" }, { Keys.End, "End" }, { Keys.Home, "Home" }, { Keys.Left, "Left" },
+			{ 24, "Up" }, { Keys.Right, "Right" }, { 26, "Down" }, { Keys.Delete, "Del" }
 		};
 
 		/// <summary>As a menu shows it, e.g. "Ctrl+Shift+S".</summary>

@@ -323,7 +323,8 @@ namespace ZuiOSLib
                     LinkedListNode<AnimationFrame> currentNode = FrameList.First;
                     do
                     {
-                        if (currentNode == null) break; AnimationFrame theFrame = currentNode.Value;
+                        if (currentNode == null) break;
+                        AnimationFrame theFrame = currentNode.Value;
                         info.AddValue(count.ToString(), theFrame);
                         count++;
                         if (count > LastNonEmptyFramePosition + 1) break;
