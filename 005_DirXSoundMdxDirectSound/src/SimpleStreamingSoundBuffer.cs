@@ -368,10 +368,9 @@ namespace DirXSound.MdxDirectSound
 			if(m_DataTransferThread.IsAlive)
 			{
 				m_AbortDataTransfer = true;
-				// Waits at most 5 ms; if the thread is still running it is dropped without being
-				// joined, and it can keep using the shared fields until it next checks the abort
-				// flag.
-				m_DataTransferThread.Join(5);
+				// Waits until the thread has seen the abort flag, so it no longer uses the shared
+				// fields when a new thread starts; its waits last 1 ms, or 5 ms before the last block.
+				m_DataTransferThread.Join();
 			}
 
 			m_DataTransferThread = null;
@@ -479,6 +478,8 @@ namespace DirXSound.MdxDirectSound
 			{
 				// make sure that any previously existing transfer thread is killed
 				EndDataTransferThread();
+				// Notification positions can only be set on a stopped buffer.
+				m_SecondaryBuffer.Stop();
 				SetFillNotifications(m_numberOfSectorsInBuffer);
 
 				// ready to start filling and playing
@@ -565,13 +566,15 @@ namespace DirXSound.MdxDirectSound
 			if ( m_SecondaryBuffer != null && ! m_SecondaryBuffer.Disposed)
 			{
 				// The buffer is silenced first, because UnPause may start it playing briefly
-				// before it is stopped.
+				// before it is stopped; its volume is restored once it has stopped.
+				int volume = m_SecondaryBuffer.Volume;
 				m_SecondaryBuffer.Volume = -10000;
 				// A paused buffer is resumed first so that the state is Playing before the thread
 				// ends and the buffer stops.
 				UnPause();
 				EndDataTransferThread();
 				m_SecondaryBuffer.Stop();
+				m_SecondaryBuffer.Volume = volume;
 			}
 
 			m_State = BufferPlayState.Idle;

@@ -474,7 +474,7 @@ namespace LorriBex
 				pathEffects.ShowInnerBevel = bShowInnerBevel;
 				pathEffects.InnerBevelWidth = innerBevelWidth;
 				pathEffects.InnerBevelDepth = innerBevelDepth;
-				pathEffects.InnerGlowBlurrAmount = innerBevelBlurrAmount;
+				pathEffects.InnerBevelBlurrAmount = innerBevelBlurrAmount;
 
 				pathEffects.OuterBevelBlurAmount = outerBevelBlurrAmount;
 				pathEffects.OuterBevelBlurSize= outerBevelBlurrSize;
@@ -512,8 +512,7 @@ namespace LorriBex
 				Path1.CloseFigure();
 				pathEffects.Path = Path1;
 
-				// Inner glow width, blur size and blur amount are fixed here. This overwrites the
-				// InnerGlowBlurrAmount value taken from innerBevelBlurrAmount above.
+				// Inner glow width, blur size and blur amount are fixed here.
 				pathEffects.InnerGlowWidth = 10;
 				pathEffects.InnerGlowBlurrSize = 11;
 				pathEffects.InnerGlowBlurrAmount = 2.2;

@@ -916,7 +916,7 @@ namespace LorriBex
 
             pathEffects.InnerBevelWidth = innerBevelWidth;
             pathEffects.InnerBevelDepth = innerBevelDepth;
-            pathEffects.InnerGlowBlurrAmount = innerBevelBlurrAmount;
+            pathEffects.InnerBevelBlurrAmount = innerBevelBlurrAmount;
 
 
 

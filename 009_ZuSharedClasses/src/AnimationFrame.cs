@@ -1894,7 +1894,7 @@ namespace ZuiOSLib
 
             using (Stream streamRead = File.Open(filename, FileMode.Open))
             {
-                BinaryFormatter formatter = new BinaryFormatter();
+                BinaryFormatter formatter = new BinaryFormatter { Binder = new ProjectSerializationBinder() };
                 theVectorLayer =(VectorLayer)formatter.Deserialize(streamRead);
             }
            

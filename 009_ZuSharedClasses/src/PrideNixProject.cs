@@ -964,7 +964,7 @@ namespace ZuiOSLib
             try
             {
                 stream = File.Open(filename, FileMode.Open);
-                System.Runtime.Serialization.Formatters.Binary.BinaryFormatter bformatter = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
+                System.Runtime.Serialization.Formatters.Binary.BinaryFormatter bformatter = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter { Binder = new ProjectSerializationBinder() };
                 _theProject = (PrideNixProject)bformatter.Deserialize(stream);
                 
                 string projectPath = Path.GetDirectoryName(filename);
@@ -1013,7 +1013,7 @@ namespace ZuiOSLib
             SaveStateForUndo(UndoActionType.EditFrames | UndoActionType.EditSounds | UndoActionType.EditTitles | UndoActionType.EditClips, ZuSharedClasses.Localization.LocalizeTools.GetString("urImportProject"),null);
 
             stream = File.Open(projectPathandFilename, FileMode.Open);
-            System.Runtime.Serialization.Formatters.Binary.BinaryFormatter bformatter = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
+            System.Runtime.Serialization.Formatters.Binary.BinaryFormatter bformatter = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter { Binder = new ProjectSerializationBinder() };
             PrideNixProject projToImport;
             try
             {
@@ -1276,7 +1276,7 @@ namespace ZuiOSLib
             try
             {
                 stream = File.Open(pathandfilename, FileMode.Open);
-                System.Runtime.Serialization.Formatters.Binary.BinaryFormatter bformatter = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
+                System.Runtime.Serialization.Formatters.Binary.BinaryFormatter bformatter = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter { Binder = new ProjectSerializationBinder() };
                 proj = (PrideNixProject)bformatter.Deserialize(stream);
                 string projectPath = Path.GetDirectoryName(pathandfilename);            
                 proj.SetProjectPaths(projectPath, proj.projectName);

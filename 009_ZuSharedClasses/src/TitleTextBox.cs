@@ -874,7 +874,11 @@ namespace ZuiOSLib
         {
 			InitTextBox();
 			InitTextBoxFromTextBox(styletb, fontSize, size);
-
+			// The style's font at the requested size; lines and image are rebuilt for it.
+			this.UnScaledFontSize = fontSize;
+			this.SetFont(fontSize * this.CurrentScaledValue);
+			this.UpdateTextLines();
+			this.ReCreateTextboxImage();
         }
 		private void InitTextBoxFromTextBox( TitleTextBox styletb, int fontSize, Size size )
 		{

@@ -3047,6 +3047,7 @@ namespace ZuiOSLib
             else
             {
                 lastNonEmptyFrame = firstNonEmptyFrame;
+                retFrame = firstNonEmptyFrame;
             }
             for (int i = 1; i < nFrameHold; i++)
             {

@@ -154,6 +154,8 @@ namespace ZuiOSLib
 
             nprocess.WaitForExit();
             nprocess.Close();
+            // A closed process cannot be killed, so a later Cancel finds none.
+            nprocess = null;
         }
 
         /// <summary>
@@ -189,8 +191,8 @@ namespace ZuiOSLib
                  currTime = CurrentTimeFromFrameString(s);
              }
           // Example: time 30 s of a 120 s file reports 25. The cap keeps the percentage at 100 or
-          // below.
-          double prog=currTime / duration;
+          // below; before the Duration line is read the duration is 0 and 0 is reported.
+          double prog = duration > 0 ? currTime / duration : 0;
           if( prog > 1.0f)
               prog=1.0f;
 

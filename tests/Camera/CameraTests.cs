@@ -138,6 +138,24 @@ namespace Tests.Camera
 		}
 
 		[Fact]
+		public void ACaptureAtADrawnFrameGoesIntoItAndIsHeld()
+		{
+			PrideNixProject p = NewProject();
+			Show(Color.Blue);
+			p.UserCaptureNewImage(1);
+			p.UserSelectDrawingTool(PrideNixProject.DrawingTools.Brush);
+			Tests.Drawing.DrawingJobTests.Drag(p, 20, 20, 60, 20);
+			p.TheInterfaceSettings.CaptureInsertMode = InterfaceSettings.CaptureImageInsertMode.AtPosition;
+			p.UserGotoFrameIndex(1);
+			Show(Color.Red);
+			p.UserCaptureNewImage(2);
+			Assert.Equal(3, p.LastFrameOfCaptureTrackIndx + 1);
+			Assert.True(p.GetFramesAtIndex(1)[0].HasDrawingLayer);
+			using (Bitmap img = p.GetFramesAtIndex(2)[0].GetCapturedImage())
+				Assert.Equal(Color.Red.ToArgb(), Argb(img, 5, 5));
+		}
+
+		[Fact]
 		public void NoCaptureWithoutALiveImage()
 		{
 			PrideNixProject p = NewProject();

@@ -31,6 +31,7 @@ namespace Tests.Core
 
 			TitleTextBox style = (TitleTextBox)TitleTextBox.LoadPresetStyles()[0];
 			TitleTextBox text = new TitleTextBox(style, 40, new Size(600, 200));
+			Assert.Equal(40, text.Font.Size);
 			text.Text = "HELLO";
 			ZuTitle title = new ZuTitle();
 			title.EntranceEffect = ZuTitle.TitleEffects.None;

@@ -58,7 +58,7 @@ namespace Tests.Drawing
 		}
 
 		// ZuFilmView: press, drag (past the 5-pixel threshold), lift; or press and tap.
-		static void Drag(PrideNixProject p, params float[] xy)
+		internal static void Drag(PrideNixProject p, params float[] xy)
 		{
 			p.UserPressOnFilmView(new ZPointF(xy[0], xy[1]), new ZSizeF(160, 120), 1, new ZPointF(xy[0], xy[1]));
 			for (int i = 2; i < xy.Length; i += 2)

@@ -62,6 +62,20 @@ namespace Tests.Forms
 		}
 
 		[Fact]
+		public void TheInnerBevelBlurOfAButtonShapesItsPressedLook()
+		{
+			Func<float, Bitmap> pressed = blur =>
+			{
+				ZuRoundButton b = new ZuRoundButton { Size = new Size(60, 40), InnerBevelBlurrAmount = blur };
+				b.DoSetupImages2();
+				return Field<Bitmap>(b, "_mDepressedImageOverlay");
+			};
+			Bitmap sharp = pressed(0.5f), soft = pressed(6f);
+			Assert.Contains(Enumerable.Range(0, sharp.Width * sharp.Height),
+				i => sharp.GetPixel(i % sharp.Width, i / sharp.Width) != soft.GetPixel(i % sharp.Width, i / sharp.Width));
+		}
+
+		[Fact]
 		public void ButtonClickSelectsItWithinItsGroupAndItsPopupSetsTheChoice()
 		{
 			ZuRoundButtonGroup group = new ZuRoundButtonGroup { Size = new Size(300, 120) };

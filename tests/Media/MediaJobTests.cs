@@ -95,10 +95,25 @@ namespace Tests.Media
 			string video = MakeVideo(Folder(), 3);
 			string copied = null;
 			ManualResetEvent done = new ManualResetEvent(false);
-			p.ImportVideoIntoVideoSourcesFolderAsync(video, 1.0, 2.0, false, s => { copied = s; done.Set(); });
+			ZuBackgroundTaskReporter.ReportingTask task = p.ImportVideoIntoVideoSourcesFolderAsync(video, 1.0, 2.0, false, s => { copied = s; done.Set(); });
 			Assert.True(done.WaitOne(30000));
 			Assert.StartsWith(p.DataFolderPath, copied);
 			Assert.Equal("video,160,120,25", Streams(copied)[0]);
+			// Cancelled once ffmpeg has ended, there is nothing left to stop.
+			task.CancelTask();
+		}
+
+		[Fact]
+		public void FfmpegProgressStaysWithinAHundredPercent()
+		{
+			string video = MakeVideo(Folder(), 1);
+			var progress = new System.Collections.Concurrent.ConcurrentQueue<int>();
+			var bw = new System.ComponentModel.BackgroundWorker { WorkerReportsProgress = true };
+			bw.ProgressChanged += (s, e) => progress.Enqueue(e.ProgressPercentage);
+			new ffmpegWrapper().RunOnBWThread("-nostdin -y -i \"" + video + "\" \"" + Path.Combine(Folder(), "copy.mp4") + "\"", bw);
+			Thread.Sleep(500);
+			Assert.NotEmpty(progress);
+			Assert.All(progress, percent => Assert.InRange(percent, 0, 100));
 		}
 
 		[Fact]

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Threading;
+using IxbeRix;
 using Xunit;
 using ZuGraphics;
 using ZuiOSLib;
@@ -114,6 +115,38 @@ namespace Tests.Project
 			{
 				PrideNixProject.SetProjectDelegates -= join;
 			}
+		}
+
+		[Serializable]
+		public class NoProjectPart
+		{
+			public static bool Made;
+			[System.Runtime.Serialization.OnDeserializing]
+			void Making(System.Runtime.Serialization.StreamingContext c) { Made = true; }
+		}
+
+		static string Serialized(object o)
+		{
+			string file = Path.Combine(TempFolder(), "file.z3dm");
+			using (FileStream s = File.Create(file))
+				new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter().Serialize(s, o);
+			return file;
+		}
+
+		[Fact]
+		public void AFileFromElsewhereMakesOnlyTheTypesAProjectOrALayerHolds()
+		{
+			AnimationFrame frame = NewFilm(TempFolder(), "Film", Color.Red).GetFramesAtIndex(0)[0];
+			VectorLayer layer = new VectorLayer(new System.Drawing.Size(100, 100), Color.White);
+			LineDrawing line = new LineDrawing(LineTypes.Straight, Color.Red, 4);
+			line.Path.AddPoint(new System.Drawing.PointF(0, 40));
+			layer.Drawings.Add(line);
+			frame.LoadVectorLayerFromFile(Serialized(layer));
+
+			string other = Serialized(new NoProjectPart());
+			Assert.ThrowsAny<Exception>(() => PrideNixProject.OpenProject(other, new InterfaceSettings(), Color.Black, null));
+			Assert.ThrowsAny<Exception>(() => frame.LoadVectorLayerFromFile(other));
+			Assert.False(NoProjectPart.Made);
 		}
 
 		[Fact]

@@ -143,5 +143,21 @@ namespace Tests.Sound
 				Assert.InRange(watch.ElapsedMilliseconds, 1250, 1850);
 			}
 		}
+
+		[Fact]
+		public void BufferSeeksWhilePlayingAndPlaysAgainAfterStopAtItsVolume()
+		{
+			string path = WriteWave(88200, i => (short)(i % 2000));
+			using (SimpleStreamingSoundBuffer buffer = new SimpleStreamingSoundBuffer(path, new Device()))
+			{
+				int volume = buffer.Volume;
+				buffer.Play();
+				buffer.PlayAt(88200);
+				Assert.True(buffer.Playing);
+				buffer.Stop();
+				buffer.Play();
+				Assert.Equal(volume, buffer.Volume);
+			}
+		}
 	}
 }

@@ -173,14 +173,26 @@ namespace PrideNix.Controls
 
         private void btnRecordSound_Click(object sender, RoutedEventArgs e)
             {
-            // Only one recorder dialog at a time. The field is cleared in the OK handler, so
-            // closing the dialog another way keeps new recordings blocked.
+            // Only one recorder dialog at a time. The field is cleared in the OK handler, or when
+            // the dialog is closed another way.
             if (this.recordAudio == null)
                 {
                 recordAudio = new ZuRecordAudio();
                 ZuAlertView av = new ZuAlertView("Record Sound", recordAudio, ZuAlertView.AlertButtons.OK, ZuAlertView.DialogPosition.BottomCenter,false,false);
                 av.OKBtnClicked += av_OKBtnClicked;
+                av.Closed += av_Closed;
                 av.Show();
+                }
+            }
+
+        void av_Closed(object sender, EventArgs e)
+            {
+            // Closed without OK: the recording is dropped and the recorder released.
+            if (recordAudio != null)
+                {
+                recordAudio.StopAll();
+                recordAudio.Dispose();
+                recordAudio = null;
                 }
             }
 

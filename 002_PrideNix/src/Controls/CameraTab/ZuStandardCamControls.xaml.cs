@@ -88,9 +88,10 @@ namespace PrideNix.Controls.CameraTab
             // "Cancel" our timer
             double val = PrideNixProject.theProject.FrameRate;
             // sliderFrameRate is null until InitializeComponent creates it. Unparsable text leaves
-            // the slider unchanged.
+            // the slider unchanged, and so does text the user is typing: the slider would rewrite
+            // the box mid-typing, so typed text reaches it only when the edit is committed.
             if (
-                (sliderFrameRate != null) &&
+                (sliderFrameRate != null) && !this.tbFrameRate.IsKeyboardFocused &&
                 double.TryParse(this.tbFrameRate.Text, out val))
             {
                 this.sliderFrameRate.Value = val;

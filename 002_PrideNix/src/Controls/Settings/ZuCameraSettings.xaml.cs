@@ -429,8 +429,10 @@ namespace PrideNix.Controls.Settings
         {
             // The saved RotateFlipType is decoded from its enum name. "90" is tested before "270",
             // and "Rotate270..." does not contain "90". The checkboxes here are only ever set,
-            // never cleared.
-            string transformation = PrideNixProject.theProject.TheInterfaceSettings.RotateFlipCaptureImage.ToString();
+            // never cleared. Value 2 has two names, and ToString may give Rotate180FlipNone, which
+            // names no flip; the settings only store it for the X and Y flips, so that name is used.
+            RotateFlipType stored = PrideNixProject.theProject.TheInterfaceSettings.RotateFlipCaptureImage;
+            string transformation = stored == RotateFlipType.RotateNoneFlipXY ? nameof(RotateFlipType.RotateNoneFlipXY) : stored.ToString();
             if (transformation.Contains("X")) chkFlipHorizontally.IsChecked = true;
             if (transformation.Contains("Y")) chkFlipVertically.IsChecked = true;
             if (transformation.Contains("90")) rbRotate90ClockWise.IsChecked = true;
@@ -536,6 +538,7 @@ namespace PrideNix.Controls.Settings
                         }
                         else
                         {
+                            cbCaptureFrameSize.IsEnabled = true;
                             int index = 0;
                             int current = 0;
                             foreach (Size resolution in resolutions)
